@@ -1,0 +1,619 @@
+namespace VALNENEX.TorsaRix
+{
+   using System;
+   using System.Collections.Generic;
+   using Microsoft.Exchange.WebServices.Data;
+
+   public partial class BMDEWSClient
+   {
+      //******************************************************************************************
+      /// <summary>
+      //  ChecktasksWithBMDID.   </summary>
+      /// <remarks>
+      /// The procedure checked if there multible tasks with the same VALNENEX_SYNC_ID in outlook tasks.
+      /// If yes, the VALNENEX_SYNC_ID is removed from all found tasks.
+      /// Return True if exactly one task with the VALNENEX_SYNC_ID found.   </remarks>
+      public bool CheckTasksWithBMDID(IBMDSyncUserObj AUserObj, string ABMDID)
+      {
+         int FFoundTasks = 0;            // Count of found takss with same BMDID
+         ExchangeService FService = null;// Exchange web service proxy object
+
+         try
+         {
+            // get Exchange Version and location
+            FService = this.GetService(AUserObj);
+            if (null != FService)
+            {
+               FindItemsResults<Item> FFItems = null;
+               ABMDID = TBMDSyncTypes.GetStringDef(ABMDID, "");
+               if (string.Empty != ABMDID)
+               {
+                  // search all outlook task with same valnenex id and return the itemlist in FFItems
+                  if (this.GetItemListByBMDID(FService, AUserObj, TBMDMergeData.mdTask, 
+                                                         ABMDID, out FFItems))
+                  {
+                     if (null != FFItems)
+                     {
+                        FFoundTasks = FFItems.Items.Count;
+                        if (FFoundTasks > 1)
+                        {
+                           Task FDestTask;
+                           ExtendedPropertyDefinition FExtProps;
+                           foreach (Item FItem in FFItems.Items)
+                           {
+                              FDestTask = IntBindTask(FService, FItem.Id, false);
+                              FExtProps = new ExtendedPropertyDefinition(
+                                                             DefaultExtendedPropertySet.PublicStrings,
+                                                             "VALNENEX_SYNC_ID", MapiPropertyType.String);
+                              FDestTask.RemoveExtendedProperty(FExtProps);
+                              IntUpdateTask(FDestTask, ConflictResolutionMode.AlwaysOverwrite);
+                           }
+                        }
+                     }
+                  }
+               }
+            }
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(181, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+
+         if (0 == FFoundTasks) SetSyncError(181, "No Task found with BMDID: " + ABMDID);
+         if (1 < FFoundTasks) SetSyncError(181, FFoundTasks.ToString() + " Tasks found with BMDID: " + ABMDID);
+         return (1 == FFoundTasks);
+
+      }
+      //******************************************************************************************
+      /// <summary>
+      //   IntGetTaskList.
+      /// Import internal a Tasklist in the internal Tasklist object (interface)</summary>
+      /// <remarks>
+      /// This procedure need a valid exchange web service object.  </remarks>
+      /// <param name="AService"> a valid exchange web service proxy object</param>
+      /// <param name="AUserObj"> the interface of object which coordinates the user</param>
+      protected bool IntGetTaskList(ExchangeService AService, IBMDSyncUserObj AUserObj, 
+                                            bool AOnlyNotComplete, List<IBMDSyncTaskObj> ATaskList,
+                                            int ACount)
+      {
+         try
+         {
+            SearchFilter.SearchFilterCollection FFilter = null;
+            if (AOnlyNotComplete)
+            {
+               ExtendedPropertyDefinition FStatus = new ExtendedPropertyDefinition(
+                                                   DefaultExtendedPropertySet.Task,
+                                                   33052, MapiPropertyType.Boolean);
+               FFilter = new SearchFilter.SearchFilterCollection();
+               FFilter.Add(new SearchFilter.IsEqualTo(FStatus, false));
+            }
+
+            ItemView FViewObj = new ItemView(ACount);
+            PropertySet FPropSet = new PropertySet(
+               BasePropertySet.IdOnly,
+               ItemSchema.Subject,
+               TaskSchema.StartDate,
+               TaskSchema.DueDate,
+               TaskSchema.Status
+            );
+            FViewObj.PropertySet = FPropSet;
+            FindItemsResults<Item> FFItems = null;
+            if (null == FFilter)
+            {
+               FFItems = AService.FindItems(
+                  this.GetFolderID(AUserObj, TBMDMergeData.mdTask, false),
+                  FViewObj);
+            }
+            else
+            {
+               FFItems = AService.FindItems(
+                  this.GetFolderID(AUserObj, TBMDMergeData.mdTask, false),
+                  FFilter,
+                  FViewObj);
+            }
+            //Server-Version zwischenspeichern 
+            this.SetServerVersion(AService);
+            // Read the Basisits from Exchange-Item
+            Task FSourceTask;
+            VALNENEXSyncTaskObj FDestTask;
+            foreach (Item FItem in FFItems.Items)
+            {
+               FSourceTask = this.IntBindTask(AService, FItem.Id, false);
+               FDestTask = new VALNENEXSyncTaskObj();
+               if (AssignToVALNENEXTask(FSourceTask, FDestTask, false))
+               {
+                  ATaskList.Add(FDestTask);
+               }
+               else
+               {
+                  return false;
+               }
+            }
+            return true;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(300, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+      //******************************************************************************************
+      /// <summary>
+      /// GetTaskFromIDs.   </summary>
+      /// <remarks>
+      /// The Procedure bind a exchange task (Exchange) to the DataModule
+      /// AByKey:       TBMDSyncKeyType = (ktAll, ktBMDID, ktExchangeID) 
+      /// AComID:       place the reference of a Task (sender)
+      /// ATextAsHTML:  set Text decodung (Text or HTML)  
+      /// The Task will find with AComID or AByKey,
+      /// otherwise FOK = False   </remarks>
+      protected bool GetTaskFromIDs(ExchangeService AService, IBMDSyncUserObj AUserObj,
+                              TBMDSyncKeyType AByKey, string ABMDID,
+                              ItemId AComID, bool ATextAsHTML, ref Task ATask)
+      {
+         ATask = null;
+         try
+         {
+            ABMDID = TBMDSyncTypes.GetStringDef(ABMDID, "");
+            if (null != AComID)
+            {
+               ATask = IntBindTask(AService, AComID, ATextAsHTML);
+               if ((null != ATask) && ("" != ABMDID))
+               {
+                  // can be the Task overwritten
+                  ExtendedPropertyDefinition FExtProps = new ExtendedPropertyDefinition(
+                                                   DefaultExtendedPropertySet.PublicStrings,
+                                                   "VALNENEX_SYNC_ID", MapiPropertyType.String);
+                  object FBMDID = null;
+                  ATask.TryGetProperty(FExtProps, out FBMDID);
+                  if ((null == FBMDID) || (FBMDID.ToString() != ABMDID)) ATask = null;
+               }
+            }
+
+            if ((null == ATask) &&
+                ((AByKey == TBMDSyncKeyType.ktBMDID) || (AByKey == TBMDSyncKeyType.ktAll)))
+            {
+               ItemId FEWSID = null;
+               if (this.FindItemByBMDID(AService, AUserObj, TBMDMergeData.mdTask, ABMDID, ref FEWSID))
+               {
+                  if (null != FEWSID)
+                  {
+                     ATask = IntBindTask(AService, FEWSID, ATextAsHTML);
+                  }
+               }
+            }
+            if ((null == ATask) &&
+                ((AByKey == TBMDSyncKeyType.ktExchangeID) || (AByKey == TBMDSyncKeyType.ktAll)))
+            {
+               ATask = IntBindTask(AService, AComID, ATextAsHTML);
+            }
+
+            if (null == ATask)
+            {
+               SetSyncError(305, "Cannot find Task (BMDID: " +
+                      ABMDID + " COMID: " + AComID + ")");
+               return false;
+            }
+            return true;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(306, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+      // *********************************************************************
+      //The function get Task
+      //ATaskObj              = is the search criterium and return of a task
+      //AByKey                = Serach type (from ExchangeID, from BMDID, or from any)
+      //return FOK            = TRUE, If tasks fount in Exchange
+      public bool GetTask(IBMDSyncUserObj AUserObj, IBMDSyncTaskObj ATaskObj, TBMDSyncKeyType AByKey)
+      {
+         try
+         {
+            ExchangeService FService = this.GetService(AUserObj);
+            if (null != FService)
+            {
+               Task FFTask = null;
+               if (this.GetTaskFromIDs(FService, AUserObj, AByKey,
+                           ATaskObj.BMDID, TBMDSyncTypes.GetVALNENEXItemID(ATaskObj.UID, ATaskObj.ChangeKey),
+                           ATaskObj.TextAsHTML, ref FFTask))
+               {
+                  return AssignToVALNENEXTask(FFTask, ATaskObj, true);
+               }
+            }
+            return false;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(304, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+      //*********************************************************************
+      //The function add a Outlook Task
+      //VALNENEXSyncTaskObj        = is the object to add as a task
+      //return FOK            = TRUE, 
+      //                        ATaskObj.UID prepared
+      public bool AddTask(IBMDSyncUserObj AUserObj, IBMDSyncTaskObj ATaskObj)
+      {
+         ATaskObj.UID = "";
+         try
+         {
+            ExchangeService FService = this.GetService(AUserObj);
+            if (null != FService)
+            {
+               Task FFTask = new Task(FService);
+               if (this.AssignToExchangeTask(ATaskObj, FFTask, TBMDUpdateType.utAll))
+               {
+                  if (this.IntSaveTask(FFTask, this.GetFolderID(AUserObj, TBMDMergeData.mdTask, false)))
+                  {
+                     ATaskObj.UID = FFTask.Id.ToString();
+                  }
+               }
+            }
+            //Server-Version zwischenspeichern 
+            this.SetServerVersion(FService);
+            return ("" != ATaskObj.UID);
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(310, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+      //*********************************************************************
+      //The function update a Outlook Task
+      //ATaskObj              = is the object to update as a task
+      //AUpdateType            = Update only the topic or all topics
+      //return FOK            = TRUE, 
+      public bool UpdateTask(IBMDSyncUserObj AUserObj, IBMDSyncTaskObj ATaskObj,
+                                                                  TBMDUpdateType AUpdateType)
+      {
+         try
+         {
+            ExchangeService FService = this.GetService(AUserObj);
+            if (null != FService)
+            {
+               Task FFTask = null;
+               if (this.GetTaskFromIDs(FService, AUserObj, TBMDSyncKeyType.ktAll,
+                     ATaskObj.BMDID, TBMDSyncTypes.GetVALNENEXItemID(ATaskObj.UID, ATaskObj.ChangeKey),
+                     ATaskObj.TextAsHTML, ref FFTask))
+               {
+                  if (this.AssignToExchangeTask(ATaskObj, FFTask, AUpdateType))
+                  {
+                     return this.IntUpdateTask(FFTask, ConflictResolutionMode.AlwaysOverwrite);
+                  }
+               }
+            }
+            return false;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(309, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+      //*********************************************************************
+      //The function Delete a Outlook Task
+      //VALNENEXSyncTaskObj        = is the task to delete
+      //return FOK            = TRUE, 
+      public bool DeleteTask(IBMDSyncUserObj AUserObj, IBMDSyncTaskObj ATaskObj)
+      {
+         try
+         {
+            ExchangeService FService = this.GetService(AUserObj);
+            if (null != FService)
+            {
+               Task FFTask = null;
+               if (this.GetTaskFromIDs(FService, AUserObj, TBMDSyncKeyType.ktAll,
+                     ATaskObj.BMDID, TBMDSyncTypes.GetVALNENEXItemID(ATaskObj.UID, ATaskObj.ChangeKey),
+                     false, ref FFTask))
+               {
+                  return this.IntDeleteTask(FFTask, DeleteMode.HardDelete);
+               }
+            }
+            return false;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(311, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+      //*********************************************************************
+      //The function returned a tasklist 
+      //AUserObj                   =  User Object
+      //AOnlyNotComplete           =  Only tasks which are not complete
+      //ACount                     =  Maximal count of tasks
+      //return FOK            = TRUE, tasklist pepared
+      public bool GetTaskList(IBMDSyncUserObj AUserObj, bool AOnlyNotComplete, int ACount)
+      {
+         try
+         {
+            if (null == this.FTaskList)
+            {
+               this.FTaskList = new List<IBMDSyncTaskObj>();
+            }
+            this.FTaskList.Clear();
+            ExchangeService FService = this.GetService(AUserObj);
+            if (null != FService)
+            {
+               return this.IntGetTaskList(FService, AUserObj, AOnlyNotComplete,
+                                                               this.FTaskList, ACount);
+            }
+            return false;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(300, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+      //*********************************************************************
+      //The function returned the next task item (in task list)
+      //The Tasklist was prepared outside with function GetTaskList
+      //If no more task item in list, then GetTaskListNext return FOK = FALSE
+      //ATaskObj   : The struct to store the task item
+      //return FOK = TRUE, 
+      public bool GetTaskListNext(IBMDSyncTaskObj ATaskObj)
+      {
+         try
+         {
+            if (null == this.FTaskList)
+            {
+               this.SetSyncError(312, "The Tasklist ist not assigned!");
+               return false;
+            }
+            if (this.FTaskList.Count > 0)
+            {
+               ATaskObj.Assign(FTaskList[0]);
+               this.FTaskList.RemoveAt(0);
+               return true;
+            }
+            this.SetSyncError(1, "No TaskItem found!");
+            return false;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(301, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+      // *********************************************************************
+      // assign a Exchange Task to VALNENEXTask
+      //ASourceTask : Exchange Task
+      //ADestTask   : VALNENEXTask
+      //return FOK  = TRUE,  VALNENEX Task Item filled from Exchange Task Item
+      protected bool AssignToVALNENEXTask(Task ASourceTask, IBMDSyncTaskObj ADestTask, bool AReadAttachments)
+      {
+         try
+         {
+            ADestTask.UID = ASourceTask.Id.ToString();
+            ADestTask.ChangeKey = ASourceTask.Id.ChangeKey;
+
+            object FValue = null;
+            ExtendedPropertyDefinition FExtProps = new ExtendedPropertyDefinition(
+                                                   DefaultExtendedPropertySet.PublicStrings,
+                                                   "VALNENEX_SYNC_ID", MapiPropertyType.String);
+            ASourceTask.TryGetProperty(FExtProps, out FValue);
+            ADestTask.BMDID = TBMDSyncTypes.GetStringDef((string)FValue, "");
+
+            ADestTask.Subject = TBMDSyncTypes.GetStringDef(ASourceTask.Subject, "");
+            ADestTask.Textdescription = "";
+            ADestTask.TextAsHTML = (null == ASourceTask.Body) ? false :
+                   ((BodyType.Text == ASourceTask.Body.BodyType) ? false : true);
+            if (null != ASourceTask.Body)
+            {
+               ADestTask.Textdescription = TBMDSyncTypes.GetStringDef(ASourceTask.Body.Text, "");
+            }
+            if (null == ASourceTask.Companies)
+            {
+               ADestTask.Companies = "";
+            }
+            else
+            {
+               ADestTask.Companies = ASourceTask.Companies.ToString();
+            }
+            try
+            {
+               if (Sensitivity.Private == ASourceTask.Sensitivity)
+                  ADestTask.Sensitivity = (int)Sensitivity.Private;
+               else
+                  ADestTask.Sensitivity = (int)Sensitivity.Normal;
+            }
+            catch
+            {
+               ADestTask.Sensitivity = (int)Sensitivity.Normal;
+            }
+            try
+            {
+               switch (ASourceTask.Importance)
+               {
+                  case Importance.High:
+                     ADestTask.Importance = (int)Importance.High;
+                     break;
+                  case Importance.Low:
+                     ADestTask.Importance = (int)Importance.Low;
+                     break;
+                  default:
+                     ADestTask.Importance = (int)Importance.Normal;
+                     break;
+               }
+            }
+            catch
+            {
+               ADestTask.Importance = (int)Importance.Normal;
+            }
+            try
+            {
+               switch (ASourceTask.Status)
+               {
+                  case TaskStatus.Completed:
+                     ADestTask.Taskstatus = (int)TaskStatus.Completed;
+                     break;
+                  case TaskStatus.Deferred:
+                     ADestTask.Taskstatus = (int)TaskStatus.Deferred;
+                     break;
+                  case TaskStatus.InProgress:
+                     ADestTask.Taskstatus = (int)TaskStatus.InProgress;
+                     break;
+                  case TaskStatus.WaitingOnOthers:
+                     ADestTask.Taskstatus = (int)TaskStatus.WaitingOnOthers;
+                     break;
+                  default:
+                     ADestTask.Taskstatus = (int)TaskStatus.NotStarted;
+                     break;
+               }
+            }
+            catch
+            {
+               ADestTask.Taskstatus = (int)TaskStatus.NotStarted;
+            }
+            ADestTask.StartDate = TBMDSyncTypes.DateTimeDef(ASourceTask.StartDate,
+                                                      DateTime.MinValue);
+            ADestTask.StartDate = ADestTask.StartDate.Date;
+            ADestTask.DueDate = TBMDSyncTypes.DateTimeDef(ASourceTask.DueDate,
+                                                      DateTime.MinValue);
+            ADestTask.DueDate = ADestTask.DueDate.Date;
+            ADestTask.CompleteDate = TBMDSyncTypes.DateTimeDef(ASourceTask.CompleteDate,
+                                                      DateTime.MinValue);
+
+            try
+            {
+               ADestTask.IsReminderSet = ASourceTask.IsReminderSet;
+            }
+            catch
+            {
+               ADestTask.IsReminderSet = false;
+            }
+            if ((ADestTask.IsReminderSet) && (null != ASourceTask.ReminderDueBy))
+            {
+               ADestTask.ReminderDate = TBMDSyncTypes.DateTimeDef(ASourceTask.ReminderDueBy,
+                                                               DateTime.MinValue);
+            }
+            ADestTask.Lastmodified = TBMDSyncTypes.DateTimeDef(ASourceTask.LastModifiedTime,
+                                                      DateTime.MinValue);
+            ADestTask.Created = TBMDSyncTypes.DateTimeDef(ASourceTask.DateTimeCreated,
+                                                      DateTime.MinValue);
+            // decode attachments
+            ADestTask.HasAttachment = (null == ASourceTask.Attachments) ? false :
+                                    ((0 == ASourceTask.Attachments.Count) ? false : true);
+            ADestTask.HasAttachment = (ADestTask.HasAttachment && ADestTask.TextAsHTML);
+            // Read the Attechments (if Option checked)
+            if ((AReadAttachments) && (ADestTask.HasAttachment))
+            {
+               this.IntGetAttachmentList(ASourceTask);
+            }
+            return true;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(303, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+
+      // *********************************************************************
+      // assign a VALNENEX Task to Exchange Task by rule AUpdateType
+      //ASourceTask : VALNENEX Task
+      //ADestTask   : Exchange Task
+      //AUpdateType : TBMDUpdateType = (utAll, utOnlyCustomFields, utSkipTransferFields)
+      //return FOK  = TRUE,  Exchange Task Item filled from VALNENEX Task Item
+      protected bool AssignToExchangeTask(IBMDSyncTaskObj ASourceTask,
+                                           Task ADestTask, TBMDUpdateType AUpdateType)
+      {
+         try
+         {
+            //Speichert die VALNENEX-ID in Eigenschaft "VALNENEX_SYNC_ID"--------------
+            ASourceTask.BMDID = TBMDSyncTypes.GetStringDef(ASourceTask.BMDID, "");
+            if (ASourceTask.BMDID.Trim() != "")
+            {
+               ExtendedPropertyDefinition FExtProps = new ExtendedPropertyDefinition(
+                                                                DefaultExtendedPropertySet.PublicStrings,
+                                                                "VALNENEX_SYNC_ID", MapiPropertyType.String);
+               ADestTask.SetExtendedProperty(FExtProps, ASourceTask.BMDID);
+            }
+            // ---------------------------------------------------------------
+
+            if (AUpdateType == TBMDUpdateType.utAll)
+            {
+               ADestTask.Subject = TBMDSyncTypes.GetStringDef(ASourceTask.Subject, "");
+               ADestTask.Body = new MessageBody(this.GetBodyType(ASourceTask.TextAsHTML),
+                                          TBMDSyncTypes.GetStringDef(ASourceTask.Textdescription, ""));
+
+               if (ASourceTask.TextAsHTML)
+               {
+                  // add the attachtemnts in the Exchnge-Task-Objc
+                  AttachmentsAddToExchangeObj(ADestTask);
+               }
+
+               ADestTask.Companies.Clear();
+               ADestTask.Companies.Add(TBMDSyncTypes.GetStringDef(ASourceTask.Companies, ""));
+               if ((int)Sensitivity.Private == ASourceTask.Sensitivity)
+                  ADestTask.Sensitivity = Sensitivity.Private;
+               else
+                  ADestTask.Sensitivity = Sensitivity.Normal;
+               switch (ASourceTask.Importance)
+               {
+                  case (int)Importance.High:
+                     ADestTask.Importance = Importance.High;
+                     break;
+                  case (int)Importance.Low:
+                     ADestTask.Importance = Importance.Low;
+                     break;
+                  default:
+                     ADestTask.Importance = Importance.Normal;
+                     break;
+               }
+               switch (ASourceTask.Taskstatus)
+               {
+                  case (int)TaskStatus.Completed:
+                     ADestTask.Status = TaskStatus.Completed;
+                     break;
+                  case (int)TaskStatus.InProgress:
+                     ADestTask.Status = TaskStatus.InProgress;
+                     break;
+                  case (int)TaskStatus.Deferred:
+                     ADestTask.Status = TaskStatus.Deferred;
+                     break;
+                  case (int)TaskStatus.WaitingOnOthers:
+                     ADestTask.Status = TaskStatus.WaitingOnOthers;
+                     break;
+                  default:
+                     ADestTask.Status = TaskStatus.NotStarted;
+                     break;
+               }
+               ADestTask.StartDate = default(DateTime?);
+               ADestTask.StartDate = TBMDSyncTypes.ValidDate(ASourceTask.StartDate, null, true);
+               ADestTask.DueDate = default(DateTime?);
+               ADestTask.DueDate = TBMDSyncTypes.ValidDate(ASourceTask.DueDate, null, true);
+               if(ASourceTask.Taskstatus == (int)TaskStatus.Completed)
+               {
+                  if (DateTime.MinValue != ASourceTask.CompleteDate)
+                  {
+                     ADestTask.CompleteDate = ASourceTask.CompleteDate;
+                  }
+               }
+               else
+               {
+                  ADestTask.CompleteDate = null;
+               }
+               ADestTask.IsReminderSet = ASourceTask.IsReminderSet;
+               if ((ASourceTask.IsReminderSet) && (DateTime.MinValue != ASourceTask.ReminderDate))
+               {
+                  ADestTask.ReminderDueBy = ASourceTask.ReminderDate;
+               }
+            }
+            return true;
+         }
+         catch (Exception FEx)
+         {
+            SetSyncError(307, FEx.Message + "\r\n" + FEx.StackTrace);
+            return false;
+         }
+      }
+
+   }
+}

@@ -1,0 +1,519 @@
+using System;
+using Microsoft.Exchange.WebServices;
+using Microsoft.Exchange.WebServices.Data;
+using VALNENEX.SyncCommon;
+
+namespace VALNENEX.TorsaRix
+{
+    public partial class BMDEWSClient
+    {
+        protected bool AssignToExchangeAppointment(IBMDSyncAppointmentObj ASourceAppointment, Appointment ADestAppointment, TBMDUpdateType AUpdateType)
+        {
+            try
+            {
+                ASourceAppointment.BMDID = TBMDSyncTypes.GetStringDef(ASourceAppointment.BMDID, "");
+                if (ASourceAppointment.BMDID.Trim() != "")
+                {
+                    ExtendedPropertyDefinition APropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
+                    ADestAppointment.SetExtendedProperty(APropDefVALNENEX_ID, ASourceAppointment.BMDID);
+                }
+
+                if (AUpdateType == TBMDUpdateType.utAll)
+                {
+                    ADestAppointment.Subject = TBMDSyncTypes.GetStringDef(ASourceAppointment.Subject, "");
+                    ADestAppointment.Body = new MessageBody(GetBodyType(ASourceAppointment.TextAsHTML), TBMDSyncTypes.GetStringDef(ASourceAppointment.Textdescription, ""));
+                    if (ASourceAppointment.TextAsHTML)
+                    {
+                        AttachmentsAddToExchangeObj(ADestAppointment);
+                    };
+                    ADestAppointment.Location = TBMDSyncTypes.GetStringDef(ASourceAppointment.Location, "");
+
+                    switch (ASourceAppointment.Sensitivity)
+                    {
+                        case 2:
+                            ADestAppointment.Sensitivity = Sensitivity.Private;
+                            break;
+                        default:
+                            ADestAppointment.Sensitivity = Sensitivity.Normal;
+                            break;
+                    }
+
+                    switch (ASourceAppointment.Importance)
+                    {
+                        case 2:
+                            ADestAppointment.Importance = Importance.High;
+                            break;
+                        case 0:
+                            ADestAppointment.Importance = Importance.Low;
+                            break;
+                        default:
+                            ADestAppointment.Importance = Importance.Normal;
+                            break;
+                    }
+
+                    switch (ASourceAppointment.Busystatus)
+                    {
+                        case 3:
+                            ADestAppointment.LegacyFreeBusyStatus = LegacyFreeBusyStatus.OOF;
+                            break;
+                        case 1:
+                            ADestAppointment.LegacyFreeBusyStatus = LegacyFreeBusyStatus.Tentative;
+                            break;
+                        case 0:
+                            ADestAppointment.LegacyFreeBusyStatus = LegacyFreeBusyStatus.Free;
+                            break;
+                        default:
+                            ADestAppointment.LegacyFreeBusyStatus = LegacyFreeBusyStatus.Busy;
+                            break;
+                    }
+
+                    if (UseTimeZones())
+                    {
+                        ASourceAppointment.StartDateUTCID = TBMDSyncTypes.GetStringDef(ASourceAppointment.StartDateUTCID, string.Empty);
+                        ASourceAppointment.StartDateUTCDiff = TBMDSyncTypes.GetStringDef(ASourceAppointment.StartDateUTCDiff, string.Empty);
+                        if ((ASourceAppointment.StartDate != DateTime.MinValue) && ((ASourceAppointment.StartDateUTCID != string.Empty) || (ASourceAppointment.StartDateUTCDiff != string.Empty)))
+                        {
+                            ADestAppointment.StartTimeZone = TBMDSyncTypes.FindTimeZoneByUTCDiff(ASourceAppointment.StartDate, ASourceAppointment.StartDateUTCID, ASourceAppointment.StartDateUTCDiff);
+                        }
+                        else
+                        {
+                            ADestAppointment.StartTimeZone = TimeZoneInfo.Local;
+                        };
+
+                        if ((ASourceAppointment.EndDate != DateTime.MinValue) && ((ASourceAppointment.EndDateUTCID != string.Empty) || (ASourceAppointment.EndDateUTCDiff != string.Empty)))
+                        {
+                            ADestAppointment.EndTimeZone = TBMDSyncTypes.FindTimeZoneByUTCDiff(ASourceAppointment.EndDate, ASourceAppointment.EndDateUTCID, ASourceAppointment.EndDateUTCDiff);
+                        }
+                        else
+                        {
+                            ADestAppointment.EndTimeZone = ADestAppointment.StartTimeZone;
+                        };
+                    }
+                    else
+                    {
+                        ADestAppointment.StartTimeZone = TimeZoneInfo.Local;
+                    };
+
+                    if (ASourceAppointment.StartDate != DateTime.MinValue)
+                    {
+                        ADestAppointment.Start = ASourceAppointment.StartDate;
+                    };
+                    if (ASourceAppointment.EndDate != DateTime.MinValue)
+                    {
+                        ADestAppointment.End = ASourceAppointment.EndDate;
+                    };
+
+                    ADestAppointment.IsAllDayEvent = ASourceAppointment.AllDayEvent;
+
+                    ADestAppointment.IsReminderSet = false;
+                    if (ASourceAppointment.IsReminderSet && (ASourceAppointment.ReminderDate != DateTime.MinValue))
+                    {
+                        TimeSpan ATimeSpan = ASourceAppointment.StartDate - ASourceAppointment.ReminderDate;
+                        if (ATimeSpan.TotalMinutes >= 0)
+                        {
+                            ADestAppointment.IsReminderSet = ASourceAppointment.IsReminderSet;
+                            ADestAppointment.ReminderMinutesBeforeStart = Convert.ToInt32(ATimeSpan.TotalMinutes);
+                        }
+                        else
+                        {
+                            ADestAppointment.IsReminderSet = false;
+                            ADestAppointment.ReminderMinutesBeforeStart = 15;
+                        }
+                    };
+
+                    ADestAppointment.RequiredAttendees.Clear();
+                    ADestAppointment.OptionalAttendees.Clear();
+
+                    if (ASourceAppointment.CalendarItemType == 3)
+                    {
+                        // recurring info
+                        DayOfTheWeek AExchangeDayOfWeek = TBMDSyncTypes.GetDayOfWeek(ASourceAppointment.RecurrenceDayOfWeek);
+                        DayOfTheWeekIndex AExchangeDayOfWeekIndex = TBMDSyncTypes.GetDayOfWeekIndex(ASourceAppointment.RecurrenceDayOfWeekIndex);
+                        Month AExchangeMonthOfYear = TBMDSyncTypes.GetMonthOfYear(ASourceAppointment.RecurrenceMonth);
+                        DayOfTheWeek[] ADaysOfWeekSet = TBMDSyncTypes.GetDaysOfWeekSet(ASourceAppointment.RecurrenceDaysOfWeek);
+
+                        switch (ASourceAppointment.RecurrenceType)
+                        {
+                            case 0:
+                                ADestAppointment.Recurrence = new Recurrence.DailyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval);
+                                break;
+                            case 1:
+                                ADestAppointment.Recurrence = new Recurrence.WeeklyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, ADaysOfWeekSet);
+                                break;
+                            case 2:
+                                ADestAppointment.Recurrence = new Recurrence.MonthlyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, ASourceAppointment.RecurrenceDayOfMonth);
+                                break;
+                            case 3:
+                                ADestAppointment.Recurrence = new Recurrence.RelativeMonthlyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, AExchangeDayOfWeek, AExchangeDayOfWeekIndex); ;
+                                break;
+                            case 4:
+                                ADestAppointment.Recurrence = new Recurrence.YearlyPattern(ASourceAppointment.StartDate, AExchangeMonthOfYear, ASourceAppointment.RecurrenceDayOfMonth);
+                                break;
+                            case 5:
+                                ADestAppointment.Recurrence = new Recurrence.RelativeYearlyPattern(ASourceAppointment.StartDate, AExchangeMonthOfYear, AExchangeDayOfWeek, AExchangeDayOfWeekIndex);
+                                break;
+                            default:
+                                ADestAppointment.Recurrence = null;
+                                break;
+                        }
+
+                        if (ADestAppointment.Recurrence != null)
+                        {
+                            if (ASourceAppointment.RecurrenceDurationStartDate == DateTime.MinValue)
+                            {
+                                ADestAppointment.Recurrence.StartDate = ASourceAppointment.StartDate;
+                            }
+                            else
+                            {
+                                ADestAppointment.Recurrence.StartDate = ASourceAppointment.RecurrenceDurationStartDate;
+                            };
+
+                            switch (ASourceAppointment.RecurrenceDuration)
+                            {
+                                case 2:
+                                    ADestAppointment.Recurrence.NumberOfOccurrences = ASourceAppointment.RecurrenceDurationNumberOfOccurrences;
+                                    break;
+                                case 1:
+                                    if (ASourceAppointment.RecurrenceDurationEndDate == DateTime.MinValue)
+                                    {
+                                        ADestAppointment.Recurrence.EndDate = ASourceAppointment.StartDate;
+                                    }
+                                    else
+                                    {
+                                        ADestAppointment.Recurrence.EndDate = ASourceAppointment.RecurrenceDurationEndDate;
+                                    };
+                                    break;
+                                case 0:
+                                    ADestAppointment.Recurrence.NeverEnds();
+                                    break;
+                                default:
+                                    ADestAppointment.Recurrence.NumberOfOccurrences = 1;
+                                    break;
+                            }
+                        }
+                    };
+                };
+
+                return true;
+            }
+            catch (Exception E)
+            {
+                SetSyncError(200, E.Message + "\r\n" + E.StackTrace);
+                return false;
+            }
+
+        }
+
+        protected bool AssignToVALNENEXAppointment(Appointment ASourceAppointment, IBMDSyncAppointmentObj ADestAppointment, bool AReadAttachments)
+        {
+            try
+            {
+                ADestAppointment.UID = ASourceAppointment.Id.ToString();
+                ADestAppointment.ChangeKey = ASourceAppointment.Id.ChangeKey;
+                Object AID = null;
+                ExtendedPropertyDefinition APropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
+
+                ASourceAppointment.TryGetProperty(APropDefVALNENEX_ID, out AID);
+                ADestAppointment.BMDID = TBMDSyncTypes.GetStringDef((string)AID, "");
+
+                ADestAppointment.Subject = TBMDSyncTypes.GetStringDef(ASourceAppointment.Subject, "");
+                ADestAppointment.Textdescription = "";
+                ADestAppointment.TextAsHTML = ((ASourceAppointment.Body != null) && (ASourceAppointment.Body.BodyType == BodyType.HTML));
+                if (ASourceAppointment.Body != null)
+                {
+                    ADestAppointment.Textdescription = TBMDSyncTypes.GetStringDef(ASourceAppointment.Body.Text, "");
+                };
+
+                ADestAppointment.Location = TBMDSyncTypes.GetStringDef(ASourceAppointment.Location, "");
+                ADestAppointment.Duration = (((ASourceAppointment.Duration.Days * 24) + ASourceAppointment.Duration.Hours) * 60 + ASourceAppointment.Duration.Minutes) * 60; // seconds
+
+                ADestAppointment.HasAttachment = (ASourceAppointment.Attachments != null) && (ASourceAppointment.Attachments.Count > 0) && ADestAppointment.TextAsHTML;
+                if (AReadAttachments && ADestAppointment.HasAttachment)
+                {
+                    IntGetAttachmentList(ASourceAppointment);
+                };
+
+                TimeZoneInfo ALocalTimeZoneInfo;
+                try
+                {
+                    switch (ASourceAppointment.Sensitivity)
+                    {
+                        case Sensitivity.Private:
+                            ADestAppointment.Sensitivity = 2;
+                            break;
+                        default:
+                            ADestAppointment.Sensitivity = 0;
+                            break;
+                    }
+                }
+                catch
+                {
+                    ADestAppointment.Sensitivity = 0;
+                };
+
+                try
+                {
+                    switch (ASourceAppointment.Importance)
+                    {
+                        case Importance.High:
+                            ADestAppointment.Importance = 2;
+                            break;
+                        case Importance.Low:
+                            ADestAppointment.Importance = 0;
+                            break;
+                        default:
+                            ADestAppointment.Importance = 1;
+                            break;
+                    }
+                }
+                catch
+                {
+                    ADestAppointment.Importance = 1;
+                };
+
+                try
+                {
+                    switch (ASourceAppointment.LegacyFreeBusyStatus)
+                    {
+                        case LegacyFreeBusyStatus.OOF:
+                            ADestAppointment.Busystatus = 3; // Out of office
+                            break;
+                        case LegacyFreeBusyStatus.Tentative:
+                            ADestAppointment.Busystatus = 1; // tentative
+                            break;
+                        case LegacyFreeBusyStatus.Free:
+                            ADestAppointment.Busystatus = 0; // free
+                            break;
+                        default:
+                            ADestAppointment.Busystatus = 2; // busy
+                            break;
+                    }
+                }
+                catch
+                {
+                    ADestAppointment.Busystatus = 2;
+                };
+
+                switch (ASourceAppointment.AppointmentType)
+                {
+                    case AppointmentType.RecurringMaster:
+                        ADestAppointment.CalendarItemType = 3;
+                        break;
+                    case AppointmentType.Exception:
+                        ADestAppointment.CalendarItemType = 2;
+                        break;
+                    case AppointmentType.Occurrence:
+                        ADestAppointment.CalendarItemType = 1;
+                        break;
+                    default:
+                        ADestAppointment.CalendarItemType = 0;
+                        break;
+                };
+
+                ALocalTimeZoneInfo = TimeZoneInfo.Local;
+                ADestAppointment.StartDateUTCID = ALocalTimeZoneInfo.Id;
+                ADestAppointment.EndDateUTCID = ADestAppointment.StartDateUTCID;
+                ADestAppointment.StartDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(ALocalTimeZoneInfo.BaseUtcOffset).ToString();
+                ADestAppointment.EndDateUTCDiff = ADestAppointment.StartDateUTCDiff;
+
+                ADestAppointment.StartDate = TBMDSyncTypes.DateTimeDef(ASourceAppointment.Start, DateTime.MinValue);
+                if (UseTimeZones() && (ADestAppointment.StartDate != DateTime.MinValue) && (ASourceAppointment.StartTimeZone != null))
+                {
+                    ALocalTimeZoneInfo = TBMDSyncTypes.CheckLocalTimeZone(ASourceAppointment.Start, ASourceAppointment.StartTimeZone);
+                    ADestAppointment.StartDateUTCID = ALocalTimeZoneInfo.Id;
+                    ADestAppointment.StartDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(ALocalTimeZoneInfo.BaseUtcOffset).ToString();
+                };
+                ADestAppointment.EndDate = TBMDSyncTypes.DateTimeDef(ASourceAppointment.End, DateTime.MinValue);
+                if (UseTimeZones() && (ADestAppointment.EndDate != DateTime.MinValue) && (ASourceAppointment.EndTimeZone != null))
+                {
+                    ALocalTimeZoneInfo = TBMDSyncTypes.CheckLocalTimeZone(ASourceAppointment.End, ASourceAppointment.EndTimeZone);
+                    ADestAppointment.EndDateUTCID = ALocalTimeZoneInfo.Id;
+                    ADestAppointment.EndDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(ALocalTimeZoneInfo.BaseUtcOffset).ToString();
+                };
+
+                ADestAppointment.OriginalStart = ADestAppointment.StartDate;
+                ADestAppointment.AllDayEvent = ASourceAppointment.IsAllDayEvent;
+
+                try
+                {
+                    ADestAppointment.IsReminderSet = ASourceAppointment.IsReminderSet;
+                }
+                catch
+                {
+                    ADestAppointment.IsReminderSet = false;
+                };
+                if (ADestAppointment.IsReminderSet)
+                {
+                    ADestAppointment.ReminderDate = ASourceAppointment.Start.AddMinutes(-ASourceAppointment.ReminderMinutesBeforeStart);
+                };
+
+                ADestAppointment.Lastmodified = TBMDSyncTypes.DateTimeDef(ASourceAppointment.LastModifiedTime, DateTime.MinValue);
+                ADestAppointment.Created = TBMDSyncTypes.DateTimeDef(ASourceAppointment.DateTimeCreated, DateTime.MinValue);
+
+                if (ASourceAppointment.AppointmentType == AppointmentType.Exception) // Exception
+                {
+                    try
+                    {
+                        ADestAppointment.OriginalStart = ASourceAppointment.OriginalStart;
+                    }
+                    catch
+                    {
+                        ADestAppointment.OriginalStart = ADestAppointment.StartDate;
+                    };
+                };
+
+                if (ASourceAppointment.AppointmentType == AppointmentType.RecurringMaster) // RecurringMaster
+                {
+                    if (ASourceAppointment.Recurrence is Recurrence.DailyPattern)
+                    {
+                        ADestAppointment.RecurrenceType = 0;
+                        ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.DailyPattern).StartDate;
+                        ADestAppointment.RecurrenceInterval = (ASourceAppointment.Recurrence as Recurrence.DailyPattern).Interval;
+                    };
+                    if (ASourceAppointment.Recurrence is Recurrence.WeeklyPattern)
+                    {
+                        ADestAppointment.RecurrenceType = 1;
+                        ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.WeeklyPattern).StartDate;
+                        ADestAppointment.RecurrenceInterval = (ASourceAppointment.Recurrence as Recurrence.WeeklyPattern).Interval;
+                        ADestAppointment.RecurrenceDaysOfWeek = TBMDSyncTypes.GetVALNENEXDaysOfWeekSet((ASourceAppointment.Recurrence as Recurrence.WeeklyPattern).DaysOfTheWeek);
+                    };
+                    if (ASourceAppointment.Recurrence is Recurrence.MonthlyPattern)
+                    {
+                        ADestAppointment.RecurrenceType = 2;
+                        ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.MonthlyPattern).StartDate;
+                        ADestAppointment.RecurrenceInterval = (ASourceAppointment.Recurrence as Recurrence.MonthlyPattern).Interval;
+                        ADestAppointment.RecurrenceDayOfMonth = (ASourceAppointment.Recurrence as Recurrence.MonthlyPattern).DayOfMonth;
+                    };
+                    if (ASourceAppointment.Recurrence is Recurrence.RelativeMonthlyPattern)
+                    {
+                        ADestAppointment.RecurrenceType = 3;
+                        ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.RelativeMonthlyPattern).StartDate;
+                        ADestAppointment.RecurrenceInterval = (ASourceAppointment.Recurrence as Recurrence.RelativeMonthlyPattern).Interval;
+                        ADestAppointment.RecurrenceDayOfWeek = (int)TBMDSyncTypes.GetVALNENEXDayOfWeek((ASourceAppointment.Recurrence as Recurrence.RelativeMonthlyPattern).DayOfTheWeek);
+                        ADestAppointment.RecurrenceDayOfWeekIndex = (int)TBMDSyncTypes.GetVALNENEXDayOfWeekIndex((ASourceAppointment.Recurrence as Recurrence.RelativeMonthlyPattern).DayOfTheWeekIndex);
+                    };
+                    if (ASourceAppointment.Recurrence is Recurrence.YearlyPattern)
+                    {
+                        ADestAppointment.RecurrenceType = 4;
+                        ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.YearlyPattern).StartDate;
+                        ADestAppointment.RecurrenceMonth = (int)TBMDSyncTypes.GetVALNENEXMonthOfYear((ASourceAppointment.Recurrence as Recurrence.YearlyPattern).Month);
+                        ADestAppointment.RecurrenceDayOfMonth = (ASourceAppointment.Recurrence as Recurrence.YearlyPattern).DayOfMonth;
+                    };
+                    if (ASourceAppointment.Recurrence is Recurrence.RelativeYearlyPattern)
+                    {
+                        ADestAppointment.RecurrenceType = 5;
+                        ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.RelativeYearlyPattern).StartDate;
+                        ADestAppointment.RecurrenceMonth = (int)TBMDSyncTypes.GetVALNENEXMonthOfYear((ASourceAppointment.Recurrence as Recurrence.RelativeYearlyPattern).Month);
+                        ADestAppointment.RecurrenceDayOfWeek = (int)TBMDSyncTypes.GetVALNENEXDayOfWeek((ASourceAppointment.Recurrence as Recurrence.RelativeYearlyPattern).DayOfTheWeek);
+                        ADestAppointment.RecurrenceDayOfWeekIndex = (int)TBMDSyncTypes.GetVALNENEXDayOfWeekIndex((ASourceAppointment.Recurrence as Recurrence.RelativeYearlyPattern).DayOfTheWeekIndex);
+                    };
+                    if (ASourceAppointment.Recurrence != null)
+                    {
+                        if (ASourceAppointment.Recurrence.StartDate == DateTime.MinValue)
+                        {
+                            ADestAppointment.RecurrenceDurationStartDate = ASourceAppointment.Start;
+                        }
+                        else
+                        {
+                            ADestAppointment.RecurrenceDurationStartDate = ASourceAppointment.Recurrence.StartDate;
+                        };
+
+                        if (ASourceAppointment.Recurrence.NumberOfOccurrences != null)
+                        {
+                            ADestAppointment.RecurrenceDuration = 2;
+                            ADestAppointment.RecurrenceDurationNumberOfOccurrences = ASourceAppointment.Recurrence.NumberOfOccurrences.Value;
+                        }
+                        else if (ASourceAppointment.Recurrence.HasEnd && (ASourceAppointment.Recurrence.EndDate != null))
+                        {
+                            ADestAppointment.RecurrenceDuration = 1;
+                            ADestAppointment.RecurrenceDurationEndDate = ASourceAppointment.Recurrence.EndDate.Value;
+                        }
+                        else
+                        {
+                            ADestAppointment.RecurrenceDuration = 0;
+                        };
+                    };
+                };
+
+                return true;
+            }
+            catch (Exception E)
+            {
+                SetSyncError(201, E.Message + "\r\n" + E.StackTrace);
+                return false;
+            }
+
+        }
+
+        protected bool IntSaveTask(Task ATask, FolderId AFolderId)
+        {
+            try
+            {
+                ATask.Save(AFolderId);
+                return true;
+            }
+            catch (Exception E)
+            {
+                SetSyncError(308, E.Message + "\r\n" + E.StackTrace);
+                return false;
+            };
+        }
+
+        protected bool IntUpdateTask(Task ATask, ConflictResolutionMode AConflictResolutionMode)
+        {
+            try
+            {
+                ATask.Update(AConflictResolutionMode);
+                return true;
+            }
+            catch (Exception E)
+            {
+                SetSyncError(309, E.Message + "\r\n" + E.StackTrace);
+                return false;
+            };
+        }
+
+        protected bool IntDeleteTask(Task ATask, DeleteMode ADeleteMode)
+        {
+            try
+            {
+                ATask.Delete(ADeleteMode);
+                return true;
+            }
+            catch (Exception E)
+            {
+                SetSyncError(311, E.Message + "\r\n" + E.StackTrace);
+                return false;
+            };
+        }
+
+        protected Task IntBindTask(ExchangeService AService, ItemId AID, bool ATextAsHTML)
+        {
+            try
+            {
+                if (AID == null)
+                {
+                    SetSyncError(180, "TaskID is null");
+                    return null;
+                };
+
+                ExtendedPropertyDefinition APropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
+                PropertySet APropertySet = new PropertySet(BasePropertySet.FirstClassProperties);
+                APropertySet.RequestedBodyType = GetBodyType(ATextAsHTML);
+                APropertySet.Add(APropDefVALNENEX_ID);
+
+                Task ResultTask = Microsoft.Exchange.WebServices.Data.Task.Bind(AService, AID, APropertySet);
+
+                SetServerVersion(AService);
+
+                return ResultTask;
+            }
+            catch (Exception E)
+            {
+                SetSyncError(302, E.Message + "\r\n" + E.StackTrace);
+                return null;
+            };
+        }
+
+    }
+}
