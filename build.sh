@@ -9,6 +9,7 @@ PKG=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 XUNIT="$PKG/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 
 build() {
+	gcc -shared -fPIC -o stubs/user32/libuser32.so stubs/user32/user32.c
 	dotnet build VALNENEX.sln -c $CFG -nologo -v q
 }
 
@@ -31,5 +32,14 @@ run_tests() {
 
 case "${1:-}" in
 	test) build; run_tests ;;
+	office)
+		build
+		RUN=$PWD/run/office; INI=$RUN/config/BMDNTCS/VALNENEXClient.ini
+		mkdir -p "$(dirname "$INI")"
+		[ -f "$INI" ] || sed "s#^ADDINS_ExeFile=.*#ADDINS_ExeFile=$PWD/stubs/ArchiveHost/bin/$CFG/net48/ArchiveHost.exe#" 001_VALNENEX/VALNENEXClient.ini > "$INI"
+		SCRIPT=${2:--}; [ "$SCRIPT" = - ] || SCRIPT=$(realpath "$SCRIPT")
+		cd "$RUN" && XDG_CONFIG_HOME="$RUN/config" ARCHIVEHOST_JOURNAL="$RUN/archive-journal.txt" \
+			xvfb-run -a mono "$OLDPWD/examples/OfficeHost/bin/$CFG/net48/OfficeHost.exe" "$SCRIPT" ;;
+	torsarix) build; mono examples/TorsaRixHost/bin/$CFG/net48/TorsaRixHost.exe "${2:--}" ;;
 	*) echo "usage: ./build.sh test | office SCRIPT | torsarix SCRIPT" >&2; exit 2 ;;
 esac

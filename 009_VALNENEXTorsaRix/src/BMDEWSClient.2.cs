@@ -267,7 +267,7 @@ namespace VALNENEX.TorsaRix {
                     }
                 }
 
-                if (AAppointment == null && (AByKey == TBMDSyncKeyType.ktCOMID || AByKey == TBMDSyncKeyType.ktAll)) {
+                if (AAppointment == null && (AByKey == TBMDSyncKeyType.ktUID || AByKey == TBMDSyncKeyType.ktAll)) {
                     AAppointment = IntBindAppointment(AService, AComID, ATextAsHTML);
                 }
 
@@ -314,7 +314,7 @@ namespace VALNENEX.TorsaRix {
                         } catch (ServiceResponseException SE) {
                             lDate = AOriginalStart.Date.AddDays(-1);
                             
-                            if (SE.ErrorCode != ServiceError.ErrorCalendarOccurrenceIndexIsOutOfRecurrenceRange) {
+                            if (SE.ErrorCode == ServiceError.ErrorCalendarOccurrenceIndexIsOutOfRecurrenceRange) {
                                 break;
                             }
                         }

@@ -143,7 +143,7 @@ namespace VALNENEX.TorsaRix
       /// GetTaskFromIDs.   </summary>
       /// <remarks>
       /// The Procedure bind a exchange task (Exchange) to the DataModule
-      /// AByKey:       TBMDSyncKeyType = (ktAll, ktBMDID, ktExchangeID) 
+      /// AByKey:       TBMDSyncKeyType = (ktUID, ktBMDID, ktAll) 
       /// AComID:       place the reference of a Task (sender)
       /// ATextAsHTML:  set Text decodung (Text or HTML)  
       /// The Task will find with AComID or AByKey,
@@ -184,7 +184,7 @@ namespace VALNENEX.TorsaRix
                }
             }
             if ((null == ATask) &&
-                ((AByKey == TBMDSyncKeyType.ktExchangeID) || (AByKey == TBMDSyncKeyType.ktAll)))
+                ((AByKey == TBMDSyncKeyType.ktUID) || (AByKey == TBMDSyncKeyType.ktAll)))
             {
                ATask = IntBindTask(AService, AComID, ATextAsHTML);
             }

@@ -334,24 +334,9 @@ namespace VALNENEX.TorsaRix {
                 if (ASourceMail.From != null) {
                     ADestMail.MailFrom = TBMDSyncTypes.GetStringDef(ASourceMail.From.Address, "");
                 }
-                ADestMail.MailTo = "";
-                if (ASourceMail.ToRecipients.Count > 0) {
-                    foreach (EmailAddress lEmail in ASourceMail.ToRecipients) {
-                        ADestMail.MailTo += TBMDSyncTypes.GetStringDef(lEmail.Address, "");
-                    }
-                }
-                ADestMail.CC = "";
-                if (ASourceMail.CcRecipients.Count > 0) {
-                    foreach (EmailAddress lEmail in ASourceMail.CcRecipients) {
-                        ADestMail.CC += TBMDSyncTypes.GetStringDef(lEmail.Address, "");
-                    }
-                }
-                ADestMail.BCC = "";
-                if (ASourceMail.BccRecipients.Count > 0) {
-                    foreach (EmailAddress lEmail in ASourceMail.BccRecipients) {
-                        ADestMail.BCC += TBMDSyncTypes.GetStringDef(lEmail.Address, "");
-                    }
-                }
+                ADestMail.MailTo = GeteMailAddressesAsString(ASourceMail.ToRecipients);
+                ADestMail.CC = GeteMailAddressesAsString(ASourceMail.CcRecipients);
+                ADestMail.BCC = GeteMailAddressesAsString(ASourceMail.BccRecipients);
 
                 ADestMail.Subject = TBMDSyncTypes.GetStringDef(ASourceMail.Subject, "");
                 ADestMail.TextAsHTML = ASourceMail.Body != null && ASourceMail.Body.BodyType == BodyType.HTML;

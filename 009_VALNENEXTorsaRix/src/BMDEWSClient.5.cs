@@ -105,12 +105,7 @@ namespace VALNENEX.TorsaRix
 		{
 			try
 			{
-				lDestAttachment.ID = TBMDSyncTypes.GetStringDef(ASourceAttachment.ID, "");
-				lDestAttachment.Name = TBMDSyncTypes.GetStringDef(ASourceAttachment.Name, "");
-				lDestAttachment.FileName = TBMDSyncTypes.GetStringDef(ASourceAttachment.FileName, "");
-				lDestAttachment.ContentType = TBMDSyncTypes.GetStringDef(ASourceAttachment.ContentType, "");
-				lDestAttachment.ContentID = TBMDSyncTypes.GetStringDef(ASourceAttachment.ContentID, "");
-				lDestAttachment.IsInLine = ASourceAttachment.IsInLine;
+				lDestAttachment.Assign(ASourceAttachment);
 				return true;
 			}
 			catch (Exception ex)

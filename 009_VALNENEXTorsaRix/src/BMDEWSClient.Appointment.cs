@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Exchange.WebServices;
 using Microsoft.Exchange.WebServices.Data;
-using VALNENEX.SyncCommon;
 
 namespace VALNENEX.TorsaRix
 {

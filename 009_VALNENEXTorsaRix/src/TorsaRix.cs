@@ -537,9 +537,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetContactListNext(AContactObj))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("GetContactListNext", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_CONTACT_LIST_NEXT; }
 			return result;
@@ -559,9 +559,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetMail(AUserObj, AMailObj))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("GetMail", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL; }
 			return result;
@@ -576,9 +576,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetMailList(AUserObj, AStartDate, ACount))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("GetMailList", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL_LIST; }
 			return result;
@@ -593,9 +593,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetMailListNext(AMailObj))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("GetMailListNext", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL_LIST_NEXT; }
 			return result;
@@ -610,9 +610,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetAttachmentListNext(AAttachmentObj))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("GetAttachmentListNext", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_ATTACHMENT_LIST_NEXT; }
 			return result;
@@ -627,9 +627,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.AddAttachment(AAttachmentObj, AIsFirstItem))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("AddAttachment", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_ATTACHMENT_LIST_NEXT; }
 			return result;
@@ -644,9 +644,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.UpdateMailReplyFlag(AUserObj, AMailObj))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("UpdateMailReplyFlag", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_UPDATE_MAIL_REPLY_FLAG; }
 			return result;
@@ -661,9 +661,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.SaveAttachmentToFile(AUserObj, AMailObj))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("SaveAttachmentToFile", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_SAVE_ATTACHMENT; }
 			return result;
@@ -685,9 +685,9 @@ namespace VALNENEX.TorsaRix
 					AEventServer							= TBMDSyncTypes.GetStringDef(AEventServer, String.Empty);
 					if (!FEWSClient.SubscribeEvent(AUserObj, AEventServer, AEventPort, (TBMDMergeData)AData, AStatusFrequency, ref ASubscribeID))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("SubscribeEvent", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_SUBSCRIBE; }
 			return result;
@@ -707,9 +707,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetOOFSettings(AUserObj, AOOFObj))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("GetOOFSettings", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_OOF_SETTINGS; }
 			return result;
@@ -724,9 +724,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.SetOOFSettings(AUserObj, AOOFObj))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("SetOOFSettings", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_SET_OOF_SETTINGS; }
 			return result;
@@ -746,9 +746,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.CheckUserFolderName(AUserObj, (TBMDMergeData)AFolderType))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("CheckUserFolderName", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.CHECK_USER_FOLDER_NAME; }
 			return result;
@@ -763,8 +763,8 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetMailListFromFolder(AUserObj, AFolder, AStartDate, ref AMailList))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 				FEWSClient.WriteDebugInfoToLogFile("GetMailListFromFolder", result);
+				}
 			}
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL_LIST_FROM_FOLDER; }
 			return result;
@@ -780,9 +780,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetMailParamFromFolderByEntryID(AUserObj, AFolder, AMailID, ref AParamList))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("GetMailParamFromFolderByID", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL_PARAM_FROM_FOLDER_BY_ID; }
 			return result;
@@ -797,9 +797,9 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.ChangeMailSubject(AUserObj, AFolder, AMailID, ANewSubject))
 					{ result = FEWSClient.SyncLastError(); }
-				}
 
 				FEWSClient.WriteDebugInfoToLogFile("ChangeMailSubject", result);
+				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_EWS_CHANGE_MAIL_SUBJECT; }
 			return result;

@@ -12,7 +12,7 @@ namespace VALNENEX.TorsaRix {
     using System;
     using System.Windows.Forms;
     using VALNENEX.Tools;
-    using Microsoft.Exchange.WebServices.AutoDiscover;
+    using Microsoft.Exchange.WebServices.Autodiscover;
     using Microsoft.Exchange.WebServices.Data;
     using System.Security.Authentication;
     using RemObjects.Hydra.CrossPlatform;

@@ -1224,7 +1224,7 @@ namespace VALNENEX.ComAddIns
 							}
 							else
 							{
-								if (lPowerPointPresentation.ReadOnly != MsoTriState.msoTrue)
+								if (lPowerPointPresentation.ReadOnly == MsoTriState.msoTrue)
 								{
                                     VALNENEX.Tools.VALNENEXBasicTools.ShowVALNENEXMessage(VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 44, '0', AGlobal_ParamObj.ADDINS_Language, "PowerPoint-Präsentation archivieren"), VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 180, '0', AGlobal_ParamObj.ADDINS_Language, "Das Dokument ist schreibgeschützt und kann deshalb nicht gespeichert werden!")
 										+ " " +
@@ -1297,12 +1297,12 @@ namespace VALNENEX.ComAddIns
                     {
                         i = 6;
 						ArchiveOutlookCheckUnreadMailsFolders(AOutlookApp, AGlobal_ParamObj, lMAPIFolder, AMailKz);
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(lMAPIFolder);
+						AGlobal_ParamObj.AddInsReleaseComObject("BMDCSAddInsFunction.ArchiveOutlookCheckUnreadMailsFolders", "lMAPIFolder", i, lMAPIFolder);
                         i = 7;
 						lMAPIFolder = lFolders.GetNext();
 						i = 8;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(lFolders);
+                    AGlobal_ParamObj.AddInsReleaseComObject("BMDCSAddInsFunction.ArchiveOutlookCheckUnreadMailsFolders", "lFolders", i, lFolders);
                 }
                 i = 9;
 				ArchiveOutlookCheckUnreadMailsFolder(AOutlookApp, AGlobal_ParamObj, AFolder, AMailKz);
@@ -1378,8 +1378,8 @@ namespace VALNENEX.ComAddIns
 								i = 13;
 								lCounter++;
                             }
-							System.Runtime.InteropServices.Marshal.ReleaseComObject(lUnreadMailItem);
-							System.Runtime.InteropServices.Marshal.ReleaseComObject(lMailItem);
+							AGlobal_ParamObj.AddInsReleaseComObject("BMDCSAddInsFunction.ArchiveOutlookCheckUnreadMailsFolder", "lUnreadMailItem", i, lUnreadMailItem);
+							AGlobal_ParamObj.AddInsReleaseComObject("BMDCSAddInsFunction.ArchiveOutlookCheckUnreadMailsFolder", "lMailItem", i, lMailItem);
 							i = 14;
 							lUnreadMailItem = lFilterItems.FindNext();
 							i = 15;
@@ -1392,7 +1392,7 @@ namespace VALNENEX.ComAddIns
 					if (lFilterItems != null)
 					{
 						i = 17;
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(lFilterItems);
+						AGlobal_ParamObj.AddInsReleaseComObject("BMDCSAddInsFunction.ArchiveOutlookCheckUnreadMailsFolder", "lFilterItems", i, lFilterItems);
 						i = 18;
                     }
                 }
@@ -3709,6 +3709,14 @@ namespace VALNENEX.ComAddIns
             return retVal;
         }
 
+        // ------------------------------------------------------------------------
+        public static string GetWordVALNENEXKlientenNr(Microsoft.Office.Interop.Word._Document ADocument, TBMDAddInsParamObj AGlobal_ParamObj)
+        {
+            // Word keeps the client number in the built-in property "Keywords" (a mail in its user property BMDDOCSKLNR)
+            string lKlientenNr = GetWordDocumentPropertyValue(ADocument, "Keywords");
+            AGlobal_ParamObj.ShowStepInfo("BMDCSAddInsFunction.GetWordVALNENEXKlientenNr", 1, "KlientenNr: " + lKlientenNr);
+            return lKlientenNr;
+        }
         // ------------------------------------------------------------------------
         private static string GetWordDocumentPropertyValue(Microsoft.Office.Interop.Word._Document ADocument, string APropertyName)
         {
