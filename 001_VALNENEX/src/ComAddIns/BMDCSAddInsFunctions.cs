@@ -1202,6 +1202,8 @@ namespace VALNENEX.ComAddIns
 											AGlobal_ParamObj.ShowErrorMessage("PowerPointAddIn PresentationSave", "Das PowerPoint-Dokument konnte nicht gespeichert werden (" + lPowerPointPresentation.FullName + ")! Das Archivieren ist nicht möglich!", 0, true, ex.ToString());
 										}
 									}
+									else
+										isCancel = true;
 								}
 							}
 							if (!isCancel)
