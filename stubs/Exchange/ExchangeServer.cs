@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using Microsoft.Exchange.WebServices.Autodiscover;
@@ -413,6 +415,13 @@ namespace Microsoft.Exchange.WebServices.Data
     }
 
     /// <summary>Answers GetUserSettings for the domains of the server's mailboxes.</summary>
+    static readonly byte[] FCertificate = ReadCertificate();
+    static byte[] ReadCertificate()
+    {
+      using (Stream lStream = typeof(ExchangeServer).Assembly.GetManifestResourceStream("server.cer"))
+      using (MemoryStream lCopy = new MemoryStream()) { lStream.CopyTo(lCopy); return lCopy.ToArray(); }
+    }
+
     internal static GetUserSettingsResponse Autodiscover(AutodiscoverService AService, string ASmtp, UserSettingName[] ANames)
     {
       lock (FMailboxes)
@@ -423,6 +432,10 @@ namespace Microsoft.Exchange.WebServices.Data
         try { Authenticate(AService.Credentials); }
         catch (ServiceRequestException e) { throw new AutodiscoverLocalException(e.Message); }
         AService.Url = new Uri("https://autodiscover." + lDomain + "/autodiscover/autodiscover.svc");
+        // the server shows its certificate (server.cer) to the process-wide check, as the TLS handshake does
+        RemoteCertificateValidationCallback lCheck = ServicePointManager.ServerCertificateValidationCallback;
+        if (lCheck != null && !lCheck(WebRequest.Create(AService.Url), new X509Certificate2(FCertificate), null, SslPolicyErrors.None))
+          throw new AutodiscoverLocalException("The remote certificate is invalid according to the validation procedure.");
         GetUserSettingsResponse lResponse = new GetUserSettingsResponse();
         SrvMailbox lBox;
         if (!FMailboxes.TryGetValue(ASmtp, out lBox))
