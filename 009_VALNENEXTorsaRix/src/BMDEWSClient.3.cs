@@ -143,7 +143,7 @@ namespace VALNENEX.TorsaRix
       /// GetTaskFromIDs.   </summary>
       /// <remarks>
       /// The Procedure bind a exchange task (Exchange) to the DataModule
-      /// AByKey:       TBMDSyncKeyType = (ktUID, ktBMDID, ktAll) 
+      /// AByKey:       TBMDSyncKeyType = (ktAll, ktBMDID, ktUID) 
       /// AComID:       place the reference of a Task (sender)
       /// ATextAsHTML:  set Text decodung (Text or HTML)  
       /// The Task will find with AComID or AByKey,

@@ -3,7 +3,6 @@
  * to LogText, which BMDEWSClient reads (and clears by setting it empty) for its debug log.
  */
 namespace VALNENEX.TorsaRix {
-    using System;
     using Microsoft.Exchange.WebServices.Data;
 
     public class InMemoryListener : ITraceListener {
@@ -11,7 +10,7 @@ namespace VALNENEX.TorsaRix {
 
         public string LogText {
             get { return this.FLogText; }
-            set { this.FLogText = value ?? string.Empty; }
+            set { this.FLogText = value; }
         }
 
         public void Trace(string traceType, string traceMessage) {

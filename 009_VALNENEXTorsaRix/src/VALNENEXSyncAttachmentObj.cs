@@ -4,7 +4,6 @@
  * BMDEWSClient.AssignToVALNENEXAttachmentObj uses it.
  */
 namespace VALNENEX.TorsaRix {
-    using System;
     using RemObjects.Hydra.CrossPlatform;
 
     public class VALNENEXSyncAttachmentObj : IBMDSyncAttachmentObj, IHYCrossPlatformInterface {

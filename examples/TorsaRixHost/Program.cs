@@ -77,9 +77,6 @@ namespace TorsaRixHost
         case "let":     // let VAR value
           FVars[t[1]] = t[2];
           break;
-        case "show":    // show NAME
-          Show(t[1]);
-          break;
         case "mailbox": // mailbox ADDRESS [DISPLAYNAME]
           ExchangeServer.AddMailbox(t[1], t.Count > 2 ? t[2] : null);
           break;
@@ -98,7 +95,8 @@ namespace TorsaRixHost
           Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(t[1])));
           File.WriteAllText(t[1], t[2]);
           break;
-        case "mkdir":   // mkdir DIR
+        case "mkdir":   // mkdir DIR (made empty)
+          if (Directory.Exists(t[1])) Directory.Delete(t[1], true);
           Directory.CreateDirectory(t[1]);
           break;
         case "cat":     // cat FILE

@@ -28,7 +28,7 @@ namespace Microsoft.Exchange.WebServices.Data
     /// <summary>The server's EWS URL: requests reach the server only at this host; Autodiscover hands it out.</summary>
     public static string EwsUrl = "https://mail.example.com/EWS/Exchange.asmx";
     /// <summary>Version the server reports (ServerInfo, CasVersion).</summary>
-    public static int MajorVersion = 15, MinorVersion = 1, MajorBuild = 2507, MinorBuild = 6;
+    const int MajorVersion = 15, MinorVersion = 1, MajorBuild = 2507, MinorBuild = 6;
     public static string VersionString = "V2017_07_11";
     public static readonly List<ExchangeSubscription> Subscriptions = new List<ExchangeSubscription>();
 
@@ -108,24 +108,6 @@ namespace Microsoft.Exchange.WebServices.Data
       }
     }
 
-    /// <summary>Copies of the items in a default folder of a mailbox (or in APath below it).</summary>
-    public static List<Item> GetItems(string AMailbox, WellKnownFolderName AFolder, string APath = null)
-    {
-      lock (FMailboxes) return FolderItems(null, MakePath(GetMailbox(AMailbox).WellKnown[AFolder], APath)).ToList();
-    }
-
-    /// <summary>Copies of the items in a public folder.</summary>
-    public static List<Item> GetPublicFolderItems(string APath)
-    {
-      lock (FMailboxes) return FolderItems(null, MakePath(FPublicRoot, APath)).ToList();
-    }
-
-    /// <summary>A copy of the out-of-office settings stored for a mailbox.</summary>
-    public static OofSettings GetOofSettings(string AMailbox)
-    {
-      lock (FMailboxes) return DeepCopy(GetMailbox(AMailbox).Oof);
-    }
-
     // ---------------- the server's side of the EWS requests ----------------
 
     internal static T DeepCopy<T>(T AObject)
@@ -146,7 +128,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
     internal static ExchangeServerInfo GetServerInfo()
     {
-      return new ExchangeServerInfo { MajorVersion = MajorVersion, MinorVersion = MinorVersion, MajorBuildNumber = MajorBuild, MinorBuildNumber = MinorBuild, VersionString = VersionString };
+      return new ExchangeServerInfo { MajorVersion = MajorVersion, MinorVersion = MinorVersion, FMajorBuild = MajorBuild, FMinorBuild = MinorBuild, VersionString = VersionString };
     }
 
     /// <summary>A user is known by his SMTP address or its local part.</summary>
@@ -294,7 +276,10 @@ namespace Microsoft.Exchange.WebServices.Data
           lApp.FExceptions = ((Appointment)lStored.Data).FExceptions;
           lApp.FDeleted = ((Appointment)lStored.Data).FDeleted;
         }
+        MessageBody lBody = lStored.Data.Body;
         lStored.Data = DeepCopy(AItem);
+        // a body converted to the requested type on Bind is no change: the stored one stays
+        if (AItem.FReadBody != null && AItem.Body == AItem.FReadBody) lStored.Data.Body = lBody;
         return AItem;
       });
     }
@@ -326,7 +311,7 @@ namespace Microsoft.Exchange.WebServices.Data
       {
         Item lItem = LoadItem(AService, AId.UniqueId);
         if (APropertySet != null && APropertySet.RequestedBodyType != null && lItem.Body != null && lItem.Body.BodyType != APropertySet.RequestedBodyType)
-          lItem.Body = ConvertBody(lItem.Body);
+          lItem.Body = lItem.FReadBody = ConvertBody(lItem.Body);
         T lResult = lItem as T;
         if (lResult == null)
           throw new ServiceLocalException(string.Format("The item type returned by the service ({0}) isn't compatible with the requested item type ({1}).", lItem.GetType().Name, typeof(T).Name));

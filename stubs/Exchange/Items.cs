@@ -32,6 +32,7 @@ namespace Microsoft.Exchange.WebServices.Data
     public ItemId Id { get; internal set; }
     public string Subject { get; set; }
     public MessageBody Body { get; set; }
+    [NonSerialized] internal MessageBody FReadBody;
     public Importance Importance { get; set; }
     public Sensitivity Sensitivity { get; set; }
     public bool IsReminderSet { get; set; }

@@ -131,8 +131,7 @@ namespace Microsoft.Exchange.WebServices.Data
     protected ViewBase(int APageSize) { PageSize = APageSize; }
     public PropertySet PropertySet { get; set; }
     public int PageSize { get; private set; }
-    public int Offset { get; set; }
-    internal IEnumerable<T> Page<T>(IEnumerable<T> AAll) { return AAll.Skip(Offset).Take(PageSize); }
+    internal IEnumerable<T> Page<T>(IEnumerable<T> AAll) { return AAll.Take(PageSize); }
   }
 
   public class ItemView : ViewBase { public ItemView(int APageSize) : base(APageSize) { } }

@@ -24,12 +24,11 @@ namespace Microsoft.Exchange.WebServices.Data
 
   public class ExchangeServerInfo
   {
+    internal int FMajorBuild, FMinorBuild;
     public int MajorVersion { get; internal set; }
     public int MinorVersion { get; internal set; }
-    public int MajorBuildNumber { get; internal set; }
-    public int MinorBuildNumber { get; internal set; }
     public string VersionString { get; internal set; }
-    public override string ToString() { return string.Format("{0:00}.{1:00}.{2:0000}.{3:000}", MajorVersion, MinorVersion, MajorBuildNumber, MinorBuildNumber); }
+    public override string ToString() { return string.Format("{0:00}.{1:00}.{2:0000}.{3:000}", MajorVersion, MinorVersion, FMajorBuild, FMinorBuild); }
   }
 
   public abstract class ExchangeServiceBase

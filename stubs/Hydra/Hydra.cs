@@ -5,12 +5,8 @@ using System.ComponentModel;
 
 namespace RemObjects.Hydra
 {
-  /// <summary>Base of a plug-in without a user interface; the host creates and disposes it.</summary>
-  public class NonVisualPlugin : Component
-  {
-    public NonVisualPlugin() { }
-    protected override void Dispose(bool disposing) { base.Dispose(disposing); }
-  }
+  /// <summary>Base of a plug-in without a user interface; the host creates and disposes it (Component's constructor and Dispose(bool)).</summary>
+  public class NonVisualPlugin : Component { }
 
   /// <summary>Names the plug-in class the host looks for.</summary>
   [AttributeUsage(AttributeTargets.Class)]

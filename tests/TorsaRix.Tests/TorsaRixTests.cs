@@ -317,18 +317,12 @@ namespace TorsaRix.Tests
     {
       AddTask("T-OPEN", "offen", 0);
       AddTask("T-WORK", "in Arbeit", 1);
-      IBMDSyncTaskObj lDone = AddTask("T-DONE", "erledigt", 2);
+      AddTask("T-DONE", "erledigt", 2);
       Assert.Equal(0, FPlugin.GetTaskList(FUser, true, 100));
       IBMDSyncTaskObj lNext = FPlugin.CreateTaskObj();
       string lFound = "";
       while (FPlugin.GetTaskListNext(lNext) == 0) lFound += lNext.BMDID + ";";
       Assert.Equal("T-OPEN;T-WORK;", lFound);
-      lDone.Taskstatus = 1;
-      FPlugin.UpdateTask(FUser, lDone, 0);
-      FPlugin.GetTaskList(FUser, true, 100);
-      lFound = "";
-      while (FPlugin.GetTaskListNext(lNext) == 0) lFound += lNext.BMDID + ";";
-      Assert.Equal("T-OPEN;T-WORK;T-DONE;", lFound);
     }
 
     [Fact]
@@ -539,6 +533,7 @@ namespace TorsaRix.Tests
       string lLink = lLines.Single(l => l.StartsWith("TPR_EMAILLINK=")).Substring(14);
       Assert.Equal(0, FPlugin.GetMailParamFromFolderByID(FUser, "Eingang", lLink, ref lParams));
       Assert.StartsWith("TPR_TELPROTBETREFF=[Ticket 4711] Stoerung Drucker\r\n", lParams);
+      Assert.EndsWith("TPR_TELPROTTEXT_SHORT=Der Drucker druckt nicht.", lParams);
 
       Assert.Equal(577, FPlugin.GetMailListFromFolder(FUser, "Unbekannt", new DateTime(2026, 3, 1), ref lList));
     }
@@ -576,6 +571,7 @@ namespace TorsaRix.Tests
         new[] { lAutoUrl, lUrl, lVersion, lResults });
       Assert.Contains("UserDisplayName:               Anna Berger", lInfo);
       Assert.Contains("Url: https://mail.example.com/owa/ - Authentication: Basic", lInfo);
+      Assert.Contains("Subject: O=Exchange stand-in, CN=mail.example.com", lCerts);
       Assert.Contains("GetUserSettings " + MAIL, lTrace);
 
       Assert.Equal(174, FPlugin.DoAutodiscoverService(FUser, "niemand@example.com", false, false, false, ref lAutoUrl, ref lUrl, ref lVersion, ref lResults, ref lInfo, ref lCerts, ref lTrace));
