@@ -32,16 +32,19 @@ namespace OfficeHost
   version 12.0                     Office version of the next module (12.0 = Office 2007)
   module NAME                      create the Office app and load module NAME (Ixvivia BelreVio Dalrinex CyteLor Landeza ElroVo JalveNo)
   connect                          OnConnection + OnStartupComplete
-  shutdown | quit | autodiscover   OnBeginShutdown | the application's Quit | Outlook AutoDiscoverComplete
+  shutdown | quit                  OnBeginShutdown | the application's Quit (both say whether the settings were written)
+  autodiscover [shot=FILE]         Outlook AutoDiscoverComplete; prints the progress window's steps (and shoots it)
   register | unregister            ADXRegister / ADXUnregister of the module's type, then show its registry keys
   controls                         list the ribbon, command-bar and popup controls
   click [explorer|read|compose|word|excel|powerpoint] COMMAND|CAPTION [DB]   click a ribbon control
   popup COMMAND|CAPTION [DB]       click the Outlook 2007 command-bar button, then the popup item
-  answer BUTTON [check=TEXT] [uncheck=TEXT] [shot=FILE]   how to close a modal form of the next command (default OK)
+  answer BUTTON [check=TEXT] [uncheck=TEXT] [tab=TEXT] [press=BUTTON] [shot=FILE]   how to work and close a modal form
+                                   of the next command (the options in their order; default: OK)
   write FILE TEXT | mkdir DIR      create a file (\n = new line) or a directory
   open FILE [readonly] | new [TEXT] | type TEXT | docs | beginsave | finishsave   documents
   deliver MAILFILE [FOLDER] | mkfolder PATH | folder PATH | list [PATH] | select N...|all
   inspect N | openmsg MAILFILE | compose TO | SUBJECT | BODY | send | close [save|discard]   Outlook
+  gal NAME SMTP [EXCHANGEADDRESS]  an entry of the global address list (an Exchange user with an Exchange address)
   journal [SECONDS] | cat FILE | ls DIR | sleep MS | shot FILE.png | help";
 
 		static readonly Dictionary<Type, string> ModuleHosts = new Dictionary<Type, string>
@@ -116,13 +119,12 @@ namespace OfficeHost
 					Module().OnStartupComplete();
 					Console.WriteLine("connected to " + Module().HostName + " " + FVersion + " (OnConnection, OnStartupComplete)");
 					break;
-				case "shutdown": Module().OnBeginShutdown(); Console.WriteLine("OnBeginShutdown raised"); break;
+				case "shutdown": Console.WriteLine("OnBeginShutdown raised" + IniWritten(Module().OnBeginShutdown)); break;
 				case "quit":
-					FApp.GetType().GetMethod("Quit", Type.EmptyTypes).Invoke(FApp, null);
-					Console.WriteLine(Module().HostName + " quit");
+					Console.WriteLine(Module().HostName + " quit" + IniWritten(() => FApp.GetType().GetMethod("Quit", Type.EmptyTypes).Invoke(FApp, null)));
 					break;
-				case "autodiscover": OL().RaiseAutoDiscoverComplete(); Console.WriteLine("AutoDiscoverComplete raised"); break;
-				case "register": ADXAddinModule.ADXRegister(ModuleType()); ShowKeys(); break;
+				case "autodiscover": AutoDiscover(lArgs.Count > 0 ? lArgs[0].Substring(lArgs[0].IndexOf('=') + 1) : null); break;
+				case "register": Console.WriteLine("registered" + IniWritten(() => ADXAddinModule.ADXRegister(ModuleType()))); ShowKeys(); break;
 				case "unregister": ADXAddinModule.ADXUnregister(ModuleType()); ShowKeys(); break;
 				case "controls": ListControls(); break;
 				case "click": ClickRibbon(lArgs); break;
@@ -174,6 +176,10 @@ namespace OfficeHost
 					Console.WriteLine("inspector opened on the file " + lPath);
 					break;
 				case "compose": Compose(lRest); break;
+				case "gal":
+					OL().AddAddressEntry(lArgs[0], lArgs[1], lArgs.Count > 2 ? lArgs[2] : null);
+					Console.WriteLine("address entry " + lArgs[0] + " <" + lArgs[1] + ">" + (lArgs.Count > 2 ? " (Exchange: " + lArgs[2] + ")" : ""));
+					break;
 				case "send":
 					Outlook._MailItem lDraft = (Outlook._MailItem)Inspector().CurrentItem;
 					lDraft.Send();
@@ -189,10 +195,7 @@ namespace OfficeHost
 					foreach (string lFile in Directory.GetFileSystemEntries(Resolve(lPath)).OrderBy(f => f)) Console.WriteLine("  " + Path.GetFileName(lFile));
 					break;
 				case "sleep": Pump(int.Parse(lRest)); break;
-				case "shot":
-					using (Process lShot = Process.Start("import", "-window root \"" + lPath + "\"")) lShot.WaitForExit();
-					Console.WriteLine("screenshot " + lPath);
-					break;
+				case "shot": Shot(lPath, ""); break;
 				default: throw new ArgumentException("unknown command '" + lCmd + "' (try help)");
 			}
 		}
@@ -229,6 +232,15 @@ namespace OfficeHost
 			FModule = ADXAddinModule.CreateModule(lType, FApp);
 			Console.WriteLine("module " + FModule.AddinName + " (" + lType.FullName + ", " + FModule.SupportedApps
 				+ (FModule.RegisterForAllUsers ? ", all users" : "") + ") loaded into " + ModuleHosts[lType] + " " + FVersion);
+		}
+
+		static string IniWritten(Action AAction)
+		{
+			string lIni = VALNENEXBasicTools.GetClientIni(Path.Combine(VALNENEXBasicTools.GetVALNENEXUserDirectory(), "VALNENEXClient.ini"));
+			DateTime lBefore = File.GetLastWriteTimeUtc(lIni);
+			Thread.Sleep(20);
+			AAction();
+			return File.GetLastWriteTimeUtc(lIni) != lBefore ? " (" + Path.GetFileName(lIni) + " written)" : "";
 		}
 
 		static void ShowKeys()
@@ -268,9 +280,14 @@ namespace OfficeHost
 			ContextMenuStrip lPopup = Module().Components().OfType<ContextMenuStrip>().FirstOrDefault();
 			if (lPopup != null) return lPopup;
 			// Mono's ContextMenuStrip(IContainer) does not add itself to the container: look into the module's BMDCSADXTools
-			const BindingFlags lAll = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-			object lTools = FModule.GetType().GetFields(lAll).Select(f => f.GetValue(FModule)).OfType<BMDCSADXTools>().FirstOrDefault();
-			return lTools == null ? null : lTools.GetType().GetFields(lAll).Select(f => f.GetValue(lTools)).OfType<ContextMenuStrip>().FirstOrDefault();
+			return FieldOf<ContextMenuStrip>(FieldOf<BMDCSADXTools>(FModule));
+		}
+
+		// the first field of type T in AObject (null if AObject is null or has none)
+		static T FieldOf<T>(object AObject) where T : class
+		{
+			return AObject == null ? null : AObject.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.Select(f => f.GetValue(AObject)).OfType<T>().FirstOrDefault();
 		}
 
 		static void ListRibbon(ADXRibbonComponent AControl, string AIndent)
@@ -370,12 +387,43 @@ namespace OfficeHost
 				{
 					AForm.Refresh();
 					Pump(700);
-					using (Process lShot = Process.Start("import", "-window root \"" + lValue + "\"")) { lShot.WaitForExit(); Console.WriteLine("  screenshot " + lValue); }
+					Shot(lValue, "  ");
+				}
+				else if (lOption.StartsWith("tab="))
+				{
+					TabPage lPage = AllControls(AForm).OfType<TabPage>().First(t => t.Text == lValue);
+					((TabControl)lPage.Parent).SelectedTab = lPage;
+					Console.WriteLine("  tab \"" + lValue + "\"");
+					ShowControls(lPage);
+				}
+				else if (lOption.StartsWith("press="))
+				{
+					Console.WriteLine("  -> [" + lValue + "]");
+					AllControls(AForm).OfType<Button>().First(b => b.Visible && b.Text.Replace("&", "") == lValue).PerformClick();
 				}
 				else SetChecked(AForm, lValue, lOption.StartsWith("check="));
 			}
+			List<Button> lButtons = ShowControls(AForm);
+			Console.WriteLine("  buttons: " + string.Join(" ", lButtons.Select(b => "[" + b.Text.Replace("&", "") + "]")));
+			Button lButton = lButtons.FirstOrDefault(b => string.Equals(b.Text.Replace("&", ""), AAnswer[0], StringComparison.OrdinalIgnoreCase))
+				?? (AAnswer[0] == "OK" ? AForm.AcceptButton as Button : null);
+			if (lButton != null)
+			{
+				Console.WriteLine("  -> [" + lButton.Text.Replace("&", "") + "]");
+				lButton.PerformClick();
+			}
+			else
+			{
+				Console.WriteLine("  -> no button '" + AAnswer[0] + "': closed");
+				AForm.Close();
+			}
+		}
+
+		// prints the visible controls (check boxes, options, lists, texts) and returns the visible buttons
+		static List<Button> ShowControls(Control AParent)
+		{
 			List<Button> lButtons = new List<Button>();
-			foreach (Control lControl in AllControls(AForm).Where(c => c.Visible))
+			foreach (Control lControl in AllControls(AParent).Where(c => c.Visible))
 			{
 				if (lControl is Button) lButtons.Add((Button)lControl);
 				else if (lControl is CheckBox) Console.WriteLine("  [" + (((CheckBox)lControl).Checked ? "x" : " ") + "] " + lControl.Text);
@@ -390,19 +438,7 @@ namespace OfficeHost
 					foreach (object lItem in ((ListBox)lControl).Items) Console.WriteLine("  - " + lItem);
 				else if ((lControl is Label || lControl is TextBoxBase) && lControl.Text.Trim() != "") Console.WriteLine("  " + lControl.Text.Trim().Replace("\n", "\n  "));
 			}
-			Console.WriteLine("  buttons: " + string.Join(" ", lButtons.Select(b => "[" + b.Text.Replace("&", "") + "]")));
-			Button lButton = lButtons.FirstOrDefault(b => string.Equals(b.Text.Replace("&", ""), AAnswer[0], StringComparison.OrdinalIgnoreCase))
-				?? (AAnswer[0] == "OK" ? AForm.AcceptButton as Button : null);
-			if (lButton != null)
-			{
-				Console.WriteLine("  -> [" + lButton.Text.Replace("&", "") + "]");
-				lButton.PerformClick();
-			}
-			else
-			{
-				Console.WriteLine("  -> no button '" + AAnswer[0] + "': closed");
-				AForm.Close();
-			}
+			return lButtons;
 		}
 
 		static void SetChecked(Form AForm, string AText, bool AChecked)
@@ -419,10 +455,40 @@ namespace OfficeHost
 			}
 		}
 
+		static void Shot(string AFile, string AIndent)
+		{
+			using (Process lShot = Process.Start("import", "-window root \"" + AFile + "\"")) lShot.WaitForExit();
+			Console.WriteLine(AIndent + "screenshot " + AFile);
+		}
+
 		static void Pump(int AMilliseconds)
 		{
 			DateTime lEnd = DateTime.Now.AddMilliseconds(AMilliseconds);
 			while (DateTime.Now < lEnd) { Application.DoEvents(); Thread.Sleep(50); }
+		}
+
+		// The unread scan runs inside the event: the progress window is printed from its label's TextChanged (and shot once its bar moved).
+		static void AutoDiscover(string AShot)
+		{
+			Form lProgress = FieldOf<TBMDAddInsParamObj>(FieldOf<BMDCSADXTools>(Module())).AddInsProgressFRM;
+			Label lLabel = lProgress.Controls.OfType<Label>().First();
+			ProgressBar lBar = lProgress.Controls.OfType<ProgressBar>().First();
+			FSeen.Add(lProgress);
+			EventHandler lShow = (sender, e) =>
+			{
+				if (!lProgress.Visible || lLabel.Text == "") return;
+				Console.WriteLine("[form " + lProgress.GetType().Name + " \"" + lProgress.Text + "\" shown] " + lLabel.Text + " (" + lBar.Value + " of " + lBar.Maximum + ")");
+				if (AShot == null || lBar.Value == lBar.Minimum) return;
+				string lShotFile = AShot;
+				AShot = null;
+				Pump(700);
+				lProgress.Refresh();
+				Shot(lShotFile, "  ");
+			};
+			lLabel.TextChanged += lShow;
+			try { OL().RaiseAutoDiscoverComplete(); }
+			finally { lLabel.TextChanged -= lShow; }
+			Console.WriteLine("AutoDiscoverComplete raised");
 		}
 
 		// ---- documents ------------------------------------------------------------------------------------------------

@@ -62,11 +62,7 @@ namespace AddinExpress.MSO
 		public void OnConnection(object AApplication)
 		{
 			SetHost(AApplication);
-			foreach (IComponent lComponent in Components())
-			{
-				if (lComponent is ADXOutlookAppEvents) ((ADXOutlookAppEvents)lComponent).Connect(AApplication);
-				if (lComponent is ADXWordAppEvents) ((ADXWordAppEvents)lComponent).Connect(AApplication);
-			}
+			foreach (ADXAppEvents lEvents in Components().OfType<ADXAppEvents>()) lEvents.Connect(AApplication);
 		}
 
 		void SetHost(object AApplication)
@@ -88,11 +84,7 @@ namespace AddinExpress.MSO
 		public void OnBeginShutdown()
 		{
 			if (AddinBeginShutdown != null) AddinBeginShutdown(this, EventArgs.Empty);
-			foreach (IComponent lComponent in Components())
-			{
-				if (lComponent is ADXOutlookAppEvents) ((ADXOutlookAppEvents)lComponent).Disconnect();
-				if (lComponent is ADXWordAppEvents) ((ADXWordAppEvents)lComponent).Disconnect();
-			}
+			foreach (ADXAppEvents lEvents in Components().OfType<ADXAppEvents>()) lEvents.Disconnect();
 		}
 
 		/// <summary>Creates the module, writes Software\Microsoft\Office\&lt;App&gt;\Addins\&lt;ProgId&gt; (HKLM when RegisterForAllUsers) and raises OnRegister.</summary>

@@ -10,7 +10,6 @@ namespace AddinExpress.MSO
 {
 	public class ADXCancelEventArgs : EventArgs
 	{
-		public bool Cancel { get; set; }
 	}
 
 	public class ADXOlItemSendEventArgs : ADXCancelEventArgs
@@ -21,9 +20,8 @@ namespace AddinExpress.MSO
 
 	public class ADXHostBeforeSaveEventArgs : ADXCancelEventArgs
 	{
-		public ADXHostBeforeSaveEventArgs(object AHostObject, bool ASaveAsUI) { HostObject = AHostObject; SaveAsUI = ASaveAsUI; }
+		public ADXHostBeforeSaveEventArgs(object AHostObject) { HostObject = AHostObject; }
 		public object HostObject { get; private set; }
-		public bool SaveAsUI { get; set; }
 	}
 
 	public delegate void ADXOlItemSend_EventHandler(object sender, ADXOlItemSendEventArgs e);
@@ -31,18 +29,32 @@ namespace AddinExpress.MSO
 	public delegate void ADXHostBeforeSave_EventHandler(object sender, ADXHostBeforeSaveEventArgs e);
 	public delegate void ADXHostActiveObject_EventHandler(object sender, object hostObj);
 
-	/// <summary>Outlook application events: ItemSend (cancellable), Quit, InspectorClose (every inspector, with its item's folder name).</summary>
-	public class ADXOutlookAppEvents : Component
+	/// <summary>An application-events component: the module hooks it to the host application on connection and unhooks it on shutdown.</summary>
+	public abstract class ADXAppEvents : Component
 	{
-		readonly List<Action> FUnhook = new List<Action>();
+		protected readonly List<Action> FUnhook = new List<Action>();
 
-		public ADXOutlookAppEvents(IContainer AContainer) { AContainer.Add(this); }
+		protected ADXAppEvents(IContainer AContainer) { AContainer.Add(this); }
+
+		internal abstract void Connect(object AApplication);
+
+		internal void Disconnect()
+		{
+			foreach (Action lUnhook in FUnhook) lUnhook();
+			FUnhook.Clear();
+		}
+	}
+
+	/// <summary>Outlook application events: ItemSend, Quit, InspectorClose (every inspector, with its item's folder name).</summary>
+	public class ADXOutlookAppEvents : ADXAppEvents
+	{
+		public ADXOutlookAppEvents(IContainer AContainer) : base(AContainer) { }
 
 		public event ADXOlItemSend_EventHandler ItemSend;
 		public event EventHandler Quit;
 		public event ADXOlInspector_EventHandler InspectorClose;
 
-		internal void Connect(object AApplication)
+		internal override void Connect(object AApplication)
 		{
 			Outlook.Application lApp = AApplication as Outlook.Application;
 			if (lApp == null) return;
@@ -55,18 +67,9 @@ namespace AddinExpress.MSO
 			FUnhook.Add(() => { lApp.ItemSend -= lSend; ((Outlook.ApplicationEvents_11_Event)lApp).Quit -= lQuit; lApp.Inspectors.NewInspector -= lNew; });
 		}
 
-		internal void Disconnect()
-		{
-			foreach (Action lUnhook in FUnhook) lUnhook();
-			FUnhook.Clear();
-		}
-
 		void DoItemSend(object Item, ref bool Cancel)
 		{
-			if (ItemSend == null) return;
-			ADXOlItemSendEventArgs e = new ADXOlItemSendEventArgs(Item) { Cancel = Cancel };
-			ItemSend(this, e);
-			Cancel = e.Cancel;
+			if (ItemSend != null) ItemSend(this, new ADXOlItemSendEventArgs(Item));
 		}
 
 		void DoQuit()
@@ -89,18 +92,16 @@ namespace AddinExpress.MSO
 		}
 	}
 
-	/// <summary>Word application events: DocumentBeforeSave (cancellable), DocumentChange, DocumentOpen.</summary>
-	public class ADXWordAppEvents : Component
+	/// <summary>Word application events: DocumentBeforeSave, DocumentChange, DocumentOpen.</summary>
+	public class ADXWordAppEvents : ADXAppEvents
 	{
-		readonly List<Action> FUnhook = new List<Action>();
-
-		public ADXWordAppEvents(IContainer AContainer) { AContainer.Add(this); }
+		public ADXWordAppEvents(IContainer AContainer) : base(AContainer) { }
 
 		public event ADXHostBeforeSave_EventHandler DocumentBeforeSave;
 		public event EventHandler DocumentChange;
 		public event ADXHostActiveObject_EventHandler DocumentOpen;
 
-		internal void Connect(object AApplication)
+		internal override void Connect(object AApplication)
 		{
 			Word.ApplicationEvents4_Event lApp = AApplication as Word.ApplicationEvents4_Event;
 			if (lApp == null) return;
@@ -113,19 +114,9 @@ namespace AddinExpress.MSO
 			FUnhook.Add(() => { lApp.DocumentBeforeSave -= lSave; lApp.DocumentChange -= lChange; lApp.DocumentOpen -= lOpen; });
 		}
 
-		internal void Disconnect()
-		{
-			foreach (Action lUnhook in FUnhook) lUnhook();
-			FUnhook.Clear();
-		}
-
 		void DoBeforeSave(Word.Document Doc, ref bool SaveAsUI, ref bool Cancel)
 		{
-			if (DocumentBeforeSave == null) return;
-			ADXHostBeforeSaveEventArgs e = new ADXHostBeforeSaveEventArgs(Doc, SaveAsUI) { Cancel = Cancel };
-			DocumentBeforeSave(this, e);
-			SaveAsUI = e.SaveAsUI;
-			Cancel = e.Cancel;
+			if (DocumentBeforeSave != null) DocumentBeforeSave(this, new ADXHostBeforeSaveEventArgs(Doc));
 		}
 
 		void DoChange()
@@ -150,14 +141,12 @@ namespace AddinExpress.MSO
 		protected ADXOutlookItemsEvents(ADXAddinModule module) { Module = module; }
 
 		public ADXAddinModule Module { get; private set; }
-		public object FolderObj { get; private set; }
 
 		public void ConnectTo(object folder, bool eventClassReleasesComObject)
 		{
 			RemoveConnection();
 			Outlook.MAPIFolder lFolder = folder as Outlook.MAPIFolder;
 			if (lFolder == null) throw new ArgumentException("ConnectTo needs an Outlook folder.", "folder");
-			FolderObj = lFolder;
 			FItems = lFolder.Items;
 			FItems.ItemAdd += DoItemAdd;
 		}
@@ -166,7 +155,6 @@ namespace AddinExpress.MSO
 		{
 			if (FItems != null) FItems.ItemAdd -= DoItemAdd;
 			FItems = null;
-			FolderObj = null;
 		}
 
 		public void Dispose() { RemoveConnection(); }

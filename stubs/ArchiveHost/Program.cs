@@ -1,8 +1,7 @@
 // Stand-in for the external archive program that ExecuteNTCSFunction starts as
 // ADDINS_ExeFile "/DBALIAS=x" "/PARAMFILE=f.ini" [/FORCELOGIN] [start parameters]:
 // appends the job (alias, arguments, every key=value line of the param file, and for each file the job names
-// whether it exists) to the journal (env ARCHIVEHOST_JOURNAL, default archive-journal.txt in the working directory)
-// and prints it.
+// whether it exists) to the journal (env ARCHIVEHOST_JOURNAL, default archive-journal.txt in the working directory).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,8 +59,6 @@ namespace ArchiveHost
 			if (string.IsNullOrEmpty(lJournal))
 				lJournal = Path.Combine(Environment.CurrentDirectory, "archive-journal.txt");
 			File.AppendAllText(lJournal, string.Join(Environment.NewLine, lJob.ToArray()) + Environment.NewLine, new UTF8Encoding(false));
-			foreach (string lLine in lJob)
-				Console.WriteLine(lLine);
 			return lResult;
 		}
 	}

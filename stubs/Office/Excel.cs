@@ -62,7 +62,7 @@ namespace Microsoft.Office.Interop.Excel
 		public void Close(object SaveChanges, object Filename, object RouteWorkbook) { DoClose(); }
 	}
 
-	/// <summary>In-memory Excel. Host: OpenWorkbook / NewWorkbook / Activate, Version, Language (UI LCID), Quit().</summary>
+	/// <summary>In-memory Excel. Host: OpenWorkbook / NewWorkbook, Version, Language (UI LCID), Quit().</summary>
 	public class ExcelApplication : OfficeApplication, Application, Workbooks
 	{
 		public readonly OfficeLanguageSettings Language = new OfficeLanguageSettings();
@@ -77,7 +77,6 @@ namespace Microsoft.Office.Interop.Excel
 
 		public ExcelWorkbook OpenWorkbook(string AFileName, bool AReadOnly = false) { return (ExcelWorkbook)OpenDoc(AFileName, AReadOnly); }
 		public ExcelWorkbook NewWorkbook() { return (ExcelWorkbook)NewDoc(); }
-		public void Activate(Workbook AWorkbook) { Activate((OfficeDocument)AWorkbook); }
 		public void Quit() { DoQuit(); }
 
 		internal override string DefaultExtension { get { return ".xlsx"; } }

@@ -37,9 +37,6 @@ namespace Microsoft.Office.InMemory
 			set { FContent = Encoding.UTF8.GetBytes(value ?? ""); IsSaved = false; }
 		}
 
-		/// <summary>Host side: a read-only document (opened read-only or from a write-protected place).</summary>
-		public void SetReadOnly(bool AValue) { IsReadOnly = AValue; }
-
 		internal void DoSave()
 		{
 			if (FFile == null) throw new IOException("The document '" + FCaption + "' has no file name yet (SaveAs first).");

@@ -49,7 +49,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 		public void Close() { DoClose(); }
 	}
 
-	/// <summary>In-memory PowerPoint. Host: OpenPresentation / NewPresentation / Activate, Version, Quit().</summary>
+	/// <summary>In-memory PowerPoint. Host: OpenPresentation / NewPresentation, Version, Quit().</summary>
 	public class PowerPointApplication : OfficeApplication, Application, Presentations
 	{
 		public Presentations Presentations { get { return this; } }
@@ -60,7 +60,6 @@ namespace Microsoft.Office.Interop.PowerPoint
 
 		public PowerPointPresentation OpenPresentation(string AFileName, bool AReadOnly = false) { return (PowerPointPresentation)OpenDoc(AFileName, AReadOnly); }
 		public PowerPointPresentation NewPresentation() { return (PowerPointPresentation)NewDoc(); }
-		public void Activate(Presentation APresentation) { Activate((OfficeDocument)APresentation); }
 		public void Quit() { DoQuit(); }
 
 		internal override string DefaultExtension { get { return ".pptx"; } }

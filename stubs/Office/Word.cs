@@ -71,7 +71,7 @@ namespace Microsoft.Office.Interop.Word
 		public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) { DoClose(); }
 	}
 
-	/// <summary>In-memory Word. Host: OpenDocument / NewDocument / Activate, Version, Visible (false = embedded), Quit(); raises DocumentOpen, DocumentChange, DocumentBeforeSave and Quit.</summary>
+	/// <summary>In-memory Word. Host: OpenDocument / NewDocument, Version, Visible (false = embedded), Quit(); raises DocumentOpen, DocumentChange, DocumentBeforeSave and Quit.</summary>
 	public class WordApplication : OfficeApplication, Application, Documents
 	{
 		public WordApplication() { Visible = true; }
@@ -85,7 +85,6 @@ namespace Microsoft.Office.Interop.Word
 
 		public WordDocument OpenDocument(string AFileName, bool AReadOnly = false) { return (WordDocument)OpenDoc(AFileName, AReadOnly); }
 		public WordDocument NewDocument() { return (WordDocument)NewDoc(); }
-		public void Activate(Document ADocument) { Activate((OfficeDocument)ADocument); }
 
 		/// <summary>
 		/// Host side: the user saves and Word writes in the background: DocumentBeforeSave is raised and the document

@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using AddinExpress.MSO;
+using VALNENEX.ComAddIns;
 using VALNENEX.Tools;
 using Xunit;
 
@@ -49,6 +51,35 @@ namespace VALNENEX.Tests
                     Thread.Sleep(100);
             }
             return lJobs;
+        }
+
+        // A document file in the test folder.
+        public string Doc(string AName, string AText = "Inhalt")
+        {
+            string lFile = Path.Combine(Root, AName);
+            File.WriteAllText(lFile, AText);
+            return lFile;
+        }
+
+        // Office loading the add-in: the module is created inside the host and connected to it.
+        public static T Load<T>(object AApp) where T : ADXAddinModule
+        {
+            T lModule = (T)ADXAddinModule.CreateModule(typeof(T), AApp);
+            lModule.OnConnection(AApp);
+            return lModule;
+        }
+
+        // The module's ribbon buttons for a command (optionally on one ribbon and for one DB alias).
+        public static ADXRibbonClickItem[] Buttons(ADXAddinModule AModule, TBMDCommandType ACommand, ADXRibbons ARibbons = 0, string ADB = null)
+        {
+            return AModule.Components().OfType<ADXRibbonClickItem>().Where(b => b.Tag == (int)ACommand
+                && (ARibbons == 0 || b.Ribbons == ARibbons) && (ADB == null || b.Description == ADB)).ToArray();
+        }
+
+        // Clicks a button as Office does; the forms it opens are recorded and closed.
+        public static string Click(ADXRibbonClickItem AButton, string AAnswer = null, Func<System.Windows.Forms.Form, bool> AForm = null)
+        {
+            return string.Join("\n---\n", FormWatch.Run(() => AButton.PerformClick(), AAnswer, AForm));
         }
 
         public void Dispose()

@@ -15,15 +15,22 @@ namespace VALNENEX.Tests
         public static List<string> Run(Action AAction, string AButton = null, Func<Form, bool> AAnswer = null)
         {
             var lSeen = new List<string>();
-            var lDone = new HashSet<Form>();
+            var lDone = new Dictionary<Form, int>();
             var lTimer = new Timer { Interval = 150 };
             lTimer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (!f.Visible || lDone.Contains(f))
+                    if (!f.Visible)
                         continue;
-                    lDone.Add(f);
+                    if (lDone.ContainsKey(f))
+                    {
+                        // an answered form still open after 3 seconds is closed: a test never blocks
+                        if (++lDone[f] > 20)
+                            f.Close();
+                        continue;
+                    }
+                    lDone[f] = 0;
                     var lTexts = new List<string> { f.Text };
                     FieldInfo lMsg = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     if (lMsg != null)
@@ -32,7 +39,7 @@ namespace VALNENEX.Tests
                     lSeen.Add(string.Join("\n", lTexts));
                     if (AAnswer != null && AAnswer(f))
                         continue;
-                    Button lButton = AButton == null ? null : Find<Button>(f, b => b.Text.Replace("&", "") == AButton);
+                    Button lButton = AButton == null ? null : Find<Button>(f, b => b.Name == AButton || b.Text.Replace("&", "") == AButton);
                     if (lButton != null)
                         lButton.PerformClick();
                     else

@@ -1,5 +1,5 @@
-// Second part of BMDCSADXTools: wires the Outlook events (sent folders ItemAdd, NewMailEx, AutoDiscoverComplete)
-// and reads the version of the Office host.
+// Second part of BMDCSADXTools: wires the Outlook events (sent folders ItemAdd, NewMailEx, AutoDiscoverComplete),
+// removes them when Outlook quits, and reads the version of the Office host.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -28,12 +28,36 @@ namespace VALNENEX.ComAddIns
 					((Outlook.ApplicationEvents_11_Event)lOutlookApp).NewMailEx += new Outlook.ApplicationEvents_11_NewMailExEventHandler(OnOutLookAppNewMailEx);
 					lStep = 4;
 					((Outlook.NameSpaceEvents_Event)lOutlookApp.Session).AutoDiscoverComplete += new Outlook.NameSpaceEvents_AutoDiscoverCompleteEventHandler(OnAutoDiscoverComplete);
+					lStep = 5;
+					((Outlook.ApplicationEvents_11_Event)lOutlookApp).Quit += new Outlook.ApplicationEvents_11_QuitEventHandler(RemoveOutlookEvents);
 					FParamObj.ShowStepInfo("BMDCSADXTools.SetOutlookEvents", lStep, "Ok");
 				}
 			}
 			catch (System.Exception Ex)
 			{
 				FParamObj.ShowErrorMessage("Events registrieren", "Error in BMDCSADXTools.SetOutlookEvents", lStep, false, Ex.ToString());
+			}
+		}
+
+		private void RemoveOutlookEvents()
+		{
+			int lStep = 1;
+
+			try
+			{
+				Outlook._Application lOutlookApp = FAddInModule.HostApplication as Outlook._Application;
+				((Outlook.ApplicationEvents_11_Event)lOutlookApp).NewMailEx -= new Outlook.ApplicationEvents_11_NewMailExEventHandler(OnOutLookAppNewMailEx);
+				lStep = 2;
+				((Outlook.NameSpaceEvents_Event)lOutlookApp.Session).AutoDiscoverComplete -= new Outlook.NameSpaceEvents_AutoDiscoverCompleteEventHandler(OnAutoDiscoverComplete);
+				lStep = 3;
+				foreach (TBMDSentFolderEvents lEvents in FSentFolderEvents.Values)
+					lEvents.Dispose();
+				FSentFolderEvents.Clear();
+				FParamObj.ShowStepInfo("BMDCSADXTools.RemoveOutlookEvents", lStep, "Ok");
+			}
+			catch (System.Exception Ex)
+			{
+				FParamObj.ShowErrorMessage("Events entfernen", "Error in BMDCSADXTools.RemoveOutlookEvents", lStep, false, Ex.ToString());
 			}
 		}
 

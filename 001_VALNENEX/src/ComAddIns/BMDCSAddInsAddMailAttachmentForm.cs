@@ -217,6 +217,8 @@ namespace VALNENEX.ComAddIns
                 // SaveMailToFile returning false marks a failure, and then no attachment is saved
                 // at all.
                 res = !Global_ParamObj.SaveMailToFile(this.FMailItem, S);    
+                if (!res)
+                    this.FFileList.Add(S);
             }
 
             for (int i = 0; i < this.CLBAttachments.Items.Count; i++)

@@ -2222,12 +2222,13 @@ namespace VALNENEX.ComAddIns
                                     if (lAttachmentDirectory == "")
                                     {
                                         i = 12;
-                                        lAttachmentDirectory = AGlobal_ParamObj.SaveAttachmentToTemp(lAttachment, true);
+                                        lAttachmentDirectory = System.IO.Path.Combine(lLoadDirectory, lAttachment.FileName);
+                                        lAttachment.SaveAsFile(lAttachmentDirectory);
                                     }
                                     else
                                     {
                                         i = 13;
-                                        AGlobal_ParamObj.SaveAttachmentToTemp(lAttachment, true);
+                                        lAttachment.SaveAsFile(System.IO.Path.Combine(lLoadDirectory, lAttachment.FileName));
                                     }
                                 }
                             }

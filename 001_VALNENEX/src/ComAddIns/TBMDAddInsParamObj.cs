@@ -471,25 +471,46 @@ namespace VALNENEX.ComAddIns
 
 		public void GetMailAttachmentFiles(Outlook._MailItem AMailItem, TBMDStringList AFileList)
 		{
-			using (BMDCSAddInsAddMailAttachmentForm lForm = new BMDCSAddInsAddMailAttachmentForm())
+			int lStep = 1;
+			try
 			{
-				lForm.Global_ParamObj = this;
-				lForm.SetMailItem(AMailItem);
-				if (lForm.ShowDialog() == DialogResult.OK)
-					lForm.GetFileList(AFileList);
+				using (BMDCSAddInsAddMailAttachmentForm lForm = new BMDCSAddInsAddMailAttachmentForm())
+				{
+					lForm.Global_ParamObj = this;
+					lForm.SetMailItem(AMailItem);
+					lStep = 2;
+					if (lForm.ShowDialog() == DialogResult.OK)
+						lForm.GetFileList(AFileList);
+					ShowStepInfo("TBMDAddInsParamObj.GetMailAttachmentFiles", lStep, ListToText(AFileList));
+				}
+			}
+			catch (Exception ex)
+			{
+				ShowErrorMessage("VALNENEXAddIn", "Error in TBMDAddInsParamObj.GetMailAttachmentFiles", lStep, true, ex.ToString());
 			}
 		}
 
 		public string GetShowLogFiles(Outlook._MailItem AMailItem)
 		{
-			using (BMDCSAddInsShowLogAttachmentForm lForm = new BMDCSAddInsShowLogAttachmentForm())
+			int lStep = 1;
+			string lFileName = "";
+			try
 			{
-				lForm.Global_ParamObj = this;
-				lForm.SetMailItem(AMailItem);
-				if (lForm.AttachmentCount == 0 || lForm.ShowDialog() != DialogResult.OK)
-					return "";
-				return lForm.FileName;
+				using (BMDCSAddInsShowLogAttachmentForm lForm = new BMDCSAddInsShowLogAttachmentForm())
+				{
+					lForm.Global_ParamObj = this;
+					lForm.SetMailItem(AMailItem);
+					lStep = 2;
+					if (lForm.AttachmentCount > 0 && lForm.ShowDialog() == DialogResult.OK)
+						lFileName = lForm.FileName;
+					ShowStepInfo("TBMDAddInsParamObj.GetShowLogFiles", lStep, lFileName);
+				}
 			}
+			catch (Exception ex)
+			{
+				ShowErrorMessage("VALNENEXAddIn", "Error in TBMDAddInsParamObj.GetShowLogFiles", lStep, true, ex.ToString());
+			}
+			return lFileName;
 		}
 
 		public string GetMailKz(TBMDMailKz AMailKz)
@@ -521,30 +542,49 @@ namespace VALNENEX.ComAddIns
 		public string AddGUIDSendList(string AUser, string ASubject, string ADB, bool ADoArchive)
 		{
 			string lGUID = VALNENEXBasicTools.GetBMDGUID();
-			File.AppendAllText(GetSendListFile(AUser), lGUID + "\\" + ADB + "\\" + (ADoArchive ? "1" : "0") + "\\" + (ASubject ?? "").Replace("\r", " ").Replace("\n", " ") + Environment.NewLine, Encoding.Default);
+			try
+			{
+				File.AppendAllText(GetSendListFile(AUser), lGUID + "\\" + ADB + "\\" + (ADoArchive ? "1" : "0") + "\\" + (ASubject ?? "").Replace("\r", " ").Replace("\n", " ") + Environment.NewLine, Encoding.Default);
+				ShowStepInfo("TBMDAddInsParamObj.AddGUIDSendList", 1, lGUID + " " + ADB + " " + ADoArchive.ToString() + " " + ASubject);
+			}
+			catch (Exception ex)
+			{
+				ShowErrorMessage("VALNENEXAddIn", "Error in TBMDAddInsParamObj.AddGUIDSendList (" + AUser + ")", 1, false, ex.ToString());
+			}
 			return lGUID;
 		}
 
 		public bool CheckGUIDSendList(string AUser, string ASubject, out string ADB, out bool AArchivIt)
 		{
+			int lStep = 1;
 			ADB = "";
 			AArchivIt = false;
-			string lFile = GetSendListFile(AUser);
-			if (!File.Exists(lFile))
-				return false;
-			List<string> lLines = new List<string>(File.ReadAllLines(lFile, Encoding.Default));
-			string lSubject = (ASubject ?? "").Replace("\r", " ").Replace("\n", " ");
-			for (int i = 0; i < lLines.Count; i++)
+			try
 			{
-				string[] lParts = lLines[i].Split(new char[] { '\\' }, 4);
-				if (lParts.Length == 4 && lParts[3] == lSubject)
+				string lFile = GetSendListFile(AUser);
+				if (!File.Exists(lFile))
+					return false;
+				lStep = 2;
+				List<string> lLines = new List<string>(File.ReadAllLines(lFile, Encoding.Default));
+				string lSubject = (ASubject ?? "").Replace("\r", " ").Replace("\n", " ");
+				for (int i = 0; i < lLines.Count; i++)
 				{
-					ADB = lParts[1];
-					AArchivIt = (lParts[2] == "1");
-					lLines.RemoveAt(i);
-					File.WriteAllLines(lFile, lLines.ToArray(), Encoding.Default);
-					return true;
+					string[] lParts = lLines[i].Split(new char[] { '\\' }, 4);
+					if (lParts.Length == 4 && lParts[3] == lSubject)
+					{
+						lStep = 3;
+						ADB = lParts[1];
+						AArchivIt = (lParts[2] == "1");
+						lLines.RemoveAt(i);
+						File.WriteAllLines(lFile, lLines.ToArray(), Encoding.Default);
+						ShowStepInfo("TBMDAddInsParamObj.CheckGUIDSendList", lStep, lParts[0] + " " + ADB + " " + AArchivIt.ToString() + " " + ASubject);
+						return true;
+					}
 				}
+			}
+			catch (Exception ex)
+			{
+				ShowErrorMessage("VALNENEXAddIn", "Error in TBMDAddInsParamObj.CheckGUIDSendList (" + AUser + ")", lStep, false, ex.ToString());
 			}
 			return false;
 		}

@@ -6,7 +6,6 @@ namespace Microsoft.Office.Interop.Outlook
 {
 	public enum OlDefaultFolders { olFolderDeletedItems = 3, olFolderOutbox = 4, olFolderSentMail = 5, olFolderInbox = 6, olFolderCalendar = 9, olFolderContacts = 10, olFolderTasks = 13, olFolderDrafts = 16 }
 	public enum OlItemType { olMailItem = 0, olAppointmentItem = 1, olContactItem = 2, olTaskItem = 3, olPostItem = 6 }
-	public enum OlObjectClass { olMail = 43 }
 	public enum OlSaveAsType { olRTF = 1, olMSG = 3 }
 	public enum OlInspectorClose { olSave = 0, olDiscard = 1 }
 	public enum OlUserPropertyType { olText = 1 }
@@ -160,7 +159,6 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public interface _MailItem
 	{
-		OlObjectClass Class { get; }
 		string EntryID { get; }
 		object Parent { get; }
 		string Subject { get; set; }
@@ -184,7 +182,6 @@ namespace Microsoft.Office.Interop.Outlook
 		object Move(MAPIFolder DestFldr);
 		void Delete();
 		void Close(OlInspectorClose SaveMode);
-		void Display(object Modal = null);
 	}
 
 	public interface MailItem : _MailItem { }

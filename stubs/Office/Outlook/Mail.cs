@@ -26,7 +26,6 @@ namespace Microsoft.Office.Interop.Outlook
 
 		public OlMail(OutlookApplication AApp) { FApp = AApp; Subject = ""; }
 
-		public OlObjectClass Class { get { return OlObjectClass.olMail; } }
 		public string EntryID { get { return FFromFile ? null : FEntryID ?? ""; } }
 		public object Parent { get { return FFolder ?? (FFromFile ? null : FDraftParent); } }
 		public string Subject { get; set; }
@@ -157,7 +156,6 @@ namespace Microsoft.Office.Interop.Outlook
 			FApp.CloseInspectorsOf(this, OlInspectorClose.olDiscard);
 		}
 
-		public void Display(object Modal = null) { FApp.OpenInspector(this); }
 
 		internal OlAttachment AddAttachment(string AFileName, byte[] AData)
 		{
