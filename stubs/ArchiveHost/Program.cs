@@ -58,7 +58,17 @@ namespace ArchiveHost
 			string lJournal = Environment.GetEnvironmentVariable("ARCHIVEHOST_JOURNAL");
 			if (string.IsNullOrEmpty(lJournal))
 				lJournal = Path.Combine(Environment.CurrentDirectory, "archive-journal.txt");
-			File.AppendAllText(lJournal, string.Join(Environment.NewLine, lJob.ToArray()) + Environment.NewLine, new UTF8Encoding(false));
+			// archive jobs may run side by side: wait while another one writes the journal
+			for (int i = 0; ; i++)
+				try
+				{
+					File.AppendAllText(lJournal, string.Join(Environment.NewLine, lJob.ToArray()) + Environment.NewLine, new UTF8Encoding(false));
+					break;
+				}
+				catch (IOException) when (i < 100)
+				{
+					System.Threading.Thread.Sleep(50);
+				}
 			return lResult;
 		}
 	}
