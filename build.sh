@@ -40,6 +40,10 @@ case "${1:-}" in
 		SCRIPT=${2:--}; [ "$SCRIPT" = - ] || SCRIPT=$(realpath "$SCRIPT")
 		cd "$RUN" && XDG_CONFIG_HOME="$RUN/config" ARCHIVEHOST_JOURNAL="$RUN/archive-journal.txt" \
 			xvfb-run -a mono "$OLDPWD/examples/OfficeHost/bin/$CFG/net48/OfficeHost.exe" "$SCRIPT" ;;
-	torsarix) build; mono examples/TorsaRixHost/bin/$CFG/net48/TorsaRixHost.exe "${2:--}" ;;
+	torsarix)
+		build
+		RUN=$PWD/run/torsarix; mkdir -p "$RUN/tmp"
+		SCRIPT=${2:--}; [ "$SCRIPT" = - ] || SCRIPT=$(realpath "$SCRIPT")
+		cd "$RUN" && TMPDIR="$RUN/tmp" mono "$OLDPWD/examples/TorsaRixHost/bin/$CFG/net48/TorsaRixHost.exe" "$SCRIPT" ;;
 	*) echo "usage: ./build.sh test | office SCRIPT | torsarix SCRIPT" >&2; exit 2 ;;
 esac

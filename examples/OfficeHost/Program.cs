@@ -28,13 +28,13 @@ namespace OfficeHost
 	static class Program
 	{
 		const string Help = @"commands (paths relative to the working directory, else to the script's directory; @user/ = the add-ins' user directory):
-  set KEY=value                    edit VALNENEXClient.ini (read when a module is loaded)
+  set KEY=value | set KEY          edit VALNENEXClient.ini (read when a module is loaded) | remove KEY from it
   version 12.0                     Office version of the next module (12.0 = Office 2007)
   module NAME                      create the Office app and load module NAME (Ixvivia BelreVio Dalrinex CyteLor Landeza ElroVo JalveNo)
   connect                          OnConnection + OnStartupComplete
   shutdown | quit                  OnBeginShutdown | the application's Quit (both say whether the settings were written)
   autodiscover [shot=FILE]         Outlook AutoDiscoverComplete; prints the progress window's steps (and shoots it)
-  register | unregister            ADXRegister / ADXUnregister of the module's type, then show its registry keys
+  register | unregister            the module's [ComRegisterFunction] / [ComUnregisterFunction] (as regasm), then show its registry keys
   controls                         list the ribbon, command-bar and popup controls
   click [explorer|read|compose|word|excel|powerpoint] COMMAND|CAPTION [DB]   click a ribbon control
   popup COMMAND|CAPTION [DB]       click the Outlook 2007 command-bar button, then the popup item
@@ -42,10 +42,11 @@ namespace OfficeHost
                                    of the next command (the options in their order; default: OK)
   write FILE TEXT | mkdir DIR      create a file (\n = new line) or a directory
   open FILE [readonly] | new [TEXT] | type TEXT | docs | beginsave | finishsave   documents
+  property NAME VALUE              a built-in property of the active Word document (e.g. Keywords)
   deliver MAILFILE [FOLDER] | mkfolder PATH | folder PATH | list [PATH] | select N...|all
   inspect N | openmsg MAILFILE | compose TO | SUBJECT | BODY | send | close [save|discard]   Outlook
   gal NAME SMTP [EXCHANGEADDRESS]  an entry of the global address list (an Exchange user with an Exchange address)
-  journal [SECONDS] | cat FILE | ls DIR | sleep MS | shot FILE.png | help";
+  journal [SECONDS] | cat FILE | ls DIR | help";
 
 		static readonly Dictionary<Type, string> ModuleHosts = new Dictionary<Type, string>
 		{
@@ -124,8 +125,8 @@ namespace OfficeHost
 					Console.WriteLine(Module().HostName + " quit" + IniWritten(() => FApp.GetType().GetMethod("Quit", Type.EmptyTypes).Invoke(FApp, null)));
 					break;
 				case "autodiscover": AutoDiscover(lArgs.Count > 0 ? lArgs[0].Substring(lArgs[0].IndexOf('=') + 1) : null); break;
-				case "register": Console.WriteLine("registered" + IniWritten(() => ADXAddinModule.ADXRegister(ModuleType()))); ShowKeys(); break;
-				case "unregister": ADXAddinModule.ADXUnregister(ModuleType()); ShowKeys(); break;
+				case "register": Console.WriteLine("registered" + IniWritten(() => RegAsm(typeof(System.Runtime.InteropServices.ComRegisterFunctionAttribute)))); ShowKeys(); break;
+				case "unregister": RegAsm(typeof(System.Runtime.InteropServices.ComUnregisterFunctionAttribute)); ShowKeys(); break;
 				case "controls": ListControls(); break;
 				case "click": ClickRibbon(lArgs); break;
 				case "popup": ClickPopup(lArgs); break;
@@ -141,6 +142,10 @@ namespace OfficeHost
 				case "open": OpenDocument(lArgs); break;
 				case "new": NewDocument(lRest); break;
 				case "docs": ListDocuments(); break;
+				case "property":
+					((Word.WordDocument)((Word.WordApplication)FApp).ActiveDocument).Properties[lArgs[0]].Value = lArgs[1];
+					Console.WriteLine("built-in property " + lArgs[0] + " = " + lArgs[1]);
+					break;
 				case "type":
 					OfficeDocument lActive = (OfficeDocument)(FApp is Word.WordApplication ? (object)((Word.WordApplication)FApp).ActiveDocument
 						: FApp is Excel.ExcelApplication ? (object)((Excel.ExcelApplication)FApp).ActiveWorkbook : ((PowerPoint.PowerPointApplication)FApp).ActivePresentation);
@@ -194,8 +199,6 @@ namespace OfficeHost
 				case "ls":
 					foreach (string lFile in Directory.GetFileSystemEntries(Resolve(lPath)).OrderBy(f => f)) Console.WriteLine("  " + Path.GetFileName(lFile));
 					break;
-				case "sleep": Pump(int.Parse(lRest)); break;
-				case "shot": Shot(lPath, ""); break;
 				default: throw new ArgumentException("unknown command '" + lCmd + "' (try help)");
 			}
 		}
@@ -208,13 +211,14 @@ namespace OfficeHost
 
 		static void SetIni(string AKeyValue)
 		{
-			string lKey = AKeyValue.Substring(0, AKeyValue.IndexOf('=')).Trim();
+			string lKey = AKeyValue.Split('=')[0].Trim();
 			string lIni = VALNENEXBasicTools.GetClientIni(Path.Combine(VALNENEXBasicTools.GetVALNENEXUserDirectory(), "VALNENEXClient.ini"));
 			List<string> lLines = File.Exists(lIni) ? File.ReadAllLines(lIni).ToList() : new List<string>();
 			int i = lLines.FindIndex(l => l.StartsWith(lKey + "=", StringComparison.OrdinalIgnoreCase));
-			if (i < 0) lLines.Add(AKeyValue.Trim()); else lLines[i] = AKeyValue.Trim();
+			if (!AKeyValue.Contains("=")) { if (i >= 0) lLines.RemoveAt(i); }
+			else if (i < 0) lLines.Add(AKeyValue.Trim()); else lLines[i] = AKeyValue.Trim();
 			File.WriteAllLines(lIni, lLines);
-			Console.WriteLine(lIni + ": " + AKeyValue.Trim());
+			Console.WriteLine(lIni + ": " + (AKeyValue.Contains("=") ? AKeyValue.Trim() : lKey + " removed"));
 		}
 
 		static void LoadModule(string AName)
@@ -241,6 +245,12 @@ namespace OfficeHost
 			Thread.Sleep(20);
 			AAction();
 			return File.GetLastWriteTimeUtc(lIni) != lBefore ? " (" + Path.GetFileName(lIni) + " written)" : "";
+		}
+
+		// regasm's part: the module's own static registration method marked with AAttribute, called with the module's type
+		static void RegAsm(Type AAttribute)
+		{
+			ModuleType().GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Single(m => m.IsDefined(AAttribute, false)).Invoke(null, new object[] { FModuleType });
 		}
 
 		static void ShowKeys()

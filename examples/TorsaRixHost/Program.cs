@@ -74,9 +74,6 @@ namespace TorsaRixHost
           SetProps(FVars[t[1]], t.Skip(2));
           Show(t[1]);
           break;
-        case "let":     // let VAR value
-          FVars[t[1]] = t[2];
-          break;
         case "mailbox": // mailbox ADDRESS [DISPLAYNAME]
           ExchangeServer.AddMailbox(t[1], t.Count > 2 ? t[2] : null);
           break;
@@ -95,7 +92,9 @@ namespace TorsaRixHost
           Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(t[1])));
           File.WriteAllText(t[1], t[2]);
           break;
-        case "mkdir":   // mkdir DIR (made empty)
+        case "mkdir":   // mkdir DIR (made empty; only below the current directory)
+          if (!Path.GetFullPath(t[1]).StartsWith(Directory.GetCurrentDirectory().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+            throw new ArgumentException("mkdir: " + t[1] + " is not below the current directory");
           if (Directory.Exists(t[1])) Directory.Delete(t[1], true);
           Directory.CreateDirectory(t[1]);
           break;

@@ -58,11 +58,14 @@ namespace AddinExpress.MSO
 			return lContainer == null ? new IComponent[0] : lContainer.Components.Cast<IComponent>().ToArray();
 		}
 
-		/// <summary>Host (as Office's IDTExtensibility2.OnConnection): the host application; hooks the event components to it.</summary>
+		/// <summary>Host (as Office's IDTExtensibility2.OnConnection): the host application; hooks the event components to it.
+		/// Word, Excel and PowerPoint unload the add-in when they quit: OnBeginShutdown.</summary>
 		public void OnConnection(object AApplication)
 		{
 			SetHost(AApplication);
 			foreach (ADXAppEvents lEvents in Components().OfType<ADXAppEvents>()) lEvents.Connect(AApplication);
+			Microsoft.Office.InMemory.OfficeApplication lDocumentHost = AApplication as Microsoft.Office.InMemory.OfficeApplication;
+			if (lDocumentHost != null) lDocumentHost.Unloading += OnBeginShutdown;
 		}
 
 		void SetHost(object AApplication)

@@ -18,8 +18,8 @@ namespace AddinExpress.MSO
 
 	public enum ADXRibbonXControlSize { Regular, Large }
 
-	/// <summary>What Office hands to a ribbon callback: the control's id.</summary>
-	public interface IRibbonControl { string Id { get; } }
+	/// <summary>What Office hands to a ribbon callback: the control.</summary>
+	public interface IRibbonControl { }
 
 	public delegate void ADXRibbonOnAction_EventHandler(object sender, IRibbonControl control, bool pressed);
 
@@ -97,7 +97,7 @@ namespace AddinExpress.MSO
 		public ADXRibbonSplitButton(IContainer AContainer) : base(AContainer) { }
 	}
 
-	public enum ADXMsoBarPosition { adxMsoBarLeft = 0, adxMsoBarTop = 1 }
+	public enum ADXMsoBarPosition { adxMsoBarTop = 1 }
 	public enum ADXMsoButtonStyle { adxMsoButtonIcon = 1 }
 
 	public delegate void ADXClick_EventHandler(object sender);

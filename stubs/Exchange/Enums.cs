@@ -17,11 +17,11 @@ namespace Microsoft.Exchange.WebServices.Data
   public enum Importance { Low = 0, Normal = 1, High = 2 }
   public enum LegacyFreeBusyStatus { Free = 0, Tentative = 1, Busy = 2, OOF = 3 }
   public enum AppointmentType { Single = 0, Occurrence = 1, Exception = 2, RecurringMaster = 3 }
-  public enum FileAsMapping { None = 0, LastCommaFirst = 1 }
+  public enum FileAsMapping { LastCommaFirst = 1 }
   public enum EmailAddressKey { EmailAddress1 = 0, EmailAddress2 = 1, EmailAddress3 = 2 }
   public enum PhoneNumberKey { BusinessFax = 1, BusinessPhone = 2, BusinessPhone2 = 3, HomePhone = 8, HomePhone2 = 9, MobilePhone = 11 }
   public enum PhysicalAddressKey { Business = 0 }
-  public enum PhysicalAddressIndex { None = 0, Business = 1 }
+  public enum PhysicalAddressIndex { Business = 1 }
   public enum ConflictResolutionMode { AlwaysOverwrite = 2 }
   public enum DeleteMode { HardDelete = 0 }
   public enum SendInvitationsMode { SendToNone = 0 }
@@ -38,7 +38,7 @@ namespace Microsoft.Exchange.WebServices.Data
     ErrorFolderNotFound, ErrorItemNotFound, ErrorNonExistentMailbox
   }
   [System.Flags]
-  public enum TraceFlags : long { None = 0, EwsRequest = 1, EwsResponse = 2, AutodiscoverRequest = 8, AutodiscoverResponse = 16, All = long.MaxValue }
+  public enum TraceFlags : long { EwsRequest = 1, EwsResponse = 2, AutodiscoverRequest = 8, AutodiscoverResponse = 16, All = long.MaxValue }
 }
 
 namespace Microsoft.Exchange.WebServices.Autodiscover

@@ -29,7 +29,7 @@ namespace Microsoft.Office.Core
 
 		public DocumentProperties()
 		{
-			foreach (string lName in Names) FItems[lName] = new DocumentProperty(lName);
+			foreach (string lName in Names) FItems[lName] = new DocumentProperty();
 		}
 
 		public DocumentProperty this[string Name]
@@ -45,8 +45,7 @@ namespace Microsoft.Office.Core
 
 	public class DocumentProperty
 	{
-		public DocumentProperty(string AName) { Name = AName; Value = ""; }
-		public string Name { get; private set; }
+		public DocumentProperty() { Value = ""; }
 		public object Value { get; set; }
 	}
 }

@@ -14,7 +14,6 @@ namespace Microsoft.Office.Interop.Excel
 		Workbook ActiveWorkbook { get; }
 		Sheets Sheets { get; }
 		LanguageSettings LanguageSettings { get; }
-		string Version { get; }
 		void Quit();
 	}
 
@@ -23,7 +22,6 @@ namespace Microsoft.Office.Interop.Excel
 	public interface Workbooks : IEnumerable
 	{
 		int Count { get; }
-		Workbook this[object Index] { get; }
 	}
 
 	public interface Sheets
@@ -72,7 +70,6 @@ namespace Microsoft.Office.Interop.Excel
 		public Sheets Sheets { get { return FActive as Sheets; } }
 		public LanguageSettings LanguageSettings { get { return Language; } }
 		int Workbooks.Count { get { return FDocs.Count; } }
-		Workbook Workbooks.this[object Index] { get { return Item<Workbook>(Index); } }
 		IEnumerator IEnumerable.GetEnumerator() { return FDocs.ToArray().GetEnumerator(); }
 
 		public ExcelWorkbook OpenWorkbook(string AFileName, bool AReadOnly = false) { return (ExcelWorkbook)OpenDoc(AFileName, AReadOnly); }

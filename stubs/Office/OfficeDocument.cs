@@ -83,6 +83,8 @@ namespace Microsoft.Office.InMemory
 		public string Version { get; set; }
 		/// <summary>True once Quit was called.</summary>
 		public bool HasQuit { get; private set; }
+		/// <summary>Raised after Quit: Office then unloads its add-ins (the add-in stand-in hooks OnBeginShutdown here).</summary>
+		public event Action Unloading;
 
 		protected OfficeApplication() { Version = "16.0"; }
 
@@ -92,7 +94,6 @@ namespace Microsoft.Office.InMemory
 		internal virtual bool BeforeSave(OfficeDocument ADoc, bool ASaveAsUI) { return true; }
 		internal virtual void Opened(OfficeDocument ADoc, bool ANew) { }
 		internal virtual void ActiveChanged() { }
-		internal virtual void Quitting() { }
 
 		internal OfficeDocument OpenDoc(string AFileName, bool AReadOnly)
 		{
@@ -122,13 +123,6 @@ namespace Microsoft.Office.InMemory
 			ActiveChanged();
 		}
 
-		internal void Activate(OfficeDocument ADoc)
-		{
-			if (!FDocs.Contains(ADoc)) throw new ArgumentException("The document is not open.");
-			FActive = ADoc;
-			ActiveChanged();
-		}
-
 		internal void Remove(OfficeDocument ADoc)
 		{
 			FDocs.Remove(ADoc);
@@ -139,20 +133,13 @@ namespace Microsoft.Office.InMemory
 			}
 		}
 
-		internal T Item<T>(object AIndex) where T : class
-		{
-			if (AIndex is int) return FDocs[(int)AIndex - 1] as T;
-			string lName = Convert.ToString(AIndex);
-			return FDocs.Find(d => string.Equals(d.Name, lName, StringComparison.OrdinalIgnoreCase) || string.Equals(d.FullName, lName, StringComparison.OrdinalIgnoreCase)) as T;
-		}
-
 		internal void DoQuit()
 		{
 			if (HasQuit) return;
-			Quitting();
 			FDocs.Clear();
 			FActive = null;
 			HasQuit = true;
+			if (Unloading != null) Unloading();
 		}
 	}
 }

@@ -12,8 +12,6 @@ namespace Microsoft.Office.Interop.PowerPoint
 	{
 		Presentations Presentations { get; }
 		Presentation ActivePresentation { get; }
-		string Version { get; }
-		void Quit();
 	}
 
 	public interface Application : _Application { }
@@ -21,7 +19,6 @@ namespace Microsoft.Office.Interop.PowerPoint
 	public interface Presentations : IEnumerable
 	{
 		int Count { get; }
-		Presentation this[object Index] { get; }
 	}
 
 	public interface _Presentation
@@ -55,7 +52,6 @@ namespace Microsoft.Office.Interop.PowerPoint
 		public Presentations Presentations { get { return this; } }
 		public Presentation ActivePresentation { get { return FActive as Presentation; } }
 		int Presentations.Count { get { return FDocs.Count; } }
-		Presentation Presentations.this[object Index] { get { return Item<Presentation>(Index); } }
 		IEnumerator IEnumerable.GetEnumerator() { return FDocs.ToArray().GetEnumerator(); }
 
 		public PowerPointPresentation OpenPresentation(string AFileName, bool AReadOnly = false) { return (PowerPointPresentation)OpenDoc(AFileName, AReadOnly); }

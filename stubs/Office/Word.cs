@@ -11,21 +11,18 @@ namespace Microsoft.Office.Interop.Word
 		Documents Documents { get; }
 		Document ActiveDocument { get; }
 		bool Visible { get; set; }
-		string Version { get; }
 		void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument);
 	}
 
 	public delegate void ApplicationEvents4_DocumentBeforeSaveEventHandler(Document Doc, ref bool SaveAsUI, ref bool Cancel);
 	public delegate void ApplicationEvents4_DocumentChangeEventHandler();
 	public delegate void ApplicationEvents4_DocumentOpenEventHandler(Document Doc);
-	public delegate void ApplicationEvents4_QuitEventHandler();
 
 	public interface ApplicationEvents4_Event
 	{
 		event ApplicationEvents4_DocumentBeforeSaveEventHandler DocumentBeforeSave;
 		event ApplicationEvents4_DocumentChangeEventHandler DocumentChange;
 		event ApplicationEvents4_DocumentOpenEventHandler DocumentOpen;
-		event ApplicationEvents4_QuitEventHandler Quit;
 	}
 
 	public interface Application : _Application, ApplicationEvents4_Event { }
@@ -33,7 +30,6 @@ namespace Microsoft.Office.Interop.Word
 	public interface Documents : IEnumerable
 	{
 		int Count { get; }
-		Document this[object Index] { get; }
 	}
 
 	public interface _Document
@@ -71,7 +67,7 @@ namespace Microsoft.Office.Interop.Word
 		public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) { DoClose(); }
 	}
 
-	/// <summary>In-memory Word. Host: OpenDocument / NewDocument, Version, Visible (false = embedded), Quit(); raises DocumentOpen, DocumentChange, DocumentBeforeSave and Quit.</summary>
+	/// <summary>In-memory Word. Host: OpenDocument / NewDocument, Version, Visible (false = embedded), Quit(); raises DocumentOpen, DocumentChange and DocumentBeforeSave.</summary>
 	public class WordApplication : OfficeApplication, Application, Documents
 	{
 		public WordApplication() { Visible = true; }
@@ -80,7 +76,6 @@ namespace Microsoft.Office.Interop.Word
 		public Documents Documents { get { return this; } }
 		public Document ActiveDocument { get { return FActive as Document; } }
 		int Documents.Count { get { return FDocs.Count; } }
-		Document Documents.this[object Index] { get { return Item<Document>(Index); } }
 		IEnumerator IEnumerable.GetEnumerator() { return FDocs.ToArray().GetEnumerator(); }
 
 		public WordDocument OpenDocument(string AFileName, bool AReadOnly = false) { return (WordDocument)OpenDoc(AFileName, AReadOnly); }
@@ -114,15 +109,12 @@ namespace Microsoft.Office.Interop.Word
 		}
 		internal override void Opened(OfficeDocument ADoc, bool ANew) { if (!ANew && FOpen != null) FOpen((Document)ADoc); }
 		internal override void ActiveChanged() { if (FChange != null) FChange(); }
-		internal override void Quitting() { if (FQuit != null) FQuit(); }
 
 		ApplicationEvents4_DocumentBeforeSaveEventHandler FBeforeSave;
 		ApplicationEvents4_DocumentChangeEventHandler FChange;
 		ApplicationEvents4_DocumentOpenEventHandler FOpen;
-		ApplicationEvents4_QuitEventHandler FQuit;
 		public event ApplicationEvents4_DocumentBeforeSaveEventHandler DocumentBeforeSave { add { FBeforeSave += value; } remove { FBeforeSave -= value; } }
 		public event ApplicationEvents4_DocumentChangeEventHandler DocumentChange { add { FChange += value; } remove { FChange -= value; } }
 		public event ApplicationEvents4_DocumentOpenEventHandler DocumentOpen { add { FOpen += value; } remove { FOpen -= value; } }
-		event ApplicationEvents4_QuitEventHandler ApplicationEvents4_Event.Quit { add { FQuit += value; } remove { FQuit -= value; } }
 	}
 }

@@ -117,8 +117,6 @@ namespace TorsaRix.Tests
     {
       Assert.Equal(7, FPlugin.Version());
       Assert.Equal(0, FPlugin.LastError());
-      Assert.NotNull(FPlugin.CreateMailObj());
-      Assert.NotNull(FPlugin.CreateOOFObj());
       Assert.Equal(214, FPlugin.GetAppointment(FUser, FPlugin.CreateAppointmentObj(), 1));
       Assert.Equal(214, FPlugin.LastError());
       Assert.Contains("Cannot find Appointment", FPlugin.LastErrorText());

@@ -23,24 +23,30 @@ namespace VALNENEX.Tests
             return AddinEnv.Buttons(AModule, TBMDCommandType.ctDefault, 0, ADB).First();
         }
 
+        // regasm calls the module's own [ComRegisterFunction] / [ComUnregisterFunction] method with the module's type
+        static void RegAsm(Type AModule, Type AAttribute)
+        {
+            AModule.GetMethods().Single(x => x.IsDefined(AAttribute, false)).Invoke(null, new object[] { AModule });
+        }
+
         [Fact]
         public void RegisterAndUnregister_EachModule_WritesAndRemovesItsKeys_AndTheSettings()
         {
-            Type[] modules = { typeof(Ixvivia.BMDCSExcelAddinModule), typeof(BelreVio.BMDCSExcelAdminAddinModule), typeof(Dalrinex.BMDCSOutlookAddInsModule),
-                typeof(CyteLor.BMDCSOutlookAdminAddinModule), typeof(Landeza.BMDCSPowerPointAddInsModule), typeof(ElroVo.BMDCSPowerPointAdminAddInsModule),
-                typeof(JalveNo.BMDCSWordAdminAddInsModule) };
-            foreach (Type t in modules)
+            Type[] user = { typeof(Ixvivia.BMDCSExcelAddinModule), typeof(Dalrinex.BMDCSOutlookAddInsModule), typeof(Landeza.BMDCSPowerPointAddInsModule) };
+            Type[] allUsers = { typeof(BelreVio.BMDCSExcelAdminAddinModule), typeof(CyteLor.BMDCSOutlookAdminAddinModule),
+                typeof(ElroVo.BMDCSPowerPointAdminAddInsModule), typeof(JalveNo.BMDCSWordAdminAddInsModule) };
+            foreach (Type t in user.Concat(allUsers))
             {
                 File.Delete(FEnv.IniFile);
-                var m = (ADXAddinModule)Activator.CreateInstance(t);
-                string key = m.AddinKeys(t).Single();
+                var hive = allUsers.Contains(t) ? Microsoft.Win32.Registry.LocalMachine : Microsoft.Win32.Registry.CurrentUser;
+                string key = ((ADXAddinModule)Activator.CreateInstance(t)).AddinKeys(t).Single();
                 Assert.EndsWith(@"\Addins\" + t.Namespace + ".AddinModule", key);
-                FormWatch.Run(() => ADXAddinModule.ADXRegister(t));
-                using (var k = m.Hive().OpenSubKey(key))
+                FormWatch.Run(() => RegAsm(t, typeof(System.Runtime.InteropServices.ComRegisterFunctionAttribute)));
+                using (var k = hive.OpenSubKey(key))
                     Assert.Equal(3, (int)k.GetValue("LoadBehavior"));
                 Assert.Contains("ADDINS_DBList=UNKNOWN", File.ReadAllLines(FEnv.IniFile)); // OnRegister -> CloseAddIn -> WriteParameter
-                FormWatch.Run(() => ADXAddinModule.ADXUnregister(t));
-                Assert.Null(m.Hive().OpenSubKey(key));
+                FormWatch.Run(() => RegAsm(t, typeof(System.Runtime.InteropServices.ComUnregisterFunctionAttribute)));
+                Assert.Null(hive.OpenSubKey(key));
             }
         }
 
@@ -119,6 +125,7 @@ namespace VALNENEX.Tests
             Assert.Equal(".docx", Path.GetExtension(saved));
             Assert.Equal("neu", File.ReadAllText(saved));
             Assert.True(word.HasQuit);
+            Assert.Contains("ADDINS_DBList=UNKNOWN", File.ReadAllLines(FEnv.IniFile)); // Word unloads the add-in: CloseAddIn -> WriteParameter
         }
 
         [Fact]

@@ -93,6 +93,33 @@ namespace VALNENEX.Tests
             Assert.DoesNotContain("ANNA@KUNDE.AT", UserFile("VALNENEXDialogWhiteList.txt"));
         }
 
+        [Fact]
+        public void Dialog_FromTheMenu_OnAMailInSentItems_ArchivesOnOk_AndMarksItOnCancel()
+        {
+            MAPIFolder sent = FOutlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderSentMail);
+            var a = FOutlook.DeliverMail("Test User <test.user@example.com>", "anna@kunde.at", null, "Gesendet A", "x", null, null, sent);
+            var b = FOutlook.DeliverMail("Test User <test.user@example.com>", "anna@kunde.at", null, "Gesendet B", "x", null, null, sent);
+            var button = AddinEnv.Buttons(Start("ADDINS_Dialog=1"), TBMDCommandType.ctMailArchiveOpenDialog, ADXRibbons.msrOutlookExplorer).First();
+            FOutlook.Select(a);
+            Assert.Contains("anna@kunde.at", AddinEnv.Click(button, null, Choose("rbArchive")));
+            Assert.Contains("  C=Gesendet A", FEnv.Jobs(1).Single());
+            FOutlook.Select(b);
+            AddinEnv.Click(button, null, Choose("rbCancel"));
+            Assert.StartsWith("Die Archivierung wurde nicht durchgeführt!", Status(b));
+        }
+
+        [Fact]
+        public void Dialog_FromTheExplorerMenu_ArchivesTheSelectedMail_NotTheOneOpenInAReadWindow()
+        {
+            var selected = Deliver("Anna Berger <anna@kunde.at>", "Ausgewaehlt");
+            var open = Deliver("Anna Berger <anna@kunde.at>", "Geoeffnet");
+            var button = AddinEnv.Buttons(Start("ADDINS_Dialog=1"), TBMDCommandType.ctMailArchiveOpenDialog, ADXRibbons.msrOutlookExplorer).First();
+            FOutlook.OpenInspector(open);
+            FOutlook.Select(selected);
+            AddinEnv.Click(button, null, Choose("rbArchive"));
+            Assert.Contains("  C=Ausgewaehlt", FEnv.Jobs(1).Single());
+        }
+
         MailItem Compose(string ATo, string ASubject)
         {
             var draft = (MailItem)FOutlook.CreateItem(OlItemType.olMailItem);
@@ -132,6 +159,16 @@ namespace VALNENEX.Tests
             Assert.Contains(FEnv.Jobs(2), j => j.Contains("  C=Senden 5"));
             System.Threading.Thread.Sleep(1000);
             Assert.Equal(2, FEnv.Jobs(2).Length);
+        }
+
+        [Fact]
+        public void ItemSend_ToAnUnlistedAndABlackListedAddress_AsksWithTheDialog()
+        {
+            File.WriteAllLines(Path.Combine(FEnv.UserDir, "VALNENEXDialogBlackList.txt"), new[] { "IMMER@KUNDE.AT" });
+            Start("ADDINS_Dialog=1");
+            string shown = string.Join("|", FormWatch.Run(() => Compose("anna@kunde.at; immer@kunde.at", "Gemischt").Send(), "bCancel"));
+            Assert.Contains("anna@kunde.at", shown);
+            Assert.StartsWith("Die Archivierung wurde nicht durchgeführt!", Status(SentCopy("Gemischt")));
         }
 
         [Fact]
@@ -209,8 +246,11 @@ namespace VALNENEX.Tests
             read.UnRead = false;
             var done = Deliver("Anna Berger <anna@kunde.at>", "Erledigt");
             BMDCSAddInsFunction.WriteMailUserProperty(new TBMDAddInsParamObj(), done, "Die Archivierung wurde nicht durchgeführt!", TBMDMailPropertyStatus.mpsCancel);
-            Start(AutoIni().Concat(new[] { "ADDINS_Mail_CheckUnRead=1" }).ToArray());
-            FormWatch.Run(() => FOutlook.RaiseAutoDiscoverComplete(), null, f => f is VALNENEXProgressForm);
+            var progress = Start(AutoIni().Concat(new[] { "ADDINS_Mail_CheckUnRead=1" }).ToArray()).lADXTools.GetAddInsObj().AddInsProgressFRM;
+            string shown = null; // the scan runs inside the event: the form is shown and hidden again before a message loop runs
+            progress.VisibleChanged += (s, e) => { if (progress.Visible) shown = progress.Text; };
+            FormWatch.Run(() => FOutlook.RaiseAutoDiscoverComplete());
+            Assert.StartsWith("VALNENEX DMS - Check Unread Mails", shown); // three unread mails in the Inbox
             foreach (var m in new[] { a, b, c })
                 Assert.StartsWith("OK (automatisch", Status(m));
             Assert.Equal("", Status(read));
@@ -225,12 +265,11 @@ namespace VALNENEX.Tests
             string export = Path.Combine(FEnv.Root, "export.txt");
             Action<string> deliverSent = subject => FormWatch.Run(() => FOutlook.DeliverMail("Test User <test.user@example.com>", "anna@kunde.at", null, subject, "x", null, null, sent));
             deliverSent("Vor Quit");
-            int before = File.ReadAllLines(export).Length;
-            Assert.True(before > 0);
+            Assert.Single(File.ReadAllLines(export));
             FormWatch.Run(() => FOutlook.Quit());
             Assert.Contains("ADDINS_Dialog=0", File.ReadAllLines(FEnv.IniFile));
             deliverSent("Nach Quit");
-            Assert.Equal(before, File.ReadAllLines(export).Length);
+            Assert.Single(File.ReadAllLines(export));
         }
     }
 }

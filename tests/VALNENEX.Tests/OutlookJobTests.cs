@@ -194,6 +194,20 @@ namespace VALNENEX.Tests
         }
 
         [Fact]
+        public void ArchiveAttachments_TheSameAttachmentTwice_KeepsItsFileNameAndTitle()
+        {
+            FOutlook.Select(Deliver("Bilanz", FEnv.Doc("bilanz-2026.pdf", "PDF")));
+            var button = AddinEnv.Buttons(Load("ADDINS_Attachment_Betreff=1"), TBMDCommandType.ctMailArchiveAttachment, ADXRibbons.msrOutlookExplorer).First();
+            AddinEnv.Click(button, "BtArchive");
+            AddinEnv.Click(button, "BtArchive");
+            foreach (int n in new[] { 1, 2 })
+            {
+                Assert.Equal("bilanz-2026.pdf", Path.GetFileName(Value(Job(n), "D")));
+                Assert.Equal("bilanz-2026", Value(Job(n), "C"));
+            }
+        }
+
+        [Fact]
         public void InternCommands_Task_Ticket_NewAndAddTicket_Einsatz()
         {
             var mail = Deliver("Server down");

@@ -1357,8 +1357,7 @@ namespace VALNENEX.ComAddIns
 										if(BMDCSAddInsFunction.CheckMailItem(FParamObj, lMailItem, true)) 
 										{
 											lStep = 7;
-											bool isMailInSentFolder = BMDCSAddInsFunction.IsMailInSentFolder(FParamObj, lOutlookApp, lMailItem);
-											BMDCSAddInsFunction.StartArchiveDialog(FParamObj, lOutlookApp, lMailItem, isMailInSentFolder, true);
+											BMDCSAddInsFunction.StartArchiveDialog(FParamObj, lOutlookApp, lMailItem, false, true);
 										}
 									}
 								}

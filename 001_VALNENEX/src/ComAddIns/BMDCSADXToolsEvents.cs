@@ -1,5 +1,7 @@
-// Second part of BMDCSADXTools: wires the Outlook events (sent folders ItemAdd, NewMailEx, AutoDiscoverComplete),
-// removes them when Outlook quits, and reads the version of the Office host.
+/*
+ * Second part of BMDCSADXTools: wires the Outlook events (sent folders ItemAdd, NewMailEx, AutoDiscoverComplete),
+ * removes them when Outlook quits, and reads the version of the Office host.
+ */
 using System;
 using System.Collections.Generic;
 using System.Reflection;

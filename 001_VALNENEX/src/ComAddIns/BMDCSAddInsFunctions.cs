@@ -212,7 +212,7 @@ namespace VALNENEX.ComAddIns
 						if (AOnInspector)
 						{
 							i = 2;
-							if (lOutlookApp.ActiveInspector() != null)
+							if (AMailItem == null && lOutlookApp.ActiveInspector() != null)
 							{
 								i = 3;
 								Microsoft.Office.Interop.Outlook.Inspector lInspector = lOutlookApp.ActiveInspector() as Microsoft.Office.Interop.Outlook.Inspector;
@@ -1652,7 +1652,7 @@ namespace VALNENEX.ComAddIns
                                 {
                                     if (!AGlobal_ParamObj.ExistsInWhiteList(mailAdrText))
                                     {
-                                        isList = AGlobal_ParamObj.ExistsInBlackList(mailAdrText);
+                                        isList = isList && AGlobal_ParamObj.ExistsInBlackList(mailAdrText);
                                         mailAdrDlg.Add(mailAdrText);
                                     }
                                     else

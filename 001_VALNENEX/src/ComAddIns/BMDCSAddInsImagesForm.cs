@@ -1,5 +1,7 @@
-// The hidden form behind TBMDAddInsParamObj.AddInsImagesFRM: the image lists of the ribbon/menu buttons (blank
-// placeholders, the art is missing) and the window handle that sends the IPC messages; TBMDIcons indexes them.
+/*
+ * The hidden form behind TBMDAddInsParamObj.AddInsImagesFRM: the image lists of the ribbon/menu buttons (blank
+ * placeholders, the art is missing) and the window handle that sends the IPC messages; TBMDIcons indexes them.
+ */
 using System.Drawing;
 using System.Windows.Forms;
 

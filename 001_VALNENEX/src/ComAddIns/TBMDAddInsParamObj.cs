@@ -1,5 +1,7 @@
-// TBMDAddInsParamObj: the settings of the ComAddIns (VALNENEXClient.ini, KEY=value), the log, the file helpers,
-// the mail helpers, the dialog lists, the send list and the mail rules (plain text files in the user directory).
+/*
+ * TBMDAddInsParamObj: the settings of the ComAddIns (VALNENEXClient.ini, KEY=value), the log, the file helpers,
+ * the mail helpers, the dialog lists, the send list and the mail rules (plain text files in the user directory).
+ */
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -452,12 +454,10 @@ namespace VALNENEX.ComAddIns
 			string lFileName = "";
 			try
 			{
-				string lPath = AForArchive ? VALNENEXBasicTools.GetNTCSTmpPath() : Path.Combine(VALNENEXBasicTools.GetNTCSTmpPath(), "View");
+				string lPath = Path.Combine(VALNENEXBasicTools.GetNTCSTmpPath(), AForArchive ? VALNENEXBasicTools.GetBMDGUID() : "View");
 				VALNENEXFileTools.ForceDirectories(lPath);
 				lFileName = Path.Combine(lPath, AAttachment.FileName);
-				if (AForArchive)
-					lFileName = VALNENEXFileTools.GetNewFileName(lFileName);
-				else
+				if (!AForArchive)
 					VALNENEXFileTools.DeleteFile(lFileName);
 				AAttachment.SaveAsFile(lFileName);
 				return lFileName;

@@ -68,7 +68,8 @@ namespace Microsoft.Office.Interop.Outlook
 
 		/// <summary>
 		/// Host: a mail arrives in AFolder (default: the Inbox): received, Sent = true, UnRead = true, with a new EntryID.
-		/// AFrom/ATo/ACc are "Name &lt;address&gt;" lists separated by ';'. Raises the folder's ItemAdd, then NewMailEx.
+		/// AFrom/ATo/ACc are "Name &lt;address&gt;" lists separated by ';'. Raises the folder's ItemAdd, then NewMailEx
+		/// when the folder is the Inbox or below it (received mail).
 		/// </summary>
 		public MailItem DeliverMail(string AFrom, string ATo, string ACc, string ASubject, string ABody, string AHtmlBody = null,
 			DateTime? AReceived = null, MAPIFolder AFolder = null, params string[] AAttachmentFiles)
@@ -97,8 +98,9 @@ namespace Microsoft.Office.Interop.Outlook
 			AMail.UnRead = true;
 			if (AMail.FReceived.Year == 4501) AMail.FReceived = DateTime.Now;
 			if (AMail.FReceivedBy == null) AMail.FReceivedBy = UserName;
-			((OlFolder)(AFolder ?? FSession.GetDefaultFolder(OlDefaultFolders.olFolderInbox))).AddItem(AMail);
-			if (FNewMailEx != null) FNewMailEx(AMail.EntryID);
+			OlFolder lFolder = (OlFolder)(AFolder ?? FSession.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
+			lFolder.AddItem(AMail);
+			if (FNewMailEx != null && lFolder.InInbox) FNewMailEx(AMail.EntryID);
 			return AMail;
 		}
 
@@ -169,7 +171,6 @@ namespace Microsoft.Office.Interop.Outlook
 		internal static string NewID() { return Guid.NewGuid().ToString("N").ToUpperInvariant(); }
 
 		Application Explorers.Application { get { return this; } }
-		int Inspectors.Count { get { return FInspectors.Count; } }
 
 		ApplicationEvents_11_ItemSendEventHandler FItemSend;
 		ApplicationEvents_11_NewMailExEventHandler FNewMailEx;
@@ -222,8 +223,6 @@ namespace Microsoft.Office.Interop.Outlook
 				|| string.Equals(e.FSmtp, AText, StringComparison.OrdinalIgnoreCase));
 		}
 
-		int Stores.Count { get { return FStores.Count; } }
-		Store Stores.this[object Index] { get { return FStores[Convert.ToInt32(Index) - 1]; } }
 		IEnumerator IEnumerable.GetEnumerator() { return FStores.ToArray().GetEnumerator(); }
 		int AddressLists.Count { get { return 1; } }
 		AddressList AddressLists.this[object Index] { get { if (Convert.ToInt32(Index) != 1) throw new IndexOutOfRangeException(); return FGal; } }

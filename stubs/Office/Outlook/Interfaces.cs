@@ -9,7 +9,7 @@ namespace Microsoft.Office.Interop.Outlook
 	public enum OlSaveAsType { olRTF = 1, olMSG = 3 }
 	public enum OlInspectorClose { olSave = 0, olDiscard = 1 }
 	public enum OlUserPropertyType { olText = 1 }
-	public enum OlExchangeStoreType { olPrimaryExchangeMailbox = 0, olNotExchange = 3, olAdditionalExchangeMailbox = 4 }
+	public enum OlExchangeStoreType { olPrimaryExchangeMailbox = 0, olNotExchange = 3 }
 
 	public delegate void ApplicationEvents_11_ItemSendEventHandler(object Item, ref bool Cancel);
 	public delegate void ApplicationEvents_11_NewMailExEventHandler(string EntryIDCollection);
@@ -24,12 +24,9 @@ namespace Microsoft.Office.Interop.Outlook
 		NameSpace Session { get; }
 		Explorers Explorers { get; }
 		Inspectors Inspectors { get; }
-		string Version { get; }
 		NameSpace GetNamespace(string Type);
 		Explorer ActiveExplorer();
 		Inspector ActiveInspector();
-		object CreateItem(OlItemType ItemType);
-		void Quit();
 	}
 
 	public interface ApplicationEvents_11_Event
@@ -87,10 +84,7 @@ namespace Microsoft.Office.Interop.Outlook
 		event InspectorsEvents_NewInspectorEventHandler NewInspector;
 	}
 
-	public interface Inspectors : InspectorsEvents_Event
-	{
-		int Count { get; }
-	}
+	public interface Inspectors : InspectorsEvents_Event { }
 
 	public interface _Inspector
 	{
@@ -108,16 +102,11 @@ namespace Microsoft.Office.Interop.Outlook
 	public interface Store
 	{
 		string DisplayName { get; }
-		string StoreID { get; }
 		OlExchangeStoreType ExchangeStoreType { get; }
 		MAPIFolder GetRootFolder();
 	}
 
-	public interface Stores : IEnumerable
-	{
-		int Count { get; }
-		Store this[object Index] { get; }
-	}
+	public interface Stores : IEnumerable { }
 
 	public interface MAPIFolder
 	{
@@ -135,8 +124,6 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public interface Folders : IEnumerable
 	{
-		int Count { get; }
-		MAPIFolder this[object Index] { get; }
 		MAPIFolder Add(string Name, object Type = null);
 		MAPIFolder GetFirst();
 		MAPIFolder GetNext();
@@ -145,7 +132,6 @@ namespace Microsoft.Office.Interop.Outlook
 	public interface _Items : IEnumerable
 	{
 		int Count { get; }
-		object this[object Index] { get; }
 		object Find(string Filter);
 		object FindNext();
 	}

@@ -66,6 +66,17 @@ namespace Microsoft.Office.Interop.Outlook
 
 		internal OlFolder DeletedItems { get { return FStore.FDefault[OlDefaultFolders.olFolderDeletedItems]; } }
 
+		/// <summary>The store's Inbox or a folder below it.</summary>
+		internal bool InInbox
+		{
+			get
+			{
+				for (OlFolder f = this; f != null; f = f.FParent as OlFolder)
+					if (f == FStore.FDefault[OlDefaultFolders.olFolderInbox]) return true;
+				return false;
+			}
+		}
+
 		internal void AddItem(OlMail AMail)
 		{
 			if (AMail.FFolder != null) AMail.FFolder.FItems.FList.Remove(AMail);
@@ -115,17 +126,6 @@ namespace Microsoft.Office.Interop.Outlook
 			return AddFolder(Name, lItemType);
 		}
 
-		public int Count { get { return FList.Count; } }
-		public MAPIFolder this[object Index]
-		{
-			get
-			{
-				if (Index is int) return FList[(int)Index - 1];
-				OlFolder lFolder = FList.Find(f => string.Equals(f.Name, Convert.ToString(Index), StringComparison.OrdinalIgnoreCase));
-				if (lFolder == null) throw new ArgumentException("No folder named '" + Index + "'.");
-				return lFolder;
-			}
-		}
 		public MAPIFolder GetFirst() { FNext = 0; return GetNext(); }
 		public MAPIFolder GetNext() { return FNext < FList.Count ? FList[FNext++] : null; }
 		public IEnumerator GetEnumerator() { return FList.ToArray().GetEnumerator(); }
@@ -140,7 +140,6 @@ namespace Microsoft.Office.Interop.Outlook
 		ItemsEvents_ItemAddEventHandler FItemAdd;
 
 		public int Count { get { return FList.Count; } }
-		public object this[object Index] { get { return FList[Convert.ToInt32(Index) - 1]; } }
 		public IEnumerator GetEnumerator() { return FList.ToArray().GetEnumerator(); }
 
 		public object Find(string Filter)
