@@ -467,8 +467,16 @@ namespace OfficeHost
 
 		static void Shot(string AFile, string AIndent)
 		{
-			using (Process lShot = Process.Start("import", "-window root \"" + AFile + "\"")) lShot.WaitForExit();
-			Console.WriteLine(AIndent + "screenshot " + AFile);
+			try
+			{
+				using (Process lShot = Process.Start("import", "-window root \"" + AFile + "\""))
+				{
+					lShot.WaitForExit();
+					if (lShot.ExitCode != 0) throw new Exception("exited with " + lShot.ExitCode);
+				}
+				Console.WriteLine(AIndent + "screenshot " + AFile);
+			}
+			catch (Exception ex) { Console.WriteLine(AIndent + "screenshot " + AFile + " failed: import: " + ex.Message); }
 		}
 
 		static void Pump(int AMilliseconds)
