@@ -58,11 +58,17 @@ namespace ArchiveHost
 			string lJournal = Environment.GetEnvironmentVariable("ARCHIVEHOST_JOURNAL");
 			if (string.IsNullOrEmpty(lJournal))
 				lJournal = Path.Combine(Environment.CurrentDirectory, "archive-journal.txt");
-			// archive jobs may run side by side: wait while another one writes the journal
+			// archive jobs may run side by side: one at a time locks the journal's first byte and writes at its end
+			byte[] lBytes = new UTF8Encoding(false).GetBytes(string.Join(Environment.NewLine, lJob.ToArray()) + Environment.NewLine);
 			for (int i = 0; ; i++)
 				try
 				{
-					File.AppendAllText(lJournal, string.Join(Environment.NewLine, lJob.ToArray()) + Environment.NewLine, new UTF8Encoding(false));
+					using (FileStream lStream = new FileStream(lJournal, FileMode.Append, FileAccess.Write))
+					{
+						lStream.Lock(0, 1);
+						lStream.Seek(0, SeekOrigin.End);
+						lStream.Write(lBytes, 0, lBytes.Length);
+					}
 					break;
 				}
 				catch (IOException) when (i < 100)
