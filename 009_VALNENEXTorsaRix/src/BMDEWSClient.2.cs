@@ -314,7 +314,7 @@ namespace VALNENEX.TorsaRix {
                         } catch (ServiceResponseException SE) {
                             lDate = AOriginalStart.Date.AddDays(-1);
                             
-                            if (SE.ErrorCode == ServiceError.ErrorCalendarOccurrenceIndexIsOutOfRecurrenceRange) {
+                            if (SE.ErrorCode != ServiceError.ErrorCalendarOccurrenceIsDeletedFromRecurrence) {
                                 break;
                             }
                         }
