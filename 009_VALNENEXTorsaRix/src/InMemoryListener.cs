@@ -13,8 +13,8 @@ namespace VALNENEX.TorsaRix {
             set { this.FLogText = value; }
         }
 
-        public void Trace(string traceType, string traceMessage) {
-            this.WriteLine(traceType + ": " + traceMessage);
+        public void Trace(string ATraceType, string ATraceMessage) {
+            this.WriteLine(ATraceType + ": " + ATraceMessage);
         }
 
         public void WriteLine(string AText) {

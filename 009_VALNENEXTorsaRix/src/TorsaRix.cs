@@ -538,7 +538,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.GetContactListNext(AContactObj))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("GetContactListNext", result);
+					FEWSClient.WriteDebugInfoToLogFile("GetContactListNext", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_CONTACT_LIST_NEXT; }
@@ -560,7 +560,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.GetMail(AUserObj, AMailObj))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("GetMail", result);
+					FEWSClient.WriteDebugInfoToLogFile("GetMail", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL; }
@@ -577,7 +577,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.GetMailList(AUserObj, AStartDate, ACount))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("GetMailList", result);
+					FEWSClient.WriteDebugInfoToLogFile("GetMailList", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL_LIST; }
@@ -594,7 +594,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.GetMailListNext(AMailObj))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("GetMailListNext", result);
+					FEWSClient.WriteDebugInfoToLogFile("GetMailListNext", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL_LIST_NEXT; }
@@ -611,7 +611,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.GetAttachmentListNext(AAttachmentObj))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("GetAttachmentListNext", result);
+					FEWSClient.WriteDebugInfoToLogFile("GetAttachmentListNext", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_ATTACHMENT_LIST_NEXT; }
@@ -628,7 +628,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.AddAttachment(AAttachmentObj, AIsFirstItem))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("AddAttachment", result);
+					FEWSClient.WriteDebugInfoToLogFile("AddAttachment", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_ATTACHMENT_LIST_NEXT; }
@@ -645,7 +645,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.UpdateMailReplyFlag(AUserObj, AMailObj))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("UpdateMailReplyFlag", result);
+					FEWSClient.WriteDebugInfoToLogFile("UpdateMailReplyFlag", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_UPDATE_MAIL_REPLY_FLAG; }
@@ -662,7 +662,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.SaveAttachmentToFile(AUserObj, AMailObj))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("SaveAttachmentToFile", result);
+					FEWSClient.WriteDebugInfoToLogFile("SaveAttachmentToFile", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_SAVE_ATTACHMENT; }
@@ -686,7 +686,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.SubscribeEvent(AUserObj, AEventServer, AEventPort, (TBMDMergeData)AData, AStatusFrequency, ref ASubscribeID))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("SubscribeEvent", result);
+					FEWSClient.WriteDebugInfoToLogFile("SubscribeEvent", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_SUBSCRIBE; }
@@ -708,7 +708,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.GetOOFSettings(AUserObj, AOOFObj))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("GetOOFSettings", result);
+					FEWSClient.WriteDebugInfoToLogFile("GetOOFSettings", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_OOF_SETTINGS; }
@@ -725,7 +725,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.SetOOFSettings(AUserObj, AOOFObj))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("SetOOFSettings", result);
+					FEWSClient.WriteDebugInfoToLogFile("SetOOFSettings", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_SET_OOF_SETTINGS; }
@@ -747,7 +747,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.CheckUserFolderName(AUserObj, (TBMDMergeData)AFolderType))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("CheckUserFolderName", result);
+					FEWSClient.WriteDebugInfoToLogFile("CheckUserFolderName", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.CHECK_USER_FOLDER_NAME; }
@@ -763,7 +763,7 @@ namespace VALNENEX.TorsaRix
 				{
 					if (!FEWSClient.GetMailListFromFolder(AUserObj, AFolder, AStartDate, ref AMailList))
 					{ result = FEWSClient.SyncLastError(); }
-				FEWSClient.WriteDebugInfoToLogFile("GetMailListFromFolder", result);
+					FEWSClient.WriteDebugInfoToLogFile("GetMailListFromFolder", result);
 				}
 			}
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL_LIST_FROM_FOLDER; }
@@ -781,7 +781,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.GetMailParamFromFolderByEntryID(AUserObj, AFolder, AMailID, ref AParamList))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("GetMailParamFromFolderByID", result);
+					FEWSClient.WriteDebugInfoToLogFile("GetMailParamFromFolderByID", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_GET_MAIL_PARAM_FROM_FOLDER_BY_ID; }
@@ -798,7 +798,7 @@ namespace VALNENEX.TorsaRix
 					if (!FEWSClient.ChangeMailSubject(AUserObj, AFolder, AMailID, ANewSubject))
 					{ result = FEWSClient.SyncLastError(); }
 
-				FEWSClient.WriteDebugInfoToLogFile("ChangeMailSubject", result);
+					FEWSClient.WriteDebugInfoToLogFile("ChangeMailSubject", result);
 				}
       }
 			catch	{ result = (int) TBMDEWSErrors.USER_EWS_CHANGE_MAIL_SUBJECT; }

@@ -599,7 +599,7 @@ namespace OfficeHost
 		static void Compose(string AText)
 		{
 			string[] lParts = (AText + "||").Split('|').Select(p => p.Trim()).ToArray();
-			Outlook._MailItem lMail = (Outlook._MailItem)OL().CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
+			Outlook._MailItem lMail = (Outlook._MailItem)OL().CreateItem(Outlook.OlItemType.olMailItem);
 			lMail.To = lParts[0];
 			lMail.Subject = lParts[1];
 			lMail.Body = lParts[2].Replace("\\n", "\n");
@@ -623,7 +623,7 @@ namespace OfficeHost
 			{
 				lStream.Seek(FJournalPos, SeekOrigin.Begin);
 				foreach (string lLine in new StreamReader(lStream).ReadToEnd().TrimEnd().Split('\n')) Console.WriteLine("| " + lLine.TrimEnd('\r'));
-				FJournalPos = lStream.Length;
+				FJournalPos = lStream.Position;
 			}
 		}
 	}

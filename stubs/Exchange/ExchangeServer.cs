@@ -37,9 +37,9 @@ namespace Microsoft.Exchange.WebServices.Data
     static readonly Dictionary<string, SrvItem> FItems = new Dictionary<string, SrvItem>();
     static SrvFolder FPublicRoot;
     static Guid FDeploymentId;
-    static readonly ExtendedPropertyDefinition EntryIdProp = new ExtendedPropertyDefinition(0x0FFF, MapiPropertyType.Binary);
-    static readonly ExtendedPropertyDefinition TitleProp = new ExtendedPropertyDefinition(0x3A45, MapiPropertyType.String);
-    static readonly ExtendedPropertyDefinition TaskCompleteProp = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Task, 0x811C, MapiPropertyType.Boolean);
+    static readonly ExtendedPropertyDefinition FEntryIdProp = new ExtendedPropertyDefinition(0x0FFF, MapiPropertyType.Binary);
+    static readonly ExtendedPropertyDefinition FTitleProp = new ExtendedPropertyDefinition(0x3A45, MapiPropertyType.String);
+    static readonly ExtendedPropertyDefinition FTaskCompleteProp = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Task, 0x811C, MapiPropertyType.Boolean);
 
     static ExchangeServer() { Reset(); }
 
@@ -195,7 +195,7 @@ namespace Microsoft.Exchange.WebServices.Data
       AItem.Id = new ItemId(NewId("AAMkAG")) { ChangeKey = NewId("CQAAAB") };
       AItem.DateTimeCreated = AItem.LastModifiedTime = lNow;
       if (AItem.DateTimeReceived == DateTime.MinValue) AItem.DateTimeReceived = lNow;
-      AItem.FExtended[EntryIdProp] = new byte[4].Concat(Guid.NewGuid().ToByteArray()).Concat(Guid.NewGuid().ToByteArray()).ToArray();
+      AItem.FExtended[FEntryIdProp] = new byte[4].Concat(Guid.NewGuid().ToByteArray()).Concat(Guid.NewGuid().ToByteArray()).ToArray();
       Derive(AItem, AOwner);
       FItems[AItem.Id.UniqueId] = new SrvItem { Folder = AFolder, Data = DeepCopy(AItem) };
       AFolder.Items.Add(AItem.Id.UniqueId);
@@ -219,14 +219,14 @@ namespace Microsoft.Exchange.WebServices.Data
       Task lTask = AItem as Task;
       if (lTask != null)
       {
-        lTask.FExtended[TaskCompleteProp] = lTask.Status == TaskStatus.Completed;
+        lTask.FExtended[FTaskCompleteProp] = lTask.Status == TaskStatus.Completed;
         lTask.CompleteDate = lTask.Status != TaskStatus.Completed ? (DateTime?)null : lTask.CompleteDate ?? DateTime.Now;
       }
       Contact lContact = AItem as Contact;
       if (lContact != null)
       {
         object lTitle;
-        lContact.FExtended.TryGetValue(TitleProp, out lTitle);
+        lContact.FExtended.TryGetValue(FTitleProp, out lTitle);
         lContact.CompleteName = new CompleteName { Title = (string)lTitle, FullName = string.Join(" ", new[] { (string)lTitle,
           lContact.GivenName, lContact.MiddleName, lContact.Surname, lContact.Generation }.Where(s => !string.IsNullOrEmpty(s))) };
         if (lContact.FileAsMapping == FileAsMapping.LastCommaFirst)
@@ -392,14 +392,13 @@ namespace Microsoft.Exchange.WebServices.Data
     {
       SrvItem lItem = FItems.Values.FirstOrDefault(i =>
       {
-        byte[] lEntryId = (byte[])i.Data.FExtended[EntryIdProp];
+        byte[] lEntryId = (byte[])i.Data.FExtended[FEntryIdProp];
         return BitConverter.ToString(lEntryId).Replace("-", "") == AEntryId || Convert.ToBase64String(lEntryId) == AEntryId;
       });
       if (lItem == null) throw new ServiceResponseException(ServiceError.ErrorItemNotFound, "The specified object was not found in the store.");
       return lItem.Data.Id.UniqueId;
     }
 
-    /// <summary>Answers GetUserSettings for the domains of the server's mailboxes.</summary>
     static readonly byte[] FCertificate = ReadCertificate();
     static byte[] ReadCertificate()
     {
@@ -407,6 +406,7 @@ namespace Microsoft.Exchange.WebServices.Data
       using (MemoryStream lCopy = new MemoryStream()) { lStream.CopyTo(lCopy); return lCopy.ToArray(); }
     }
 
+    /// <summary>Answers GetUserSettings for the domains of the server's mailboxes.</summary>
     internal static GetUserSettingsResponse Autodiscover(AutodiscoverService AService, string ASmtp, UserSettingName[] ANames)
     {
       lock (FMailboxes)

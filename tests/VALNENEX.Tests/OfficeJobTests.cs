@@ -18,9 +18,9 @@ namespace VALNENEX.Tests
         readonly AddinEnv FEnv = new AddinEnv();
         public void Dispose() { FEnv.Dispose(); }
 
-        static ADXRibbonClickItem Archive(ADXAddinModule AModule, string ADB = null)
+        static ADXRibbonClickItem Archive(ADXAddinModule AModule)
         {
-            return AddinEnv.Buttons(AModule, TBMDCommandType.ctDefault, 0, ADB).First();
+            return AddinEnv.Buttons(AModule, TBMDCommandType.ctDefault).First();
         }
 
         // regasm calls the module's own [ComRegisterFunction] / [ComUnregisterFunction] method with the module's type

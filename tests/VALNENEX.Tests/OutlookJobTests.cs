@@ -29,9 +29,9 @@ namespace VALNENEX.Tests
             return AddinEnv.Load<Dalrinex.BMDCSOutlookAddInsModule>(FOutlook);
         }
 
-        static string Click(ADXAddinModule AModule, TBMDCommandType ACommand, ADXRibbons ARibbons, string AAnswer = null)
+        static string Click(ADXAddinModule AModule, TBMDCommandType ACommand, ADXRibbons ARibbons)
         {
-            return AddinEnv.Click(AddinEnv.Buttons(AModule, ACommand, ARibbons).First(), AAnswer);
+            return AddinEnv.Click(AddinEnv.Buttons(AModule, ACommand, ARibbons).First());
         }
 
         static string Status(MailItem AMail)

@@ -255,7 +255,6 @@ namespace Microsoft.Office.Interop.Outlook
 		public int Height { get; set; }
 		int Selection.Count { get { return FSelection.Count; } }
 		object Selection.this[object Index] { get { return FSelection[Convert.ToInt32(Index) - 1]; } }
-		IEnumerator IEnumerable.GetEnumerator() { return FSelection.ToArray().GetEnumerator(); }
 	}
 
 	/// <summary>A read or compose window on one item. Close raises the inspector's Close event, then removes it.</summary>

@@ -73,7 +73,7 @@ namespace Microsoft.Office.Interop.Outlook
 		int Height { get; set; }
 	}
 
-	public interface Selection : IEnumerable
+	public interface Selection
 	{
 		int Count { get; }
 		object this[object Index] { get; }
@@ -119,8 +119,6 @@ namespace Microsoft.Office.Interop.Outlook
 		Items Items { get; }
 		int UnReadItemCount { get; }
 	}
-
-	public interface Folder : MAPIFolder { }
 
 	public interface Folders : IEnumerable
 	{
@@ -172,7 +170,7 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public interface MailItem : _MailItem { }
 
-	public interface Recipients : IEnumerable
+	public interface Recipients
 	{
 		int Count { get; }
 		Recipient this[object Index] { get; }
@@ -229,7 +227,7 @@ namespace Microsoft.Office.Interop.Outlook
 		object Value { get; set; }
 	}
 
-	public interface Attachments : IEnumerable
+	public interface Attachments
 	{
 		int Count { get; }
 		Attachment this[object Index] { get; }

@@ -156,7 +156,6 @@ namespace Microsoft.Office.Interop.Outlook
 			FApp.CloseInspectorsOf(this, OlInspectorClose.olDiscard);
 		}
 
-
 		internal OlAttachment AddAttachment(string AFileName, byte[] AData)
 		{
 			OlAttachment lAttachment = new OlAttachment(this, AFileName, AData);
@@ -173,7 +172,6 @@ namespace Microsoft.Office.Interop.Outlook
 		List<OlRecipient> All { get { List<OlRecipient> l = new List<OlRecipient>(FMail.FRecipients[0]); l.AddRange(FMail.FRecipients[1]); l.AddRange(FMail.FRecipients[2]); return l; } }
 		public int Count { get { return All.Count; } }
 		public Recipient this[object Index] { get { return All[Convert.ToInt32(Index) - 1]; } }
-		public IEnumerator GetEnumerator() { return All.ToArray().GetEnumerator(); }
 	}
 
 	internal class OlUserProperties : UserProperties
@@ -201,7 +199,6 @@ namespace Microsoft.Office.Interop.Outlook
 		public OlAttachments(OlMail AMail) { FMail = AMail; }
 		public int Count { get { return FMail.FAttachments.Count; } }
 		public Attachment this[object Index] { get { return FMail.FAttachments[Convert.ToInt32(Index) - 1]; } }
-		public IEnumerator GetEnumerator() { return FMail.FAttachments.ToArray().GetEnumerator(); }
 		public Attachment Add(object Source, object Type = null, object Position = null, object DisplayName = null)
 		{
 			string lFile = (string)Source;
@@ -244,7 +241,7 @@ namespace Microsoft.Office.Interop.Outlook
 		public bool Resolve()
 		{
 			if (FEntry != null) return true;
-			FEntry = FSession.Lookup(FAddress ?? Name) ?? (FAddress != null ? null : FSession.Lookup(Name));
+			FEntry = FSession.Lookup(FAddress ?? Name);
 			if (FEntry == null && (FAddress ?? Name).Contains("@")) FEntry = new OlAddressEntry(Name, FAddress ?? Name, null);
 			return FEntry != null;
 		}

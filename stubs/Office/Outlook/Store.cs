@@ -37,7 +37,7 @@ namespace Microsoft.Office.Interop.Outlook
 		public MAPIFolder GetRootFolder() { return FRoot; }
 	}
 
-	internal class OlFolder : Folder
+	internal class OlFolder : MAPIFolder
 	{
 		internal readonly OlStore FStore;
 		readonly object FParent;
