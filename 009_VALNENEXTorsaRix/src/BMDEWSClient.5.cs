@@ -190,19 +190,24 @@ namespace VALNENEX.TorsaRix
 				ExtendedPropertyDefinition lEntryID = new ExtendedPropertyDefinition(4095, MapiPropertyType.Binary);
 				lProps.Add(lEntryID);
 				lView.PropertySet = lProps;
-				FindItemsResults<Item> lItemsResults = AService.FindItems(AFolderID, lSearchFilterCollection, lView);
-				SetServerVersion(AService);
-				foreach (Item lItem in lItemsResults.Items)
+				FindItemsResults<Item> lItemsResults;
+				do
 				{
-					if (AMailList == String.Empty)
+					lItemsResults = AService.FindItems(AFolderID, lSearchFilterCollection, lView);
+					SetServerVersion(AService);
+					foreach (Item lItem in lItemsResults.Items)
 					{
-						AMailList = lItem.Id.UniqueId;
+						if (AMailList == String.Empty)
+						{
+							AMailList = lItem.Id.UniqueId;
+						}
+						else
+						{
+							AMailList = AMailList + "\r\n" + lItem.Id.UniqueId;
+						}
 					}
-					else
-					{
-						AMailList = AMailList + "\r\n" + lItem.Id.UniqueId;
-					}
-				}
+					lView.Offset += lItemsResults.Items.Count;
+				} while (lItemsResults.MoreAvailable);
 				return true;
 			}
 			catch (Exception ex)
@@ -622,7 +627,7 @@ namespace VALNENEX.TorsaRix
 			catch (Exception ex)
 			{
 				SetSyncError(570, ex.Message + "\r\n" + ex.StackTrace);
-				lFolderID = GetDefaultFolderID(AFolderType);
+				lFolderID = AIniWithNull ? null : (FolderId)GetDefaultFolderID(AFolderType);
 			}
 			return lFolderID;
 		}

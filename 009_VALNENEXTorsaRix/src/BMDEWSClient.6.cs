@@ -407,20 +407,25 @@ namespace VALNENEX.TorsaRix {
                     PropertySet intpropSet = new PropertySet(BasePropertySet.IdOnly, intsourceExtendedPropertyDefinition);
                     SearchFilter.SearchFilterCollection intsearchFilterCollection = new SearchFilter.SearchFilterCollection(LogicalOperator.And);
                     intsearchFilterCollection.Add(new SearchFilter.IsEqualTo(intsourceExtendedPropertyDefinition, AMailEntryID));
-                    // A page size of int.MaxValue asks for all items in one request, so the scan
-                    // cost grows with the folder size.
+                    // The server returns at most its find limit per request, so the folder is
+                    // read page by page until no more items are available.
                     ItemView intiView = new ItemView(0x7fffffff);
                     intiView.PropertySet = intpropSet;
-                    foreach (Item intItem in AFolder.FindItems(intiView)) {
-                        if (intItem != null) {
-                            object intValue = null;
-                            intItem.TryGetProperty(intsourceExtendedPropertyDefinition, out intValue);
-                            string intMailID = TBMDSyncTypes.ByteArrayToString((byte[])intValue);
-                            if (intMailID == AMailEntryID) {
-                                return intItem.Id.UniqueId;
+                    FindItemsResults<Item> intResults;
+                    do {
+                        intResults = AFolder.FindItems(intiView);
+                        foreach (Item intItem in intResults) {
+                            if (intItem != null) {
+                                object intValue = null;
+                                intItem.TryGetProperty(intsourceExtendedPropertyDefinition, out intValue);
+                                string intMailID = TBMDSyncTypes.ByteArrayToString((byte[])intValue);
+                                if (intMailID == AMailEntryID) {
+                                    return intItem.Id.UniqueId;
+                                }
                             }
                         }
-                    }
+                        intiView.Offset += intResults.Items.Count;
+                    } while (intResults.MoreAvailable);
 
                     this.SetSyncError(0xa9, "Cannot find Mail by ID (" + AMailEntryID + ")");
                 }

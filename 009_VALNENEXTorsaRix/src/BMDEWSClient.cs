@@ -505,7 +505,7 @@ namespace VALNENEX.TorsaRix
                     WebClientUrlCollection webClientUrlCollection = (WebClientUrlCollection)setting.Value;
                     foreach (WebClientUrl webClientUrl in webClientUrlCollection.Urls)
                     {
-                      resultValue =
+                      resultValue +=
                           string.Format("\r\n    Url: {0} - Authentication: {1}\r\n",
                               webClientUrl.Url,
                               webClientUrl.AuthenticationMethods);
@@ -518,7 +518,7 @@ namespace VALNENEX.TorsaRix
                     ProtocolConnectionCollection protocolConnectionCollection = (ProtocolConnectionCollection)setting.Value;
                     foreach (ProtocolConnection protocolConnection in protocolConnectionCollection.Connections)
                     {
-                      resultValue =
+                      resultValue +=
                           string.Format("\r\n    Hostname: {0} - Port: {1} - EncryptionMethod: {2}\r\n",
                               protocolConnection.Hostname,
                               protocolConnection.Port,

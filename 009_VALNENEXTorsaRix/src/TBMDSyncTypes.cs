@@ -671,9 +671,16 @@ namespace VALNENEX.TorsaRix
                  return 0;
              }
          }
+         private static long FLastBMDGUID;
+         private static readonly object FBMDGUIDLock = new object();
          public static String GetBMDGUID()
          {
-             return DateTime.Now.Ticks.ToString();
+             // Calls within one clock tick still get distinct values.
+             lock (FBMDGUIDLock)
+             {
+                 FLastBMDGUID = Math.Max(DateTime.Now.Ticks, FLastBMDGUID + 1);
+                 return FLastBMDGUID.ToString();
+             }
          }
          public static String GetTempPath()
          {

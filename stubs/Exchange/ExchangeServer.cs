@@ -29,6 +29,8 @@ namespace Microsoft.Exchange.WebServices.Data
     public static string EwsUrl = "https://mail.example.com/EWS/Exchange.asmx";
     /// <summary>Version the server reports (ServerInfo, CasVersion).</summary>
     const int MajorVersion = 15, MinorVersion = 1, MajorBuild = 2507, MinorBuild = 6;
+    /// <summary>The most items or folders one find request returns, as the server's throttling policy sets it.</summary>
+    internal const int FindCountLimit = 1000;
     public static string VersionString = "V2017_07_11";
     public static readonly List<ExchangeSubscription> Subscriptions = new List<ExchangeSubscription>();
 
@@ -385,7 +387,10 @@ namespace Microsoft.Exchange.WebServices.Data
 
     internal static FindItemsResults<Item> FindItems(ExchangeService AService, SrvFolder AFolder, SearchFilter AFilter, ViewBase AView)
     {
-      return new FindItemsResults<Item>(AView.Page(FolderItems(AService, AFolder).Where(i => AFilter == null || AFilter.Matches(i))));
+      List<Item> lFound = FolderItems(AService, AFolder).Where(i => AFilter == null || AFilter.Matches(i)).ToList();
+      FindItemsResults<Item> lResults = new FindItemsResults<Item>(AView.Page(lFound));
+      lResults.MoreAvailable = AView.Offset + lResults.Items.Count < lFound.Count;
+      return lResults;
     }
 
     internal static string FindByEntryId(string AEntryId)

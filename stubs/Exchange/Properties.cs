@@ -131,7 +131,8 @@ namespace Microsoft.Exchange.WebServices.Data
     protected ViewBase(int APageSize) { PageSize = APageSize; }
     public PropertySet PropertySet { get; set; }
     public int PageSize { get; private set; }
-    internal IEnumerable<T> Page<T>(IEnumerable<T> AAll) { return AAll.Take(PageSize); }
+    public int Offset { get; set; }
+    internal IEnumerable<T> Page<T>(IEnumerable<T> AAll) { return AAll.Skip(Offset).Take(Math.Min(PageSize, ExchangeServer.FindCountLimit)); }
   }
 
   public class ItemView : ViewBase { public ItemView(int APageSize) : base(APageSize) { } }
@@ -141,6 +142,7 @@ namespace Microsoft.Exchange.WebServices.Data
   {
     internal FindItemsResults(IEnumerable<T> AItems) { Items = new Collection<T>(AItems.ToList()); }
     public Collection<T> Items { get; private set; }
+    public bool MoreAvailable { get; internal set; }
     public IEnumerator<T> GetEnumerator() { return Items.GetEnumerator(); }
     IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }

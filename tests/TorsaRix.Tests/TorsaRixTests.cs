@@ -120,6 +120,8 @@ namespace TorsaRix.Tests
       Assert.Equal(214, FPlugin.GetAppointment(FUser, FPlugin.CreateAppointmentObj(), 1));
       Assert.Equal(214, FPlugin.LastError());
       Assert.Contains("Cannot find Appointment", FPlugin.LastErrorText());
+      // ids taken within one clock tick (temp file names) still differ
+      Assert.Equal(1000, Enumerable.Range(0, 1000).Select(i => TBMDSyncTypes.GetBMDGUID()).Distinct().Count());
     }
 
     [Fact]
@@ -511,7 +513,9 @@ namespace TorsaRix.Tests
     public void PublicFolder_ListParamsChangeSubjectAndRegistryCache()
     {
       string lFolderId = ExchangeServer.AddPublicFolder("SUPPORT/Eingang");
-      ExchangeServer.DeliverMail("SUPPORT/Eingang", "kunde@firma.example", "support@example.com", "chef@example.com", "", "Alt", "alt", false, new DateTime(2026, 2, 1));
+      // more mails than the server returns in one find request
+      for (int i = 0; i < 1000; i++)
+        ExchangeServer.DeliverMail("SUPPORT/Eingang", "kunde@firma.example", "support@example.com", "chef@example.com", "", "Alt", "alt", false, new DateTime(2026, 2, 1));
       string lId = ExchangeServer.DeliverMail("SUPPORT/Eingang", "kunde@firma.example", "support@example.com", "chef@example.com", "",
         "Stoerung Drucker", "Der Drucker\r\ndruckt nicht.", false, new DateTime(2026, 3, 5, 10, 0, 0), WriteFile("plan.txt", "Plan"));
       string lList = "", lParams = "";
@@ -533,6 +537,8 @@ namespace TorsaRix.Tests
       Assert.StartsWith("TPR_TELPROTBETREFF=[Ticket 4711] Stoerung Drucker\r\n", lParams);
       Assert.EndsWith("TPR_TELPROTTEXT_SHORT=Der Drucker druckt nicht.", lParams);
 
+      Assert.Equal(0, FPlugin.GetMailListFromFolder(FUser, "Eingang", new DateTime(2026, 1, 1), ref lList));
+      Assert.Equal(1001, lList.Split(new[] { "\r\n" }, StringSplitOptions.None).Length);
       Assert.Equal(577, FPlugin.GetMailListFromFolder(FUser, "Unbekannt", new DateTime(2026, 3, 1), ref lList));
     }
 

@@ -13,10 +13,18 @@ namespace VALNENEX.Tools
     {
     }
 
+    private static long FLastBMDGUID;
+    private static readonly object FBMDGUIDLock = new object();
+
     public static string GetBMDGUID()
     {
-      string result                     = DateTime.Now.Ticks.ToString();
-      return result;
+      // Calls within one clock tick still get distinct values.
+      lock (FBMDGUIDLock)
+      {
+        FLastBMDGUID                    = Math.Max(DateTime.Now.Ticks, FLastBMDGUID + 1);
+        string result                   = FLastBMDGUID.ToString();
+        return result;
+      }
     }
 
     public static string GetTempPath()
