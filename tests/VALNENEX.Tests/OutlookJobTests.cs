@@ -111,6 +111,7 @@ namespace VALNENEX.Tests
             Assert.Contains("Es kann nur ein Mail archiviert werden!", Click(m, TBMDCommandType.ctDefault, ADXRibbons.msrOutlookExplorer));
 
             m = Load("ADDINS_Multiselect=1");
+            FOutlook.Select(a, new object(), b); // an item that is no mail (a meeting request) is left out
             Assert.Equal("", Click(m, TBMDCommandType.ctDefault, ADXRibbons.msrOutlookExplorer));
             string job = Job();
             Assert.Contains("  C=Erste\n", job);
@@ -275,14 +276,21 @@ namespace VALNENEX.Tests
         {
             DeliverScanAndLogMail();
             var m = Load("ADDINS_ShowLog=1");
+            bool enabled = false;
             string shown = AddinEnv.Click(AddinEnv.Buttons(m, TBMDCommandType.ctShowLog, ADXRibbons.msrOutlookExplorer).First(), null, f =>
             {
                 var list = FormWatch.Find<CheckedListBox>(f, c => true);
                 if (list == null) return false;
+                // the user unchecks the selected item, then selects another one
+                list.SelectedIndex = list.Items.IndexOf("belege.zip");
+                list.SetItemChecked(list.SelectedIndex, false);
                 list.SelectedIndex = list.Items.IndexOf("server.log");
-                FormWatch.Find<Button>(f, b => b.Name == "BtArchive").PerformClick();
+                Button archive = FormWatch.Find<Button>(f, b => b.Name == "BtArchive");
+                enabled = archive.Enabled;
+                archive.PerformClick();
                 return true;
             });
+            Assert.True(enabled);
             Assert.Contains("server.log", shown);
             Assert.Contains("belege.zip", shown);
             Assert.DoesNotContain("notiz.txt", shown);

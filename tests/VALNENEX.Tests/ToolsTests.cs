@@ -1,6 +1,7 @@
 // Tests of the VALNENEX.Tools rules that the archive jobs rest on.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using VALNENEX.Tools;
@@ -28,6 +29,19 @@ namespace VALNENEX.Tests
             Assert.Equal("", l.Values["X"]);
             Assert.Equal("MCS_DOKEDIT", l.ValueFromIndex[0]);
             Assert.Equal("NOKEY", l.ValueFromIndex[2]);
+            l.Add("URL=http://host/a?b=c");
+            Assert.Equal("http://host/a?b=c", l.Values["URL"]);
+            Assert.Equal("http://host/a?b=c", l.ValueFromIndex[3]);
+            l.Delete(3);
+
+            // objects: enumerated per list entry, and a cleared list takes the same string again
+            var o = new TBMDStringList();
+            o.Add("ohne");
+            o.AddObject("mit", 7);
+            Assert.Equal(new object[] { null, 7 }, o.Objects.Cast<object>().ToArray());
+            o.Clear();
+            o.AddObject("mit", 8);
+            Assert.Equal(8, o.Objects[0]);
 
             l.Delimiter = ';';
             Assert.Equal("FUNC=MCS_DOKEDIT;\"D=/tmp/a b.doc\";NOKEY", l.DelimitedText);
@@ -44,6 +58,12 @@ namespace VALNENEX.Tests
             Assert.Equal(4, r.Count());
             Assert.Equal("Ärger über €", r.Values["C"]);
             Assert.Throws<FileNotFoundException>(() => r.LoadFromFile(Path.Combine(FDir, "missing.ini")));
+        }
+
+        [Fact]
+        public void GetBMDGUID_DistinctWithinOneClockTick()
+        {
+            Assert.Equal(1000, Enumerable.Range(0, 1000).Select(i => VALNENEXBasicTools.GetBMDGUID()).Distinct().Count());
         }
 
         [Fact]
@@ -117,6 +137,16 @@ namespace VALNENEX.Tests
             Assert.Equal(Path.Combine(outDir, "a.txt"), unzipArgs[2]);
             Assert.Equal("Inhalt A", File.ReadAllText(Path.Combine(outDir, "a.txt")));
             Assert.Equal(new byte[] { 0, 1, 2, 255 }, File.ReadAllBytes(Path.Combine(outDir, "b.bin")));
+
+            // entries in a folder, with the folder's own entry
+            using (var zs = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(zip)))
+            {
+                zs.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("belege/"));
+                zs.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("belege/c.txt"));
+                zs.Write(new byte[] { 67 }, 0, 1);
+            }
+            Assert.True((bool)t.GetMethod("UnZipFileToPath").Invoke(z, unzipArgs), (string)unzipArgs[3]);
+            Assert.Equal("C", File.ReadAllText(Path.Combine(outDir, "belege", "c.txt")));
         }
     }
 }

@@ -366,7 +366,7 @@ namespace VALNENEX.ComAddIns
 					if( ((long)AControl.Ribbons & (long)ADXRibbons.msrOutlookExplorer) != 0 && FParamObj.ADDINS_Dialog) 
 					{
 						if(!this.AddArchivButton(AControl, ACollection, GetCaption(TBMDCommandType.ctMailArchiveOpenDialog), GetHint(TBMDCommandType.ctMailArchiveOpenDialog, true), 
-														GetRibbonHintHeadLine(TBMDCommandType.ctMailArchiveAttachment), (int) TBMDCommandType.ctMailArchiveOpenDialog, FParamObj.ADDINS_Icon, true))
+														GetRibbonHintHeadLine(TBMDCommandType.ctMailArchiveOpenDialog), (int) TBMDCommandType.ctMailArchiveOpenDialog, FParamObj.ADDINS_Icon, true))
 							lIsOk = false;
 					}
 				}
@@ -512,6 +512,7 @@ namespace VALNENEX.ComAddIns
 			}
 			catch(System.Exception Ex)
 			{
+				lIsOk = false;
 				FParamObj.ShowErrorMessage("VALNENEXAddIn installieren", "Error in BMDCSADXTools.AddArchivButton", 0, false, Ex.ToString());
 			}
 

@@ -158,7 +158,7 @@ namespace VALNENEX.ComAddIns
         /// <summary>
         /// Runs before the dialog closes with OK. On success the separately saved files are
         /// replaced by a single zip in the temp folder. If zipping fails, an error is shown and
-        /// FFileList keeps the unzipped files.
+        /// FFileList keeps the unzipped files; after a failed save it is emptied.
         /// </summary>
         private void BtPackAndArchive_Click(object sender, EventArgs e)
         {
@@ -187,16 +187,18 @@ namespace VALNENEX.ComAddIns
                                                               "Das Attachment konnte nicht gezippt werden!") + " (" +
                         ZipFileName + ")", 0, true, S);
             }
+            else
+                this.FFileList.Clear();
 
         }
 
         /// <summary>
-        /// The result of GenerateFileList is not checked; after a failure the caller just gets
-        /// whatever paths were collected before it.
+        /// After a failed save the list is emptied, so the caller archives nothing.
         /// </summary>
         private void BtArchive_Click(object sender, EventArgs e)
         {
-            this.GenerateFileList();
+            if (!this.GenerateFileList())
+                this.FFileList.Clear();
 
         }
 

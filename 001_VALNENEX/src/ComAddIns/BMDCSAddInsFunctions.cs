@@ -284,7 +284,8 @@ namespace VALNENEX.ComAddIns
 														// alle Mails zuerst laden ...
 														i = 7;
 														lMailItem = lOutlookApp.ActiveExplorer().Selection[j] as Microsoft.Office.Interop.Outlook._MailItem;
-														lMailList.Add(lMailItem.EntryID);
+														if (lMailItem != null)
+															lMailList.Add(lMailItem.EntryID);
 													}
 
 													Microsoft.Office.Interop.Outlook._NameSpace lNS = lOutlookApp.GetNamespace("MAPI");
@@ -3669,7 +3670,7 @@ namespace VALNENEX.ComAddIns
 				{
 					lOutlookStoreID = AFolder.StoreID;
 				}
-				retVal = AGlobal_ParamObj.SaveArchivResponseParams(AParamFile, AFolder.EntryID, lOutlookStoreID, AMailItem.EntryID, GetMailSubject(AMailItem.Subject), ReadMailIDUserProperty(AGlobal_ParamObj, AMailItem), AArchivCommand);
+				retVal = AGlobal_ParamObj.SaveArchivResponseParams(AParamFile, (AFolder != null) ? AFolder.EntryID : string.Empty, lOutlookStoreID, AMailItem.EntryID, GetMailSubject(AMailItem.Subject), ReadMailIDUserProperty(AGlobal_ParamObj, AMailItem), AArchivCommand);
             }
             catch (Exception ex)
             {

@@ -130,9 +130,8 @@ namespace VALNENEX.ComAddIns
 
         private void SetArchivButton(System.Object sender)
         {
-            // The enabled state comes from the checks as they stand before the reset below, which
-            // then leaves only the selected item checked.
-            BtArchive.Enabled = CLBAttachments.CheckedItems.Count > 0;
+            // The reset leaves only the selected item checked, and the enabled state follows the
+            // checks as they stand after it.
             for (int i = 0; i < CLBAttachments.Items.Count; i++)
             {
                 CLBAttachments.SetItemChecked(i, false);
@@ -141,6 +140,7 @@ namespace VALNENEX.ComAddIns
             {
                 CLBAttachments.SetItemChecked(CLBAttachments.SelectedIndex, true);
             }
+            BtArchive.Enabled = CLBAttachments.CheckedItems.Count > 0;
             // This caption replaces the Archive caption set in the Shown handler, and it is set
             // again on every selection change.
             BtArchive.Text = "&" + VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 92, '0', Global_ParamObj.ADDINS_Language, "Logdatei ansehen");

@@ -13,9 +13,10 @@ namespace VALNENEX.Tools
 		{
 			bool result = false;
 			ZipFile lZipFile = null;
+			FileStream fs = null;
 			try
 			{
-				FileStream fs = File.OpenRead(AZipFileName);
+				fs = File.OpenRead(AZipFileName);
 				lZipFile = new ZipFile(fs);
 				if (!string.IsNullOrEmpty(APassWord))
 					lZipFile.Password = APassWord;
@@ -50,6 +51,8 @@ namespace VALNENEX.Tools
 			{
 				result = false;
 				AExceptionText = "UnZipFileToStream: Result = False, ZipFile: " + AZipFileName + "  Internal Error " + error.Message;
+				if (fs != null)
+					fs.Close();
 			}
 
 			return result;
@@ -59,10 +62,11 @@ namespace VALNENEX.Tools
 		{
 			bool result = false;
 			ZipFile lZipFile = null;
+			FileStream fs = null;
 			try
 			{
 				
-				FileStream fs = File.OpenRead(AZipFileName);
+				fs = File.OpenRead(AZipFileName);
 				lZipFile = new ZipFile(fs);
 				if (!string.IsNullOrEmpty(APassWord))
 					lZipFile.Password = APassWord;
@@ -96,6 +100,8 @@ namespace VALNENEX.Tools
 			{
 				result = false;
 				AExceptionText = "UnZipSpecFileToStream: Result = False, ZipFile: " + AZipFileName + "  Internal Error " + error.Message;
+				if (fs != null)
+					fs.Close();
 			}
 
 			return result;
@@ -107,9 +113,10 @@ namespace VALNENEX.Tools
 			AExceptionText = "";
 			AFirstFileName = "";
 			ZipFile lZipFile = null;
+			FileStream fs = null;
 			try
 			{
-				FileStream fs = File.OpenRead(AZipFileName);
+				fs = File.OpenRead(AZipFileName);
 				lZipFile = new ZipFile(fs);				
 				for (int i = 0; result && (i < lZipFile.Count); i++)
 				{
@@ -119,6 +126,9 @@ namespace VALNENEX.Tools
 					{
 						if (!IsInsideFolder(APath, lFileName))
 							throw new IOException("Entry " + lEntry.Name + " lies outside of " + APath);
+						Directory.CreateDirectory(Path.GetDirectoryName(lFileName));
+						if (lEntry.IsDirectory)
+							continue;
 						byte[] lBuffer = new byte[4096];
 						Stream lZipStream = lZipFile.GetInputStream(lEntry);
 						using (FileStream lUnzippedStream = File.Create(lFileName))
@@ -144,6 +154,8 @@ namespace VALNENEX.Tools
 			{
 				result = false;
 				AExceptionText = "UnZipFileToPath: ZipFile: " + AZipFileName + "  Internal Error " + error.Message;
+				if (fs != null)
+					fs.Close();
 			}
 			return result;
 		}

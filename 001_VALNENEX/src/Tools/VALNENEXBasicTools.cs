@@ -27,9 +27,16 @@ using System.Threading;
                 return ADefault;
             }
         }
+        private static long FLastBMDGUID;
+        private static readonly object FBMDGUIDLock = new object();
         public static string GetBMDGUID()
         {
-            return DateTime.Now.Ticks.ToString();
+            // Calls within one clock tick still get distinct values.
+            lock (FBMDGUIDLock)
+            {
+                FLastBMDGUID = Math.Max(DateTime.Now.Ticks, FLastBMDGUID + 1);
+                return FLastBMDGUID.ToString();
+            }
         }
         public static string GetTempPath()
         {
@@ -318,7 +325,7 @@ using System.Threading;
                     int Index = FStringList.IndexOfName(AName);
                     if (Index >= 0 & Index < FList.Count)
                     {
-                        return FList[Index].Split('=')[1];
+                        return FList[Index].Split(new char[] { '=' }, 2)[1];
                     }
                     return "";
                 }
@@ -339,7 +346,7 @@ using System.Threading;
                     {
                         if (FList[AIndex].Contains("="))
                         {
-                            return FList[AIndex].Split('=')[1];
+                            return FList[AIndex].Split(new char[] { '=' }, 2)[1];
                         }
                         else
                             return (FList[AIndex]);
@@ -399,7 +406,7 @@ using System.Threading;
             }
             public int Count
             {
-                get { return FObjectHash.Count; }
+                get { return FList.Count; }
             }
         }
         // TStringList
@@ -489,6 +496,7 @@ using System.Threading;
         public void Clear()
         {
             FIntList.Clear();
+            FObjectHash.Clear();
         }
         public int IndexOf(string AString)
         {
@@ -511,6 +519,7 @@ using System.Threading;
         }
         public void Delete(int AIndex)
         {
+            FObjectHash.Remove(FIntList[AIndex]);
             FIntList.Delete(AIndex);
         }
         public IEnumerator GetEnumerator()

@@ -50,7 +50,7 @@ namespace VALNENEX.Tools
                 timeoutCatcher.Abort();
             }
 
-            return exists;
+            return completed && exists;
         }
 
 
@@ -94,7 +94,7 @@ namespace VALNENEX.Tools
                 timeoutCatcher.Abort();
             }
 
-            return exists;
+            return completed && exists;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace VALNENEX.Tools
             cds.dwData = aSrcHandle;
             aStr += '\0';
             cds.cbData = aStr.Length + 1;
-            cds.lpData = Marshal.AllocCoTaskMem(aStr.Length);
+            cds.lpData = IntPtr.Zero;
             try
             {
                 cds.lpData = Marshal.StringToCoTaskMemAnsi(aStr);
@@ -55,7 +55,7 @@ namespace VALNENEX.Tools
             cds.dwData = aSrcHandle;
             aStr += '\0';
             cds.cbData = aStr.Length + 1;
-            cds.lpData = Marshal.AllocHGlobal(aStr.Length);
+            cds.lpData = IntPtr.Zero;
             try
             {
                 cds.lpData = Marshal.StringToHGlobalAnsi(aStr);
