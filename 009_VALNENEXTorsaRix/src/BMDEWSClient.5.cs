@@ -612,7 +612,7 @@ namespace VALNENEX.TorsaRix
 							if (lParentFolder != null)
 							{
 								lParentFolder.Load();
-								foreach (Folder lSubFolder in lParentFolder.FindFolders(new FolderView(100)))
+								foreach (Folder lSubFolder in lParentFolder.FindFolders(new FolderView(Int32.MaxValue)))
 								{
 									if (lSubFolder.DisplayName == lFolderName)
 									{

@@ -270,6 +270,7 @@ namespace VALNENEX.TorsaRix
         FAutodiscoverCertificates = string.Empty;
         FAutodiscoverTracing = string.Empty;
         FAutodiscoverInfo = string.Empty;
+        EWSServerVersionNo = string.Empty;
 
         InMemoryListener FIM = null;
         if (SetCredentials(AUserObj.Dom, AUserObj.UserName, AUserObj.Password, ADefaultWinCredentials))

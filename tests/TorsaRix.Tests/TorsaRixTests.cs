@@ -120,7 +120,11 @@ namespace TorsaRix.Tests
       Assert.Equal(214, FPlugin.GetAppointment(FUser, FPlugin.CreateAppointmentObj(), 1));
       Assert.Equal(214, FPlugin.LastError());
       Assert.Contains("Cannot find Appointment", FPlugin.LastErrorText());
-      // ids taken within one clock tick (temp file names) still differ
+    }
+
+    [Fact]
+    public void GetBMDGUID_DistinctWithinOneClockTick()
+    {
       Assert.Equal(1000, Enumerable.Range(0, 1000).Select(i => TBMDSyncTypes.GetBMDGUID()).Distinct().Count());
     }
 
@@ -547,6 +551,7 @@ namespace TorsaRix.Tests
     {
       string[] lNames = { "Privat", "Projekte", "Kunden", "Lieferanten", "Notizen" };
       WellKnownFolderName[] lParents = { WellKnownFolderName.Calendar, WellKnownFolderName.Tasks, WellKnownFolderName.Inbox, WellKnownFolderName.Contacts, WellKnownFolderName.Notes };
+      for (int i = 0; i < 100; i++) ExchangeServer.AddFolder(MAIL, WellKnownFolderName.Inbox, "Ordner " + i);
       for (int i = 0; i < 5; i++) ExchangeServer.AddFolder(MAIL, lParents[i], lNames[i]);
       FUser.AppFolder = "Privat"; FUser.TaskFolder = "Projekte"; FUser.MailFolder = "Kunden"; FUser.ContactFolder = "Lieferanten"; FUser.NoteFolder = "Notizen";
       Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Enumerable.Range(0, 5).Select(i => FPlugin.CheckUserFolderName(FUser, i)));

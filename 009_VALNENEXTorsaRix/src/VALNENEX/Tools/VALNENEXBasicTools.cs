@@ -274,8 +274,13 @@ namespace VALNENEX.Tools
         if (fileSize > 1100000L)
         {
           string OldName          = RenameFile(AFileName, AFileName);
-          WriteToLogFile("New Logfile Created: " + AFileName + "  " + System.DateTime.Now.ToString(), AFileName, ADBUser, TBMDLogMessageType.mtInformation);
-          WriteToLogFile("Rename Old Logfile to: " + OldName, AFileName, ADBUser, TBMDLogMessageType.mtInformation);
+          // A failed rename leaves the file too large, so logging it here would rename again
+          // without end.
+          if (OldName != "")
+          {
+            WriteToLogFile("New Logfile Created: " + AFileName + "  " + System.DateTime.Now.ToString(), AFileName, ADBUser, TBMDLogMessageType.mtInformation);
+            WriteToLogFile("Rename Old Logfile to: " + OldName, AFileName, ADBUser, TBMDLogMessageType.mtInformation);
+          }
         }
         return returnValue;
       }
