@@ -79,13 +79,14 @@ namespace VALNENEX.Tests
         {
             // line n = text n; HASKEYS files give "id=text" lines
             File.WriteAllLines(Path.Combine(FDir, "OES90001.TXT"), new[] { "header", "Archivieren", "Senden" });
-            File.WriteAllLines(Path.Combine(FDir, "ENG90002.TXT"), new[] { "HASKEYS", "3=Archive", "1=Close" });
+            File.WriteAllLines(Path.Combine(FDir, "ENG90002.TXT"), new[] { "HASKEYS", "3=Archive", "1=Close", "4=OK (automatic, from Anna)" });
             File.WriteAllLines(Path.Combine(FDir, "OES90003.TXT"), new[] { "header", "Standard" });
             VALNENEXBasicTools.InitNLS(FDir, "OES");
 
             Assert.Equal("Senden", VALNENEXBasicTools.LoadNLSStringEx(90001, 2, '0', "", "dflt"));
             Assert.Equal("Archive", VALNENEXBasicTools.LoadNLSStringEx(90002, 3, '0', "ENG", "dflt"));
             Assert.Equal("Close", VALNENEXBasicTools.LoadNLSStringEx(90002, 1, '0', "ENG", "dflt"));
+            Assert.Equal("OK (automatic, from Anna)", VALNENEXBasicTools.LoadNLSStringEx(90002, 4, '0', "ENG", "dflt"));
             Assert.Equal("&Archivieren", VALNENEXBasicTools.LoadNLSStringEx(90001, 1, 'X', "", "dflt"));
             Assert.Equal("Sen&den", VALNENEXBasicTools.LoadNLSStringEx(90001, 2, 'D', "OES", "dflt"));
             // a language without its file falls back to OES

@@ -2210,11 +2210,14 @@ namespace VALNENEX.ComAddIns
                                     i = 10;
                                     string lAttachmentTempFile = AGlobal_ParamObj.SaveAttachmentToTemp(lAttachment, true);
                                     string lCheckReferredDocument = "";
+                                    string lFirstFile = "";
                                     VALNENEX.Tools.BMDZIP lZIP = new VALNENEX.Tools.BMDZIP();
-                                    if (!lZIP.UnZipFileToPath(lAttachmentTempFile, lLoadDirectory, ref lAttachmentDirectory, ref lCheckReferredDocument))
+                                    if (!lZIP.UnZipFileToPath(lAttachmentTempFile, lLoadDirectory, ref lFirstFile, ref lCheckReferredDocument))
                                     {
                                         VALNENEX.Tools.VALNENEXBasicTools.ShowVALNENEXMessage(VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 157, '0', AGlobal_ParamObj.ADDINS_Language, "An FIBU senden"), lCheckReferredDocument);
                                     }
+                                    if (lAttachmentDirectory == "")
+                                        lAttachmentDirectory = lFirstFile;
                                     VALNENEX.Tools.VALNENEXFileTools.DeleteFile(lAttachmentTempFile);
                                 }
                                 else

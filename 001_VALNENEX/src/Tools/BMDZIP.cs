@@ -126,7 +126,7 @@ namespace VALNENEX.Tools
 					{
 						if (!IsInsideFolder(APath, lFileName))
 							throw new IOException("Entry " + lEntry.Name + " lies outside of " + APath);
-						Directory.CreateDirectory(Path.GetDirectoryName(lFileName));
+						Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(lFileName)));
 						if (lEntry.IsDirectory)
 							continue;
 						byte[] lBuffer = new byte[4096];

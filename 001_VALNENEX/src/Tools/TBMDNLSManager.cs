@@ -147,8 +147,8 @@ using System.Windows.Forms;
                 if (AList.Count() > 0 && AList[0].ToUpper() == "HASKEYS")
                 {
                     TBMDStringList SortList = new TBMDStringList();
-                    SortList.DelimitedText = AList.DelimitedText;
-                    SortList.Delete(0);
+                    for (int k = 1; k < AList.Count(); k++)
+                        SortList.Add(AList[k]);
                     AList.Clear();
                     for (int i = 0; i < SortList.Count(); i++)
                     {

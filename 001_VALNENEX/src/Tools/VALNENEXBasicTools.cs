@@ -191,8 +191,13 @@ using System.Threading;
                 if (LogFileSize > 1100000)
                 {
                     string newFilename = VALNENEXFileTools.RenameFile(AFileName, AFileName);
-                    VALNENEXBasicTools.WriteToLogFile("New Logfile Created: " + AFileName + "  " + DateTime.Now.ToString(), AFileName, ADBUser, TBMDLogMessageType.mtInformation);
-                    VALNENEXBasicTools.WriteToLogFile("Rename Old Logfile to: " + newFilename, AFileName, ADBUser, TBMDLogMessageType.mtInformation);
+                    // A failed rename leaves the file too large, so logging it here would rename
+                    // again without end.
+                    if (newFilename != "")
+                    {
+                        VALNENEXBasicTools.WriteToLogFile("New Logfile Created: " + AFileName + "  " + DateTime.Now.ToString(), AFileName, ADBUser, TBMDLogMessageType.mtInformation);
+                        VALNENEXBasicTools.WriteToLogFile("Rename Old Logfile to: " + newFilename, AFileName, ADBUser, TBMDLogMessageType.mtInformation);
+                    }
                 }
                 return Result;
             }
