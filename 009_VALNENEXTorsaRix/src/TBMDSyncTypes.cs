@@ -671,16 +671,9 @@ namespace VALNENEX.TorsaRix
                  return 0;
              }
          }
-         private static long FLastBMDGUID;
-         private static readonly object FBMDGUIDLock = new object();
          public static String GetBMDGUID()
          {
-             // Calls within one clock tick still get distinct values.
-             lock (FBMDGUIDLock)
-             {
-                 FLastBMDGUID = Math.Max(DateTime.Now.Ticks, FLastBMDGUID + 1);
-                 return FLastBMDGUID.ToString();
-             }
+             return VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID();
          }
          public static String GetTempPath()
          {

@@ -271,9 +271,7 @@ namespace VALNENEX.Tests
             Assert.Equal(new[] { "rechnung.pdf", "scan1.tif" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(x => x).ToArray());
 
             // a zip that cannot be read after a pdf: its error shows, and the pdf still goes to the scan
-            var second = FOutlook.DeliverMail("Anna Berger <anna@kunde.at>", "Test User <test.user@example.com>", null, "Belege 2", "Text", null, null, null,
-                FEnv.Doc("beleg.pdf", "PDF"), FEnv.Doc("kaputt.zip", "kein zip"));
-            FOutlook.Select(second);
+            FOutlook.Select(Deliver("Belege 2", FEnv.Doc("beleg.pdf", "PDF"), FEnv.Doc("kaputt.zip", "kein zip")));
             Assert.Contains("UnZipFileToPath", Click(m, TBMDCommandType.ctFIBU, ADXRibbons.msrOutlookExplorer));
             Assert.Equal("beleg.pdf", Path.GetFileName(Value(Job(2), "FILE_NAME")));
         }
