@@ -1543,12 +1543,13 @@ namespace VALNENEX.ComAddIns
                                     VALNENEX.Tools.VALNENEXFileTools.SetFileTime(lArchivFileName, lAddInsDate, VALNENEX.Tools.TBMDFileTimeKinds.btkLastWriteTime);
                                     i = 16;
 									retVal = StartArchivExport(AGlobal_ParamObj, lArchivFileName, AMailKz, GetMailSubject(AMailItem.Subject), lMail_ABS, lAddInsDate, lArchivNo,
-										lCompany, lCustomer, lCategory, lAdmin, lProject) || !AShowError;
+										lCompany, lCustomer, lCategory, lAdmin, lProject);
                                     i = 17;
                                     if (!retVal)
                                     {
                                         i = 18;
                                         WriteMailUserProperty(AGlobal_ParamObj, AMailItem, VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 48, '0', AGlobal_ParamObj.ADDINS_Language, "Fehler beim Schreiben der Schnittstellendatei (" + AGlobal_ParamObj.ADDINS_ExportFile + ")"), TBMDMailPropertyStatus.mpsErrorWriteExportFile);
+                                        retVal = !AShowError;
                                     }
                                     i = 19;
                                 }
@@ -2598,7 +2599,8 @@ namespace VALNENEX.ComAddIns
 
                 i = 5;
 				AGlobal_ParamObj.ShowStepInfo("BMDCSAddInsFunction.StartNewEinsatz", i, "Parameterliste Ok!");
-                retVal = ExecuteNTCSFunction(AGlobal_ParamObj, lParamList, ADB, AMCS);
+                if (retVal)
+                    retVal = ExecuteNTCSFunction(AGlobal_ParamObj, lParamList, ADB, AMCS);
 
             }
             catch (Exception ex)
@@ -2685,7 +2687,8 @@ namespace VALNENEX.ComAddIns
 
                 i = 5;
 				AGlobal_ParamObj.ShowStepInfo("BMDCSAddInsFunction.StartTicket", i, "Parameterliste Ok!");
-                retVal = ExecuteNTCSFunction(AGlobal_ParamObj, lParamList, ADB, AMCS);
+                if (retVal)
+                    retVal = ExecuteNTCSFunction(AGlobal_ParamObj, lParamList, ADB, AMCS);
 
             }
             catch (Exception ex)

@@ -173,13 +173,15 @@ namespace VALNENEX.Tools
 		{
 			bool result = true;
 			AExceptionText = string.Empty;
+			ZipOutputStream lZip = null;
+			FileStream fStream = null;
 			try
 			{
-				ZipOutputStream lZip = new ZipOutputStream(File.Create(AZipFile));				
+				lZip = new ZipOutputStream(File.Create(AZipFile));				
 				lZip.SetLevel(5);
 				for (int i = 0; i < AFileList.Count(); i++)
 				{
-					FileStream fStream = File.OpenRead(AFileList[i]);
+					fStream = File.OpenRead(AFileList[i]);
 					byte[] buffer = new byte[fStream.Length];
 					fStream.Read(buffer, 0, buffer.Length);
 					ZipEntry lEntry;
@@ -202,6 +204,10 @@ namespace VALNENEX.Tools
 			{
 				result = false;
 				AExceptionText = "VALNENEXZiptools.ZipFiles: " + AZipFile + "  Internal Error " + e.ToString();
+				if (fStream != null)
+					fStream.Close();
+				if (lZip != null)
+					lZip.Close();
 			}
 			return result;
 		}

@@ -576,8 +576,14 @@ using System.Threading;
             if (System.IO.File.Exists(AFileName))
                 VALNENEXFileTools.DeleteFile(AFileName);
             System.IO.FileStream fs = System.IO.File.OpenWrite(AFileName);
-            SaveToStream(fs);
-            fs.Close();
+            try
+            {
+                SaveToStream(fs);
+            }
+            finally
+            {
+                fs.Close();
+            }
         }
         public void SaveToStream(System.IO.Stream AStream)
         {
