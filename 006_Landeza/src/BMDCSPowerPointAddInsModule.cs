@@ -31,8 +31,8 @@ namespace Landeza {
         private void InitializeComponent() {
             this.AddinName = "Landeza";
             this.SupportedApps = AddinExpress.MSO.ADXOfficeHostApp.ohaPowerPoint;
-            this.AddinBeginShutdown += badxModuleAddinBeginShutdown;
-            this.OnRegister += badxModuleOnRegister;
+            this.AddinBeginShutdown += BMDCSPowerPointAddInsModule_AddinBeginShutdown;
+            this.OnRegister += BMDCSPowerPointAddInsModule_OnRegister;
         }
 
         public override System.ComponentModel.IContainer GetContainer() {
@@ -65,13 +65,13 @@ namespace Landeza {
         }
 
         #region ADX Class Events Handlers
-        private void badxModuleAddinBeginShutdown(object sender, EventArgs e) {
+        private void BMDCSPowerPointAddInsModule_AddinBeginShutdown(object sender, EventArgs e) {
             if (lADXTools != null) {
                 lADXTools.CloseAddIn();
             }
         }
 
-        private void badxModuleOnRegister(object sender, EventArgs e) {
+        private void BMDCSPowerPointAddInsModule_OnRegister(object sender, EventArgs e) {
             if (lADXTools != null) {
                 lADXTools.CloseAddIn();
             }
