@@ -847,7 +847,7 @@ namespace VALNENEX.TorsaRix
 			{
 				if(FEWSClient == null) 
 				{
-					result 			                  = 100;
+					result 			                  = (int) TBMDEWSErrors.USER_EWS_NOT_ASSIGNED;
 				}
 				else	
 				{
