@@ -442,7 +442,7 @@ namespace VALNENEX.TorsaRix
                  { 
                    aValue=aValue.Remove(i,1);
                  }     
-                return aValue.ToString();
+                return aValue;
 
             }
             catch
@@ -500,12 +500,11 @@ namespace VALNENEX.TorsaRix
 
         public static Boolean IsValidTimeZoneID(TimeZoneInfo ATimeZone)
         {
-            TimeZoneInfo aResult = TimeZoneInfo.Local;
             try
             {
                 if (ATimeZone != null)
                 {
-                    aResult = TimeZoneInfo.FindSystemTimeZoneById(ATimeZone.Id);
+                    TimeZoneInfo.FindSystemTimeZoneById(ATimeZone.Id);
                     return true;
                 }
                 return false;
