@@ -22,21 +22,18 @@ namespace VALNENEX.Tools
       lock (FBMDGUIDLock)
       {
         FLastBMDGUID                    = Math.Max(DateTime.Now.Ticks, FLastBMDGUID + 1);
-        string result                   = FLastBMDGUID.ToString();
-        return result;
+        return FLastBMDGUID.ToString();
       }
     }
 
     public static string GetTempPath()
     {
-      string result 										= Path.GetTempPath();
-      return result;
+      return Path.GetTempPath();
     }
 
 		public static string GetCurrentSystemUser()
 		{
-			string result 										= System.Environment.UserName;
-			return result;
+			return System.Environment.UserName;
 		}
 
     public static void ShowErrorMessage(string ACaption, string AText, int AStep, string Error)
@@ -49,13 +46,11 @@ namespace VALNENEX.Tools
     }
 		public static bool ShowVALNENEXOkCancelMessage(string ACaption, string AText)
 		{
-			bool result											= (MessageBox.Show(AText, ACaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK);
-			return result;
+			return (MessageBox.Show(AText, ACaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK);
 		}
 		public static bool ShowVALNENEXYesNoMessage(string ACaption, string AText)
 		{
-			bool result											= (MessageBox.Show(AText, ACaption, MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes);
-			return result;
+			return (MessageBox.Show(AText, ACaption, MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes);
 		}
     public static string GetClientIni(string ADefault)
     {
@@ -211,12 +206,12 @@ namespace VALNENEX.Tools
           string path                           = Path.GetDirectoryName(iFileName);
           String fileName                       = Path.GetFileNameWithoutExtension(iFileName);
           String extension                      = Path.GetExtension(iFileName);
-          String dattTim                        = DateTime.Now.ToString("yyyyMMddhhmm");
+          String timeStamp                      = DateTime.Now.ToString("yyyyMMddhhmm");
 
-          result	                            = Path.Combine(path, fileName + "-" + dattTim + extension);
+          result	                            = Path.Combine(path, fileName + "-" + timeStamp + extension);
           while (File.Exists(result))
           {
-            result                              = Path.Combine(path, fileName + "-" + dattTim + "-" + cnt.ToString() + extension);
+            result                              = Path.Combine(path, fileName + "-" + timeStamp + "-" + cnt.ToString() + extension);
             cnt++;
           }
         }
