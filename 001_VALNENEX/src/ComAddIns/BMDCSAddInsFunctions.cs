@@ -432,14 +432,14 @@ namespace VALNENEX.ComAddIns
         {
             bool retVal = false;
             int i = 0;
-            string lEntryID = string.Empty;
+            string lDB = string.Empty;
             bool lArchivIt = false;
 
             try
             {
                 i = 1;
                 //GUID\dbalias\vorgelegt?\Betreff
-                if (AGlobal_ParamObj.CheckGUIDSendList(VALNENEXBasicTools.GetCurrentSystemUser(), GetMailSubject(AMailItem.Subject), out lEntryID, out lArchivIt))
+                if (AGlobal_ParamObj.CheckGUIDSendList(VALNENEXBasicTools.GetCurrentSystemUser(), GetMailSubject(AMailItem.Subject), out lDB, out lArchivIt))
                 {
                     i = 2;
                     if (lArchivIt)
@@ -452,12 +452,12 @@ namespace VALNENEX.ComAddIns
                         TBMDStringList lParamList = new TBMDStringList();
                         i = 4;
                         int lArchivIndexNo = 0;
-                        ArchivOutlookMailItem(lParamList, ref lArchivIndexNo, AOutlookApp, AGlobal_ParamObj, AMailItem, false, TBMDCommandType.ctMailArchiveSend, lEntryID);
+                        ArchivOutlookMailItem(lParamList, ref lArchivIndexNo, AOutlookApp, AGlobal_ParamObj, AMailItem, false, TBMDCommandType.ctMailArchiveSend, lDB);
                         i = 5;
                         if (lArchivIndexNo > 0)
                         {
                             i = 6;
-                            ExecuteNTCSFunction(AGlobal_ParamObj, lParamList, lEntryID, CONST_ADDINS_MCS_DOKEDIT);
+                            ExecuteNTCSFunction(AGlobal_ParamObj, lParamList, lDB, CONST_ADDINS_MCS_DOKEDIT);
                             AGlobal_ParamObj.ShowStepInfo("BMDCSAddInsFunction.ArchivOutlookSentFolderMailItem", i, "Ok Count: " + lArchivIndexNo.ToString());
                             retVal = true;
                         }
@@ -1444,8 +1444,8 @@ namespace VALNENEX.ComAddIns
 								AddMailAdr(AOutlookApp, AGlobal_ParamObj, lMailAdr, AMailItem.CC);
 								AddMailAdr(AOutlookApp, AGlobal_ParamObj, lMailAdr, AMailItem.BCC);
 
-                                string lReceiveDeviceName = CheckeMailAddress(AGlobal_ParamObj, AOutlookApp, AMailItem.ReceivedByName);
-                                AddMailAdr(AOutlookApp, AGlobal_ParamObj, lMailAdr, lReceiveDeviceName);
+                                string lReceivedByAddress = CheckeMailAddress(AGlobal_ParamObj, AOutlookApp, AMailItem.ReceivedByName);
+                                AddMailAdr(AOutlookApp, AGlobal_ParamObj, lMailAdr, lReceivedByAddress);
 								if (AMailItem.Recipients != null)
 								{
 									for (int q = 0; q < AMailItem.Recipients.Count; q++)
@@ -1900,8 +1900,8 @@ namespace VALNENEX.ComAddIns
 		{
 			bool isOk = true;
 			String lAddInsText = "";
-            string lCheckString = "";
-            string lCheckString2 = "";
+            string lDetailCompany = "";
+            string lDetailNo = "";
 			String lPath = "";
 			AGlobal_ParamObj.ShowStepInfo("BMDCSAddInsFunctions.StartArchivExport", 1, "Start");
             try
@@ -1929,18 +1929,18 @@ namespace VALNENEX.ComAddIns
 				InsertSequenz(ref lAddInsText, "DOK_EMAIL", AMail_ABS);
 				InsertSequenz(ref lAddInsText, "SYSTEMUSER", VALNENEXBasicTools.GetCurrentSystemUser().ToUpper());
 
-				GetDetailValue(AProject, ref lCheckString, ref lCheckString2);
-                if (lCheckString != "" && lCheckString2 != "")
+				GetDetailValue(AProject, ref lDetailCompany, ref lDetailNo);
+                if (lDetailCompany != "" && lDetailNo != "")
                 {
-                    InsertSequenz(ref lAddInsText, "DOK_PRO_FIRMENNR", lCheckString);
-                    InsertSequenz(ref lAddInsText, "DOK_PRO_PROJEKTNR", lCheckString2);
+                    InsertSequenz(ref lAddInsText, "DOK_PRO_FIRMENNR", lDetailCompany);
+                    InsertSequenz(ref lAddInsText, "DOK_PRO_PROJEKTNR", lDetailNo);
                 }
 
-                GetDetailValue(AAdmin, ref lCheckString, ref lCheckString2);
-                if (lCheckString != "" && lCheckString2 != "")
+                GetDetailValue(AAdmin, ref lDetailCompany, ref lDetailNo);
+                if (lDetailCompany != "" && lDetailNo != "")
                 {
-                    InsertSequenz(ref lAddInsText, "DOK_MIT_FIRMENNR", lCheckString);
-                    InsertSequenz(ref lAddInsText, "DOK_MITARBEITERID", lCheckString2);
+                    InsertSequenz(ref lAddInsText, "DOK_MIT_FIRMENNR", lDetailCompany);
+                    InsertSequenz(ref lAddInsText, "DOK_MITARBEITERID", lDetailNo);
                 }
 
 				InsertSequenz(ref lAddInsText, "FORMATED_DATE", ADate.ToString("yyyyMMddHHmmss"));
@@ -1980,15 +1980,15 @@ namespace VALNENEX.ComAddIns
         // ----------------------------------------------------------------------------------------
         protected static void GetDetailValue(string AValue, ref string ACompany, ref string ANo)
         {
-            int i = 0;
+            int lPos = 0;
             AValue = AValue.Trim();
             ACompany = "";
             ANo = AValue;
-            i = AValue.IndexOf(",");
-            if (i > 0)
+            lPos = AValue.IndexOf(",");
+            if (lPos > 0)
             {
-                ACompany = AValue.Substring(0, i);
-                ANo = AValue.Substring(i + 1);
+                ACompany = AValue.Substring(0, lPos);
+                ANo = AValue.Substring(lPos + 1);
             }
         }
         // ----------------------------------------------------------------------------------------
@@ -2017,10 +2017,10 @@ namespace VALNENEX.ComAddIns
                 return false;
             }
         }
-		public static bool WordSaveAs(TBMDAddInsParamObj AGlobal_ParamObj, Microsoft.Office.Interop.Word._Document ADocument, string lFileName)
+		public static bool WordSaveAs(TBMDAddInsParamObj AGlobal_ParamObj, Microsoft.Office.Interop.Word._Document ADocument, string AFileName)
 		{
 			bool lRes = true;
-			Object lFN = lFileName;
+			Object lFN = AFileName;
 			Object lMissing = Missing.Value;
 			try
 			{
@@ -2032,7 +2032,7 @@ namespace VALNENEX.ComAddIns
 			catch (Exception ex)
 			{
 				lRes = false;
-				AGlobal_ParamObj.ShowErrorMessage("WordAddIn WordSaveAs", "Das Word-Dokument konnte nicht gespeichert werden (" + lFileName + ")! Das Archivieren ist nicht möglich!", 0, true, ex.ToString());
+				AGlobal_ParamObj.ShowErrorMessage("WordAddIn WordSaveAs", "Das Word-Dokument konnte nicht gespeichert werden (" + AFileName + ")! Das Archivieren ist nicht möglich!", 0, true, ex.ToString());
 			}
 			return lRes;
 		}
@@ -2082,12 +2082,12 @@ namespace VALNENEX.ComAddIns
             return lRes;
         }
         // ------------------------------------------------------------------------ 
-		public static bool ExcelSaveAs(TBMDAddInsParamObj AGlobal_ParamObj, Microsoft.Office.Interop.Excel._Application AExcelApp, Microsoft.Office.Interop.Excel._Workbook AWorkBook, string lFileName)
+		public static bool ExcelSaveAs(TBMDAddInsParamObj AGlobal_ParamObj, Microsoft.Office.Interop.Excel._Application AExcelApp, Microsoft.Office.Interop.Excel._Workbook AWorkBook, string AFileName)
 		{
 			bool lRes = true;
 			try
 			{
-				Object lFN = lFileName;
+				Object lFN = AFileName;
 				Object lMissing = Missing.Value;
 				Microsoft.Office.Interop.Excel.XlSaveAsAccessMode lAccessMode = Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlExclusive;
 				AWorkBook.SaveAs(lFN, lMissing, lMissing, lMissing, lMissing, lMissing,
@@ -2096,7 +2096,7 @@ namespace VALNENEX.ComAddIns
 			catch (Exception ex)
 			{
 				lRes = false;
-				AGlobal_ParamObj.ShowErrorMessage("ExcelAddIn ExcelSaveAs", "Das Excel-Dokument konnte nicht gespeichert werden (" + lFileName + ")! Das Archivieren ist nicht möglich!", 0, true, ex.ToString());
+				AGlobal_ParamObj.ShowErrorMessage("ExcelAddIn ExcelSaveAs", "Das Excel-Dokument konnte nicht gespeichert werden (" + AFileName + ")! Das Archivieren ist nicht möglich!", 0, true, ex.ToString());
 			}
 			return lRes;
 		}
@@ -2104,17 +2104,17 @@ namespace VALNENEX.ComAddIns
 		//PowerPoint 
 		// -----------------------------------------------------------------------
 		// -----------------------------------------------------------------------
-		public static bool PowerPointSaveAs(TBMDAddInsParamObj AGlobal_ParamObj, Microsoft.Office.Interop.PowerPoint._Presentation APresentation, string lFileName)
+		public static bool PowerPointSaveAs(TBMDAddInsParamObj AGlobal_ParamObj, Microsoft.Office.Interop.PowerPoint._Presentation APresentation, string AFileName)
 		{
 			bool lRes = true;
 			try
 			{
-				APresentation.SaveAs(lFileName, Microsoft.Office.Interop.PowerPoint.PpSaveAsFileType.ppSaveAsDefault, MsoTriState.msoTrue);
+				APresentation.SaveAs(AFileName, Microsoft.Office.Interop.PowerPoint.PpSaveAsFileType.ppSaveAsDefault, MsoTriState.msoTrue);
 			}
 			catch (Exception ex)
 			{
 				lRes = false;
-				AGlobal_ParamObj.ShowErrorMessage("PowerPointAddIn PowerPointSaveAs", "Das PowerPoint-Dokument konnte nicht gespeichert werden (" + lFileName + ")! Das Archivieren ist nicht möglich!", 0, true, ex.ToString());
+				AGlobal_ParamObj.ShowErrorMessage("PowerPointAddIn PowerPointSaveAs", "Das PowerPoint-Dokument konnte nicht gespeichert werden (" + AFileName + ")! Das Archivieren ist nicht möglich!", 0, true, ex.ToString());
 			}
 			return lRes;
 		}
@@ -2210,12 +2210,12 @@ namespace VALNENEX.ComAddIns
                                 {
                                     i = 10;
                                     string lAttachmentTempFile = AGlobal_ParamObj.SaveAttachmentToTemp(lAttachment, true);
-                                    string lCheckReferredDocument = "";
+                                    string lExceptionText = "";
                                     string lFirstFile = "";
                                     VALNENEX.Tools.BMDZIP lZIP = new VALNENEX.Tools.BMDZIP();
-                                    if (!lZIP.UnZipFileToPath(lAttachmentTempFile, lLoadDirectory, ref lFirstFile, ref lCheckReferredDocument))
+                                    if (!lZIP.UnZipFileToPath(lAttachmentTempFile, lLoadDirectory, ref lFirstFile, ref lExceptionText))
                                     {
-                                        VALNENEX.Tools.VALNENEXBasicTools.ShowVALNENEXMessage(VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 157, '0', AGlobal_ParamObj.ADDINS_Language, "An FIBU senden"), lCheckReferredDocument);
+                                        VALNENEX.Tools.VALNENEXBasicTools.ShowVALNENEXMessage(VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 157, '0', AGlobal_ParamObj.ADDINS_Language, "An FIBU senden"), lExceptionText);
                                     }
                                     if (lAttachmentDirectory == "")
                                         lAttachmentDirectory = lFirstFile;
@@ -2392,24 +2392,24 @@ namespace VALNENEX.ComAddIns
                     AParamList.Add(GetParam("T", AIndexNo) + ACategory);
                 }
 
-                string lCheckString = "";
-                string lCheckString2 = "";
+                string lDetailCompany = "";
+                string lDetailNo = "";
                 if (AAdmin != "")
                 {
-                    GetDetailValue(AAdmin, ref lCheckString, ref lCheckString2);
-                    if (lCheckString != "" && lCheckString2 != "")
+                    GetDetailValue(AAdmin, ref lDetailCompany, ref lDetailNo);
+                    if (lDetailCompany != "" && lDetailNo != "")
                     {
-                        AParamList.Add(GetParam("MF", AIndexNo) + lCheckString);
-                        AParamList.Add(GetParam("MID", AIndexNo) + lCheckString2);
+                        AParamList.Add(GetParam("MF", AIndexNo) + lDetailCompany);
+                        AParamList.Add(GetParam("MID", AIndexNo) + lDetailNo);
                     }
                 }
                 if (AProject != "")
                 {
-                    GetDetailValue(AProject, ref lCheckString, ref lCheckString2);
-                    if (lCheckString != "" && lCheckString2 != "")
+                    GetDetailValue(AProject, ref lDetailCompany, ref lDetailNo);
+                    if (lDetailCompany != "" && lDetailNo != "")
                     {
-                        AParamList.Add(GetParam("P", AIndexNo) + lCheckString);
-                        AParamList.Add(GetParam("PROF", AIndexNo) + lCheckString2);
+                        AParamList.Add(GetParam("P", AIndexNo) + lDetailCompany);
+                        AParamList.Add(GetParam("PROF", AIndexNo) + lDetailNo);
                     }
                 }
 
@@ -2945,7 +2945,7 @@ namespace VALNENEX.ComAddIns
         {
             Microsoft.Office.Interop.Outlook.UserProperty lProperty = null;
             int i = 1;
-            string lEntryID = "";
+            string lArchivID = "";
             object lMissing = Missing.Value;
             try
             {                
@@ -2958,17 +2958,17 @@ namespace VALNENEX.ComAddIns
                         if (lProperty != null)
                         {
                             i = 3;
-                            lEntryID = lProperty.Value.ToString();
+                            lArchivID = lProperty.Value.ToString();
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                lEntryID = "";
+                lArchivID = "";
                 AGlobal_ParamObj.ShowErrorMessage("VALNENEXAddIn", "BMDCSAddInsFunction.ReadMailIDUserProperty", i, false, ex.ToString());
             }
-            return lEntryID;
+            return lArchivID;
         }
         // -------------------------------------------------------------------
         public static bool WriteMailUserProperty(TBMDAddInsParamObj AGlobal_ParamObj, Microsoft.Office.Interop.Outlook._MailItem AMailItem, string AValue, TBMDMailPropertyStatus AStatus)
@@ -3123,8 +3123,8 @@ namespace VALNENEX.ComAddIns
 				if (!AArchivStatusOnly)
 				{
 					i = 4;
-					string lEntryID = ReadMailIDUserProperty(AGlobal_ParamObj, AMailItem);
-					if (lEntryID != "")
+					string lArchivID = ReadMailIDUserProperty(AGlobal_ParamObj, AMailItem);
+					if (lArchivID != "")
 					{
 						i = 5;
 						WriteMailIDUserProperty(AGlobal_ParamObj, AMailItem, true, true, string.Empty);
