@@ -215,7 +215,7 @@ namespace VALNENEX.ComAddIns
 							if (AMailItem == null && lOutlookApp.ActiveInspector() != null)
 							{
 								i = 3;
-								Microsoft.Office.Interop.Outlook.Inspector lInspector = lOutlookApp.ActiveInspector() as Microsoft.Office.Interop.Outlook.Inspector;
+								Microsoft.Office.Interop.Outlook.Inspector lInspector = lOutlookApp.ActiveInspector();
 								lMailItem = (lInspector.CurrentItem as Microsoft.Office.Interop.Outlook._MailItem);
 							}
 							else
@@ -522,7 +522,7 @@ namespace VALNENEX.ComAddIns
                             {
                                 try
                                 {
-                                    string lTaskFile = VALNENEX.Tools.VALNENEXBasicTools.GetTempPath() + VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID().ToString() + ".txt";
+                                    string lTaskFile = VALNENEX.Tools.VALNENEXBasicTools.GetTempPath() + VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID() + ".txt";
                                     string lMailText = AGlobal_ParamObj.GetPlainBody(AMailItem); 
                                     if (!StartTask(AGlobal_ParamObj, ADB, lTaskFile, GetMailSubject(AMailItem.Subject), lMailText,
                                         "MCS_MDAUFGABEMGR_COMADDIN"))
@@ -566,7 +566,7 @@ namespace VALNENEX.ComAddIns
                             {
 								try
 								{
-									string lTicketFile = VALNENEX.Tools.VALNENEXBasicTools.GetTempPath() + VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID().ToString() + ".txt";
+									string lTicketFile = VALNENEX.Tools.VALNENEXBasicTools.GetTempPath() + VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID() + ".txt";
 									if (!StartTask(AGlobal_ParamObj, ADB, lTicketFile, GetMailSubject(AMailItem.Subject), AMailItem.Body,
                                         "MCS_MDAUFGABEMGR_TICKETADDIN"))
 									{
@@ -1498,7 +1498,7 @@ namespace VALNENEX.ComAddIns
 								i = 10;
 								string lExceptMessage = "";
 								if ((AGlobal_ParamObj.ADDINS_Mail_SpecialCompany != "") && (AGlobal_ParamObj.ADDINS_Mail_SpecialPersonenID != "") && (lCompany == AGlobal_ParamObj.ADDINS_Mail_SpecialCompany) && (lCustomer == AGlobal_ParamObj.ADDINS_Mail_SpecialPersonenID))
-                                    lExceptMessage = " >> " + VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 130, '0', AGlobal_ParamObj.ADDINS_Language, "Standardkunde") + ": " + AGlobal_ParamObj.ADDINS_Mail_SpecialCompany.ToString() + " - " + AGlobal_ParamObj.ADDINS_Mail_SpecialPersonenID + "; " + VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 131, '0', AGlobal_ParamObj.ADDINS_Language, "Konflikt bei") + " " + lOutputMessage;
+                                    lExceptMessage = " >> " + VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 130, '0', AGlobal_ParamObj.ADDINS_Language, "Standardkunde") + ": " + AGlobal_ParamObj.ADDINS_Mail_SpecialCompany + " - " + AGlobal_ParamObj.ADDINS_Mail_SpecialPersonenID + "; " + VALNENEX.Tools.VALNENEXBasicTools.LoadNLSStringEx(80061, 131, '0', AGlobal_ParamObj.ADDINS_Language, "Konflikt bei") + " " + lOutputMessage;
 								else
 									lExceptMessage = "; " + lOutputMessage;
 
@@ -2570,7 +2570,7 @@ namespace VALNENEX.ComAddIns
                     VALNENEX.Tools.VALNENEXBasicTools.VALNENEXSleep(AGlobal_ParamObj.ADDINS_Wait);
                 }
 
-                string lMailFile = VALNENEX.Tools.VALNENEXBasicTools.GetTempPath() + VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID().ToString() + ".rtf";
+                string lMailFile = VALNENEX.Tools.VALNENEXBasicTools.GetTempPath() + VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID() + ".rtf";
                 i = 3;
                 try
                 {
@@ -2638,7 +2638,6 @@ namespace VALNENEX.ComAddIns
                 }
 
                 string lDate = "";
-                System.DateTime lAddInsDate = AMailItem.ReceivedTime;
                 lDate = GetArchiveDateFormatString(AMailItem.ReceivedTime);
 
                 string lEntryID = "";
@@ -2655,7 +2654,7 @@ namespace VALNENEX.ComAddIns
                 }
 
                 lParamList = new VALNENEX.Tools.TBMDStringList();
-                string lMailFile = VALNENEX.Tools.VALNENEXBasicTools.GetTempPath() + VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID().ToString() + ".rtf";
+                string lMailFile = VALNENEX.Tools.VALNENEXBasicTools.GetTempPath() + VALNENEX.Tools.VALNENEXBasicTools.GetBMDGUID() + ".rtf";
                 i = 3;
                 try
                 {
@@ -3423,7 +3422,7 @@ namespace VALNENEX.ComAddIns
                                 try
                                 {
                                     i = 10;
-                                    lAE = (Microsoft.Office.Interop.Outlook.AddressEntry)lGALAList.AddressEntries[ADefaultName];
+                                    lAE = lGALAList.AddressEntries[ADefaultName];
                                     i = 11;
                                     if ((lAE != null) && (lAE.Name == ADefaultName))
                                     {
