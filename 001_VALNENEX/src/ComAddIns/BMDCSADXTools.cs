@@ -87,7 +87,7 @@ namespace VALNENEX.ComAddIns
 			{
 				lStep = 1;
 
-				FParamObj.ShowStepInfo(this.GetType() + ".SetRibbonBar", lStep, "Start " + ((ADXRibbons) ARibbons).ToString()) ;
+				FParamObj.ShowStepInfo(this.GetType() + ".SetRibbonBar", lStep, "Start " + ARibbons.ToString()) ;
 
 				try
 				{
@@ -248,7 +248,7 @@ namespace VALNENEX.ComAddIns
 					FParamObj.ShowErrorMessage("VALNENEXAddIn installieren", "Error in BMDCSADXTools.SetRibbonBar", lStep, false, Ex.ToString());
 				}
 
-				FParamObj.ShowStepInfo(this.GetType() + ".SetRibbonBar", lStep, "Ende " + ((ADXRibbons) ARibbons).ToString()) ;
+				FParamObj.ShowStepInfo(this.GetType() + ".SetRibbonBar", lStep, "Ende " + ARibbons.ToString()) ;
 			}
 
 		}
@@ -265,7 +265,7 @@ namespace VALNENEX.ComAddIns
 
 			if (FInitialized)
 			{
-				FParamObj.ShowStepInfo(this.GetType() + ".SetOutlook2007CommandBar", lStep, "Start Outlook 2007 " + ((ADXRibbons) ARibbons).ToString()) ;
+				FParamObj.ShowStepInfo(this.GetType() + ".SetOutlook2007CommandBar", lStep, "Start Outlook 2007 " + ARibbons.ToString()) ;
 
 				try
 				{
@@ -301,7 +301,7 @@ namespace VALNENEX.ComAddIns
 					FParamObj.ShowErrorMessage("VALNENEXAddIn installieren", "Error in BMDCSADXTools.SetOutlook2007CommandBar", lStep, false, Ex.ToString());
 				}
 
-				FParamObj.ShowStepInfo(this.GetType() + ".SetOutlook2007CommandBar", lStep, "Ende Outlook 2007 " + ((ADXRibbons) ARibbons).ToString()) ;
+				FParamObj.ShowStepInfo(this.GetType() + ".SetOutlook2007CommandBar", lStep, "Ende Outlook 2007 " + ARibbons.ToString()) ;
 			}
 
 			return lIsOk;
@@ -1206,7 +1206,7 @@ namespace VALNENEX.ComAddIns
 		{
 			string lString = "MS " + FAddInModule.HostName;
 
-			if((long)ARibbons == (long)ADXRibbons.msrOutlookExplorer)
+			if(ARibbons == ADXRibbons.msrOutlookExplorer)
 			{
 				lString += " (Explorer)";
 			}
@@ -1723,7 +1723,7 @@ namespace VALNENEX.ComAddIns
 						{
 							lStep = 5;
 
-							if(BMDCSAddInsFunction.CheckMailItem(FParamObj, lMailItem, false) && true)
+							if(BMDCSAddInsFunction.CheckMailItem(FParamObj, lMailItem, false))
 							{
 								lStep = 6;
 								lOutlookApp = this.FAddInModule.HostApplication as Microsoft.Office.Interop.Outlook._Application ;
