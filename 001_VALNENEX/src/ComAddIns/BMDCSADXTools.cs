@@ -273,12 +273,12 @@ namespace VALNENEX.ComAddIns
 					lStep = 2;
 
 					// MARK: Frame
-					ADXOlExplorerCommandBar lCommandBarWord = new ADXOlExplorerCommandBar(components);
+					ADXOlExplorerCommandBar lCommandBar = new ADXOlExplorerCommandBar(components);
 
-					lCommandBarWord.CommandBarName = "VALNENEXArchiv";
-					lCommandBarWord.CommandBarTag = @"6cd4e2b2-af3c-4b5a-9e56-66f61cfcb5be";
-					lCommandBarWord.Temporary = true;
-					lCommandBarWord.Position = ADXMsoBarPosition.adxMsoBarTop;
+					lCommandBar.CommandBarName = "VALNENEXArchiv";
+					lCommandBar.CommandBarTag = @"6cd4e2b2-af3c-4b5a-9e56-66f61cfcb5be";
+					lCommandBar.Temporary = true;
+					lCommandBar.Position = ADXMsoBarPosition.adxMsoBarTop;
 
 					lStep = 3;
 					ADXCommandBarButton lCommandBarButton = new ADXCommandBarButton(components);
@@ -292,7 +292,7 @@ namespace VALNENEX.ComAddIns
 					lCommandBarButton.TooltipText  = GetHint(TBMDCommandType.ctDefault, true);
 					lCommandBarButton.Click += new ADXClick_EventHandler(this.OnArchivButton2007Click);
 
-					lCommandBarWord.Controls.Add(lCommandBarButton);
+					lCommandBar.Controls.Add(lCommandBarButton);
 
 				}
 				catch(System.Exception Ex)
