@@ -87,20 +87,20 @@ namespace VALNENEX.ComAddIns
         /// </summary>
         private void BMDCSAddInsAddMailAttachmentForm_Shown(object sender, EventArgs e)
         {
-            this.Text = (string) VALNENEXBasicTools.LoadNLSStringEx(80061, 59, '0', Global_ParamObj.ADDINS_Language,
+            this.Text = VALNENEXBasicTools.LoadNLSStringEx(80061, 59, '0', Global_ParamObj.ADDINS_Language,
                                                                "Mail-Dateien für das Archivieren auswählen");
 
-            CBContainerMail.Text = (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 178, '0', Global_ParamObj.ADDINS_Language,
+            CBContainerMail.Text = VALNENEXBasicTools.LoadNLSStringEx(80061, 178, '0', Global_ParamObj.ADDINS_Language,
                                                                 "Gesamtes Mail und Anhänge archivieren");
-            BtArchive.Text = (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 60, '0', Global_ParamObj.ADDINS_Language, "&Archivieren");
-            BtPackAndArchive.Text = (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 63, '0', Global_ParamObj.ADDINS_Language,
+            BtArchive.Text = VALNENEXBasicTools.LoadNLSStringEx(80061, 60, '0', Global_ParamObj.ADDINS_Language, "&Archivieren");
+            BtPackAndArchive.Text = VALNENEXBasicTools.LoadNLSStringEx(80061, 63, '0', Global_ParamObj.ADDINS_Language,
                                                                  "&Packen und Archivieren");
-            BtOpen.Text = (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 61, '0', Global_ParamObj.ADDINS_Language, "&Datei öffnen");
-            alleSelektierenToolStripMenuItem.Text = (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 62, '0', Global_ParamObj.ADDINS_Language,
+            BtOpen.Text = VALNENEXBasicTools.LoadNLSStringEx(80061, 61, '0', Global_ParamObj.ADDINS_Language, "&Datei öffnen");
+            alleSelektierenToolStripMenuItem.Text = VALNENEXBasicTools.LoadNLSStringEx(80061, 62, '0', Global_ParamObj.ADDINS_Language,
                                                                          "&Alle auswählen");
-            alleNichtSelektierenToolStripMenuItem.Text = (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 177, '0', Global_ParamObj.ADDINS_Language,
+            alleNichtSelektierenToolStripMenuItem.Text = VALNENEXBasicTools.LoadNLSStringEx(80061, 177, '0', Global_ParamObj.ADDINS_Language,
                                                                                "Alle &nicht auswählen");
-            BtCancel.Text = (string)VALNENEXBasicTools.LoadNLSStringEx(1, 1, '0', Global_ParamObj.ADDINS_Language, 
+            BtCancel.Text = VALNENEXBasicTools.LoadNLSStringEx(1, 1, '0', Global_ParamObj.ADDINS_Language, 
                                                     "Abbrechen");
             // Several checked attachments suggest packing into one zip, so focus goes to that
             // button; otherwise plain archiving gets it.
@@ -147,9 +147,9 @@ namespace VALNENEX.ComAddIns
                 {
                     // ATempFileName is still empty here if the failure happened before the save
                     // returned.
-                    VALNENEXBasicTools.ShowVALNENEXMessage((string)VALNENEXBasicTools.LoadNLSStringEx(80061, 5, '0', Global_ParamObj.ADDINS_Language,
+                    VALNENEXBasicTools.ShowVALNENEXMessage(VALNENEXBasicTools.LoadNLSStringEx(80061, 5, '0', Global_ParamObj.ADDINS_Language,
                                                                         "Outlook-Mail archivieren") + " (OPEN)",
-                                                 (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 6, '0', Global_ParamObj.ADDINS_Language,
+                                                 VALNENEXBasicTools.LoadNLSStringEx(80061, 6, '0', Global_ParamObj.ADDINS_Language,
                                                                         "Das Attachment konnte nicht in das TEMP-Verzeichnis kopiert werden!") + " (" + ATempFileName + ")");
                 }
 
@@ -181,9 +181,9 @@ namespace VALNENEX.ComAddIns
                 }
                 else
                     this.Global_ParamObj.ShowErrorMessage(
-                        (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 5, '0', Global_ParamObj.ADDINS_Language,
+                        VALNENEXBasicTools.LoadNLSStringEx(80061, 5, '0', Global_ParamObj.ADDINS_Language,
                                                               "Outlook-Mail archivieren") + " (ZIP)",
-                        (string)VALNENEXBasicTools.LoadNLSStringEx(80061, 182, '0', Global_ParamObj.ADDINS_Language,
+                        VALNENEXBasicTools.LoadNLSStringEx(80061, 182, '0', Global_ParamObj.ADDINS_Language,
                                                               "Das Attachment konnte nicht gezippt werden!") + " (" +
                         ZipFileName + ")", 0, true, S);
             }
