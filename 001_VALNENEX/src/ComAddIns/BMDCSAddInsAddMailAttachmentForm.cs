@@ -164,13 +164,13 @@ namespace VALNENEX.ComAddIns
         {
             if (this.GenerateFileList() && (FFileList.Count() > 0))
             {
-                string S = string.Empty;
+                string lZipErrorText = string.Empty;
 
                 BMDZIP BZIP = new BMDZIP();
                 string ZipFileName = string.Empty;
                 // GetNewFileName derives the zip path from "ArchivZip.Zip" in the temp folder.
                 ZipFileName = VALNENEXFileTools.GetNewFileName(Path.Combine(VALNENEXBasicTools.GetTempPath(), "ArchivZip.Zip"));
-                if (BZIP.ZipFiles(ZipFileName, this.FFileList, true, ref S))
+                if (BZIP.ZipFiles(ZipFileName, this.FFileList, true, ref lZipErrorText))
                 {
                     // The originals are deleted only after ZipFiles reports success, so a failed
                     // zip never loses the saved attachments.
@@ -185,7 +185,7 @@ namespace VALNENEX.ComAddIns
                                                               "Outlook-Mail archivieren") + " (ZIP)",
                         VALNENEXBasicTools.LoadNLSStringEx(80061, 182, '0', Global_ParamObj.ADDINS_Language,
                                                               "Das Attachment konnte nicht gezippt werden!") + " (" +
-                        ZipFileName + ")", 0, true, S);
+                        ZipFileName + ")", 0, true, lZipErrorText);
             }
             else
                 this.FFileList.Clear();
@@ -203,29 +203,29 @@ namespace VALNENEX.ComAddIns
         }
 
         /// <summary>
-        /// res is a failure flag and the method returns its negation. Example: three checked items
-        /// where the second save returns an empty string: the first path is kept, res becomes true,
+        /// lSaveFailed is a failure flag and the method returns its negation. Example: three checked items
+        /// where the second save returns an empty string: the first path is kept, lSaveFailed becomes true,
         /// the third item is skipped, and false is returned.
         /// </summary>
         private bool GenerateFileList()
         {
-            bool res = false;
-            string S = string.Empty;
+            bool lSaveFailed = false;
+            string lFileName = string.Empty;
             this.FFileList.Clear();
 
             if (this.CBContainerMail.Checked)
             {
-                S = Global_ParamObj.GetNewOfficeFileName("", ".msg", 0, true);
+                lFileName = Global_ParamObj.GetNewOfficeFileName("", ".msg", 0, true);
                 // SaveMailToFile returning false marks a failure, and then no attachment is saved
                 // at all.
-                res = !Global_ParamObj.SaveMailToFile(this.FMailItem, S);    
-                if (!res)
-                    this.FFileList.Add(S);
+                lSaveFailed = !Global_ParamObj.SaveMailToFile(this.FMailItem, lFileName);    
+                if (!lSaveFailed)
+                    this.FFileList.Add(lFileName);
             }
 
             for (int i = 0; i < this.CLBAttachments.Items.Count; i++)
             {
-                if (!res)
+                if (!lSaveFailed)
                     if (CLBAttachments.GetItemChecked(i))
                     {
                         Attachment AAttachment = GetAttachmentByIndex(VALNENEXBasicTools.StrToInt32Def(this.FAttachmentIndexList[i], -1));
@@ -233,15 +233,15 @@ namespace VALNENEX.ComAddIns
                         // as a failure.
                         if (AAttachment != null)
                         {
-                            S = Global_ParamObj.SaveAttachmentToTemp(AAttachment, true);
-                            if (S != string.Empty)
-                                this.FFileList.Add(S);
+                            lFileName = Global_ParamObj.SaveAttachmentToTemp(AAttachment, true);
+                            if (lFileName != string.Empty)
+                                this.FFileList.Add(lFileName);
                             else
-                                res = true;
+                                lSaveFailed = true;
                         }
                     }
             }
-            return !res;
+            return !lSaveFailed;
         }
 
         /// <summary>
