@@ -69,15 +69,15 @@ namespace VALNENEX.ComAddIns
             CLBAttachments.Items.Clear();
             if (FMailItem != null)
             {
-                // Outlook's Attachments collection is 1-based, hence the FN + 1 index.
-                for (int FN = 0; FN < FMailItem.Attachments.Count; FN++)
+                // Outlook's Attachments collection is 1-based, hence the i + 1 index.
+                for (int i = 0; i < FMailItem.Attachments.Count; i++)
                 {
                     // The comparison uses the upper-cased extension, so "Trace.Log" and "a.ZIP"
                     // both match.
-                    string Ext = System.IO.Path.GetExtension(FMailItem.Attachments[FN + 1].FileName).ToUpper();
+                    string Ext = System.IO.Path.GetExtension(FMailItem.Attachments[i + 1].FileName).ToUpper();
                     if ((Ext == ".LOG") || (Ext == ".ZIP"))
                     {
-                        CLBAttachments.Items.Add(FMailItem.Attachments[FN + 1].FileName);
+                        CLBAttachments.Items.Add(FMailItem.Attachments[i + 1].FileName);
                     }
 
                     // This runs on every pass, so the first match gets selected and checked, and
