@@ -228,7 +228,7 @@ namespace VALNENEX.ComAddIns
         /// </summary>
         private int GetResult()
         {
-            int Result = 0;
+            int Result = DM_CANCEL_CIRCULATION;
 
             if (rbCancel.Checked)
                 Result = DM_CANCEL_CIRCULATION;
