@@ -261,15 +261,15 @@ namespace VALNENEX.Tools
         {
             if (FileExists(iFileName) == true)
             {
-                if ((1 & (int)iKindSet) == 1)
+                if ((iKindSet & TBMDFileTimeKinds.btkCreationTime) == TBMDFileTimeKinds.btkCreationTime)
                 {
                     File.SetCreationTime(iFileName, iDateTime);
                 }
-                if ((2 & (int)iKindSet) == 2)
+                if ((iKindSet & TBMDFileTimeKinds.btkLastAccessTime) == TBMDFileTimeKinds.btkLastAccessTime)
                 {
                     File.SetLastAccessTime(iFileName, iDateTime);
                 }
-                if ((4 & (int)iKindSet) == 4)
+                if ((iKindSet & TBMDFileTimeKinds.btkLastWriteTime) == TBMDFileTimeKinds.btkLastWriteTime)
                 {
                     File.SetLastWriteTime(iFileName, iDateTime);
                 }
@@ -360,20 +360,20 @@ namespace VALNENEX.Tools
 
         public static int GetMajorVersion(string AFileName)
         {
-            int APos = 0;
+            int lMajorVersion = 0;
             try
             {
                 if  (File.Exists(AFileName))
                 {
                     FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(AFileName);
-                    APos = myFileVersionInfo.FileMajorPart;
+                    lMajorVersion = myFileVersionInfo.FileMajorPart;
                 }
             }
             catch
             {
-                APos = 0;
+                lMajorVersion = 0;
             }
-            return APos;
+            return lMajorVersion;
         }
     }
 }
