@@ -34,9 +34,7 @@ namespace VALNENEX.Tools
             GetClassName(hwnd, lAddClassName, 100);
             if (!FHandled && Equals(lAddClassName.ToString().ToUpper(), FClassName))
             {
-                IntPtr aCalledBy = FSenderHandle;
-                IntPtr aReturn = VALNENEXMessageTools.SendMessageWithStringData(hwnd, aCalledBy, FMessageData);
-                rc = aReturn.ToInt32();
+                rc = VALNENEXMessageTools.SendMessageWithStringData(hwnd, FSenderHandle, FMessageData).ToInt32();
                 if (rc == 9)
                 {
                     FHandled = true;
@@ -86,8 +84,7 @@ namespace VALNENEX.Tools
 
         public bool ConvertMsg(COPYDATASTRUCT aCopyDataStruct, List<string> aList)
         {
-            bool Result = false;
-            return Result;
+            return false;
         }
     }
 }

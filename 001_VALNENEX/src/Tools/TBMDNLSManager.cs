@@ -1,6 +1,5 @@
 namespace VALNENEX.Tools{using System;
 using System.Collections.Generic;
-using System;
 using System.IO;
 using System.Windows.Forms;
 
@@ -63,7 +62,7 @@ using System.Windows.Forms;
                 RetValue = ADefaultString;
             }
             RetValue = InsertShortCut(RetValue, AShortCutChar);
-            return RetValue; ;
+            return RetValue;
         }
         private string GetNLSFileName(int AGroupID, string ALanguage)
         {

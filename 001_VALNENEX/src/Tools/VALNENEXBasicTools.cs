@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data;
-using System;
 using System.Collections;
 using System.Windows.Forms;
 using System.IO;
@@ -256,8 +255,7 @@ using System.Threading;
                 byte[] utf32Bytes = utf32.GetBytes(UTF8String);
                 byte[] iso8859_1Bytes = Encoding.Convert(utf32, iso8859_1, utf32Bytes);
 
-                string msg_iso = iso8859_1.GetString(iso8859_1Bytes);
-                return msg_iso;
+                return iso8859_1.GetString(iso8859_1Bytes);
             }
             catch (Exception e)
             {
