@@ -486,9 +486,9 @@ using System.Threading;
 
         public void SetDelimitedTextEx2(string AText, string ASep)
         {
-            char x = (char)9;
-            AText = AText.Replace(ASep, x.ToString());
-            this.Delimiter = x;
+            char lTab = (char)9;
+            AText = AText.Replace(ASep, lTab.ToString());
+            this.Delimiter = lTab;
             this.DelimitedText = AText;
         }
         public int Add(string AString)
