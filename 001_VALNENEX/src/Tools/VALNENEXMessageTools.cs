@@ -104,15 +104,15 @@ namespace VALNENEX.Tools
                 cds.cbData = bytes.Length;
                 cds.lpData = handle.AddrOfPinnedObject();
 
-                var m = GCHandle.Alloc(cds, GCHandleType.Pinned);
+                var cdsHandle = GCHandle.Alloc(cds, GCHandleType.Pinned);
                 try
                 {
-                    return SendMessage(aDestHandle, WM_COPYDATA, IntPtr.Zero, m.AddrOfPinnedObject());
+                    return SendMessage(aDestHandle, WM_COPYDATA, IntPtr.Zero, cdsHandle.AddrOfPinnedObject());
                 }
 
                 finally
                 {
-                    m.Free();
+                    cdsHandle.Free();
                 }
 
             }
