@@ -99,7 +99,7 @@ namespace VALNENEX.ComAddIns
 					lRibbonTab.Ribbons = ARibbons ;
 
 					lStep = 3;
-					lRibbonTab.Id = "ABMDRibbonTab1" + GetAddInGUID().ToString();
+					lRibbonTab.Id = "ABMDRibbonTab1" + GetAddInGUID();
 					lRibbonTab.Caption = "VALNENEX";
 
 
