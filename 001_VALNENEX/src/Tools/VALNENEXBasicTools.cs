@@ -249,11 +249,11 @@ using System.Threading;
         {
             try
             {
-                Encoding utf32 = Encoding.Unicode;
+                Encoding utf16 = Encoding.Unicode;
                 Encoding iso8859_1 = Encoding.GetEncoding(1252);
 
-                byte[] utf32Bytes = utf32.GetBytes(UTF8String);
-                byte[] iso8859_1Bytes = Encoding.Convert(utf32, iso8859_1, utf32Bytes);
+                byte[] utf16Bytes = utf16.GetBytes(UTF8String);
+                byte[] iso8859_1Bytes = Encoding.Convert(utf16, iso8859_1, utf16Bytes);
 
                 return iso8859_1.GetString(iso8859_1Bytes);
             }
