@@ -197,7 +197,7 @@ namespace VALNENEX.TorsaRix
             }
             catch (Exception E)
             {
-                SetSyncError(200, E.Message + "\r\n" + E.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_APPOINTMENT, E.Message + "\r\n" + E.StackTrace);
                 return false;
             }
 
@@ -438,7 +438,7 @@ namespace VALNENEX.TorsaRix
             }
             catch (Exception E)
             {
-                SetSyncError(201, E.Message + "\r\n" + E.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_BMDAPPOINTMENT, E.Message + "\r\n" + E.StackTrace);
                 return false;
             }
 
@@ -453,7 +453,7 @@ namespace VALNENEX.TorsaRix
             }
             catch (Exception E)
             {
-                SetSyncError(308, E.Message + "\r\n" + E.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_SAVE_TASK, E.Message + "\r\n" + E.StackTrace);
                 return false;
             };
         }
@@ -467,7 +467,7 @@ namespace VALNENEX.TorsaRix
             }
             catch (Exception E)
             {
-                SetSyncError(309, E.Message + "\r\n" + E.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_TASK, E.Message + "\r\n" + E.StackTrace);
                 return false;
             };
         }
@@ -481,7 +481,7 @@ namespace VALNENEX.TorsaRix
             }
             catch (Exception E)
             {
-                SetSyncError(311, E.Message + "\r\n" + E.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_TASK, E.Message + "\r\n" + E.StackTrace);
                 return false;
             };
         }
@@ -492,7 +492,7 @@ namespace VALNENEX.TorsaRix
             {
                 if (AID == null)
                 {
-                    SetSyncError(180, "TaskID is null");
+                    SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_UID_SPACE, "TaskID is null");
                     return null;
                 };
 
@@ -509,7 +509,7 @@ namespace VALNENEX.TorsaRix
             }
             catch (Exception E)
             {
-                SetSyncError(302, E.Message + "\r\n" + E.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_TASK, E.Message + "\r\n" + E.StackTrace);
                 return null;
             };
         }

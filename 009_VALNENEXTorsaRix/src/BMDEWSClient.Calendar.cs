@@ -27,7 +27,7 @@ namespace VALNENEX.TorsaRix {
 
                 return true;
             } catch (Exception E) {
-                SetSyncError(206, E.Message + "\r\n" + E.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_SAVE_APPOINTMENT, E.Message + "\r\n" + E.StackTrace);
 
                 return false;
             }
@@ -44,7 +44,7 @@ namespace VALNENEX.TorsaRix {
                 return true;
             } catch (Exception E) {
                 string Reason = "";
-                int ErrorCode = 209;
+                int ErrorCode = TBMDSyncTypes.INT_ERROR_UPDATE_APPOINTMENT;
 
                 try {
                     if (AAppointment.IsMeeting == true) {
@@ -56,15 +56,15 @@ namespace VALNENEX.TorsaRix {
                         } catch {
                             Foreign = "Unkown Catch";
                         }
-                        ErrorCode = 220;
+                        ErrorCode = TBMDSyncTypes.INT_ERROR_UPDATE_APPOINTMENT_MEETING;
                         Reason = "Error IntUpdateAppointment: Foreign Meeting-Appointment cannot updated! (" + Foreign + ")";
                     } else {
-                        ErrorCode = 209;
+                        ErrorCode = TBMDSyncTypes.INT_ERROR_UPDATE_APPOINTMENT;
                         Reason = "Error IntUpdateAppointment (No Meeting): " + E.Message + "\r\n" + E.StackTrace;
                     }
 
                 } catch (Exception E2) {
-                    ErrorCode = 220; 
+                    ErrorCode = TBMDSyncTypes.INT_ERROR_UPDATE_APPOINTMENT_MEETING; 
                     Reason = "Warning IntUpdateAppointment (Exception Handler): Cannot read Appointment.IsMeeting Property! " + E2.Message + "\r\n" + E2.StackTrace;
                 }
 
@@ -80,12 +80,12 @@ namespace VALNENEX.TorsaRix {
                 return true;
             } catch (Exception E) {
                 string Reason = "";
-                int ErrorCode = 210;
+                int ErrorCode = TBMDSyncTypes.INT_ERROR_DELETE_APPOINTMENT;
 
                 try {
                     if (AAppointment.IsMeeting == true) {
                         Reason = "Error: Meeting-Appointment cannot deleted! "; 
-                        ErrorCode = 221;
+                        ErrorCode = TBMDSyncTypes.INT_ERROR_DELETE_APPOINTMENT_MEETING;
                     }
                 } catch {
                     Reason = "Warning: Cannot read Appointment.IsMeeting Property! ";
@@ -122,7 +122,7 @@ namespace VALNENEX.TorsaRix {
 
                 return true;
             } catch (Exception E) {
-                SetSyncError(212, E.Message + "\r\n" + E.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GET_APPOINTMENTLIST, E.Message + "\r\n" + E.StackTrace);
                 return false;
             }
         }
@@ -191,23 +191,23 @@ namespace VALNENEX.TorsaRix {
                                 if (lObj != null && lObj.ToString() == ABMDID) {
                                     AComID = lItem.Id;
                                 } else {
-                                    SetSyncError(187, "Cannot find Item, BMDID is wrong!");
+                                    SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID_WRONGID, "Cannot find Item, BMDID is wrong!");
                                 }
 
                             } else {
-                                SetSyncError(186, "Cannot find one Item, ItemCount = " + lResult.Items.Count.ToString() + "!");
+                                SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID_NOT_ONE, "Cannot find one Item, ItemCount = " + lResult.Items.Count.ToString() + "!");
                             }
                         } else {
-                            SetSyncError(185, "Cannot find Item, Resultlist is empty!");
+                            SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID_NORESULTS, "Cannot find Item, Resultlist is empty!");
                         }
                     }
                 } else {
-                    SetSyncError(188, "Cannot find Item, BMDID is empty!");
+                    SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID_EMPTY, "Cannot find Item, BMDID is empty!");
                 }
 
                 return AComID != null;
             } catch (Exception e) {
-                SetSyncError(181, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
         }
@@ -229,7 +229,7 @@ namespace VALNENEX.TorsaRix {
                     SetServerVersion(AService);
                 }
             } catch (Exception e) {
-                SetSyncError(182, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GETITEMLIST_BY_BMDID, e.Message + "\r\n" + e.StackTrace);
             }
 
             return AResultList != null;
@@ -272,17 +272,17 @@ namespace VALNENEX.TorsaRix {
                 }
 
                 if (AAppointment == null) {
-                    if (FSyncLastError == 189) {
-                        SetSyncError(214, FSyncErrorText + " Cannot find Appointment (BMDID: " + ABMDID + " COMID: " + AComID + ")");
+                    if (FSyncLastError == TBMDSyncTypes.INT_ERROR_BIND_INCORRECT_TYPE) {
+                        SetSyncError(TBMDSyncTypes.INT_ERROR_CANNOT_FIND_APPOINTMENT, FSyncErrorText + " Cannot find Appointment (BMDID: " + ABMDID + " COMID: " + AComID + ")");
                     } else {
-                        SetSyncError(214, " Cannot find Appointment (BMDID: " + ABMDID + " COMID: " + AComID + ")");
+                        SetSyncError(TBMDSyncTypes.INT_ERROR_CANNOT_FIND_APPOINTMENT, " Cannot find Appointment (BMDID: " + ABMDID + " COMID: " + AComID + ")");
                     }
                     
                     return false;
                 }
                 return true;
             } catch (Exception e) {
-                SetSyncError(205, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GETAPPOINTMENT_FROM_IDS, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
         }
@@ -322,14 +322,14 @@ namespace VALNENEX.TorsaRix {
                 }
 
                 if (AOccurrenceAppointment != null) {
-                    SetSyncError(0, "");
+                    SetSyncError(TBMDSyncTypes.NO_ERROR, "");
                     return true;
                 }
 
-                SetSyncError(213, "Appointment-Occurrence not found!");
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GETOCCURENCEAPPOINTMENT, "Appointment-Occurrence not found!");
                 return false;
             } catch (Exception e) {
-                SetSyncError(213, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GETOCCURENCEAPPOINTMENT, e.Message + "\r\n" + e.StackTrace);
                 AOccurrenceAppointment = null;
                 return false;
             }
@@ -352,7 +352,7 @@ namespace VALNENEX.TorsaRix {
 
                 return AAppointmentObj.UID != "";
             } catch (Exception e) {
-                SetSyncError(208, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_ADD_APPOINTMENT, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
         }
@@ -385,7 +385,7 @@ namespace VALNENEX.TorsaRix {
 
                 return false;
             } catch (Exception e) {
-                SetSyncError(209, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_APPOINTMENT, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
         }
@@ -415,7 +415,7 @@ namespace VALNENEX.TorsaRix {
                 return false;
 
             } catch (Exception e) {
-                SetSyncError(210, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_APPOINTMENT, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
         }
@@ -472,7 +472,7 @@ namespace VALNENEX.TorsaRix {
 
                 return false;
             } catch (Exception e) {
-                SetSyncError(211, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GET_APPOINTMENT, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
         }
@@ -507,13 +507,13 @@ namespace VALNENEX.TorsaRix {
                 
                 
             } catch (Exception e) {
-                SetSyncError(181, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
 
 
-            if (lResultItemsCount == 0) SetSyncError(181, "No Appointment found with BMDID: " + ABMDID);
-            if (lResultItemsCount > 1) SetSyncError(181, lResultItemsCount.ToString() + " Appointments found with BMDID: " + ABMDID);
+            if (lResultItemsCount == 0) SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, "No Appointment found with BMDID: " + ABMDID);
+            if (lResultItemsCount > 1) SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, lResultItemsCount.ToString() + " Appointments found with BMDID: " + ABMDID);
 
             return lResultItemsCount == 1;
         }
@@ -535,7 +535,7 @@ namespace VALNENEX.TorsaRix {
                 return false;
                 
             } catch (Exception e) {
-                SetSyncError(212, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GET_APPOINTMENTLIST, e.Message + "\r\n" + e.StackTrace);
 
                 return false;
             }
@@ -544,7 +544,7 @@ namespace VALNENEX.TorsaRix {
         public bool GetAppointmentListNext(IBMDSyncAppointmentObj AAppointmentObj) {
             try {
                 if (FAppointmentList == null) {
-                    SetSyncError(216, "The Appointmentlist ist not assigned!");
+                    SetSyncError(TBMDSyncTypes.INT_ERROR_NOT_ASSIGNED_APPOINTMENTLIST, "The Appointmentlist ist not assigned!");
                     return false;
                 }
                 else if (FAppointmentList.Count > 0) {
@@ -553,11 +553,11 @@ namespace VALNENEX.TorsaRix {
 
                     return true;
                 }
-                SetSyncError(1, "No AppointmentItem found!");
+                SetSyncError(TBMDSyncTypes.LISTITEM_NOTFOUND, "No AppointmentItem found!");
                 return false;
 
             } catch (Exception e) {
-                SetSyncError(215, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GET_APPOINTMENTLISTNEXT, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
         }
@@ -570,10 +570,10 @@ namespace VALNENEX.TorsaRix {
 
                     return true;
                 }
-                SetSyncError(1, "No AppointmentRMOItem found!");
+                SetSyncError(TBMDSyncTypes.LISTITEM_NOTFOUND, "No AppointmentRMOItem found!");
                 return false;
             } catch (Exception e) {
-                SetSyncError(218, e.Message + "\r\n" + e.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GET_APPOINTMENTRMOLISTNEXT, e.Message + "\r\n" + e.StackTrace);
                 return false;
             }
         }

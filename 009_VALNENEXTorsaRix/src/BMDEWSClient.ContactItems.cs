@@ -18,7 +18,7 @@ namespace VALNENEX.TorsaRix
          {
             if (null == AID)
             {
-               SetSyncError(180, "ContactID is null");
+               SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_UID_SPACE, "ContactID is null");
                return null;
             }
             PropertySet FPropSet = new PropertySet(
@@ -38,7 +38,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(401, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
             return null;
          }
       }
@@ -53,7 +53,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(407, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_SAVE_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -68,7 +68,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(409, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -83,7 +83,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(410, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -134,7 +134,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(400, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_CONTACTLIST, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -168,7 +168,7 @@ namespace VALNENEX.TorsaRix
                   }
                   
                   
-                  SetSyncError(404, "Cannot find Contact, internal Error! (BMDID: " + 
+                  SetSyncError(TBMDSyncTypes.INT_ERROR_CANNOT_FIND_CONTACT, "Cannot find Contact, internal Error! (BMDID: " + 
                                 ABMDID + " COMID: " + AComID + ")");
                   return false;
                }
@@ -178,7 +178,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(405, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GETCONTACT_FROM_IDS, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -206,7 +206,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(403, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }

@@ -24,7 +24,7 @@ namespace VALNENEX.TorsaRix {
                 SetServerVersion(lService);
                 return AContactObj.UID != "";
             } catch (Exception eError) {
-                SetSyncError(406, eError.Message + "\r\n" + eError.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_ADD_CONTACT, eError.Message + "\r\n" + eError.StackTrace);
                 return false;
             }
         }
@@ -42,7 +42,7 @@ namespace VALNENEX.TorsaRix {
                 }
                 return false;
             } catch (Exception eError) {
-                SetSyncError(409, eError.Message + "\r\n" + eError.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_CONTACT, eError.Message + "\r\n" + eError.StackTrace);
                 return false;
             }
         }
@@ -58,7 +58,7 @@ namespace VALNENEX.TorsaRix {
                 }
                 return false;
             } catch (Exception eError) {
-                SetSyncError(410, eError.Message + "\r\n" + eError.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_CONTACT, eError.Message + "\r\n" + eError.StackTrace);
                 return false;
             }
         }
@@ -82,7 +82,7 @@ namespace VALNENEX.TorsaRix {
                     return false;
                 }
             } catch (Exception eError) {
-                SetSyncError(400, eError.Message + "\r\n" + eError.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GET_CONTACTLIST, eError.Message + "\r\n" + eError.StackTrace);
                 return false;
             }
         }
@@ -95,7 +95,7 @@ namespace VALNENEX.TorsaRix {
         public bool GetContactListNext(IBMDSyncContactObj AContactObj) {
             try {
                 if (FContactList == null) {
-                    SetSyncError(313, "The Contactlist ist not assigned!");
+                    SetSyncError(TBMDSyncTypes.INT_ERROR_NOT_ASSIGNED_CONTACTLIST, "The Contactlist ist not assigned!");
                     return false;
                 }
                 if (FContactList.Count > 0) {
@@ -103,11 +103,11 @@ namespace VALNENEX.TorsaRix {
                     FContactList.RemoveAt(0);
                     return true;
                 } else {
-                    SetSyncError(1, "No ContactItem found!");
+                    SetSyncError(TBMDSyncTypes.LISTITEM_NOTFOUND, "No ContactItem found!");
                     return false;
                 }
             } catch (Exception eError) {
-                SetSyncError(314, eError.Message + "\r\n" + eError.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_GET_CONTACTLISTNEXT, eError.Message + "\r\n" + eError.StackTrace);
                 return false;
             }
         }
@@ -216,7 +216,7 @@ namespace VALNENEX.TorsaRix {
                 }
                 return true;
             } catch (Exception eError) {
-                SetSyncError(402, eError.Message + "\r\n" + eError.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_BMDCONTACT, eError.Message + "\r\n" + eError.StackTrace);
                 return false;
             }
         }
@@ -312,7 +312,7 @@ namespace VALNENEX.TorsaRix {
 
                 return true;
             } catch (Exception eError) {
-                SetSyncError(408, eError.Message + "\r\n" + eError.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_CONTACT, eError.Message + "\r\n" + eError.StackTrace);
                 return false;
             }
         }
@@ -355,7 +355,7 @@ namespace VALNENEX.TorsaRix {
                 ADestMail.ReplyFlag = TBMDSyncTypes.GetStringDef((string)lPropertyValue, "");
                 return true;
             } catch (Exception eError) {
-                SetSyncError(502, eError.Message + "\r\n" + eError.StackTrace);
+                SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_BMDMAIL, eError.Message + "\r\n" + eError.StackTrace);
                 return false;
             }
         }

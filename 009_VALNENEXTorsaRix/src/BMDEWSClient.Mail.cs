@@ -71,13 +71,13 @@ namespace VALNENEX.TorsaRix
 				}
 				else
 				{
-					SetSyncError(550, "Attachment-Directory is invalid! Name: " + FAttachmentDir);
+					SetSyncError(TBMDSyncTypes.INT_ERROR_SAVE_BMDATTACHMENT, "Attachment-Directory is invalid! Name: " + FAttachmentDir);
 					return false;
 				}
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(550, ex.Message + "\r\n" + ex.StackTrace + " Step: " + lStep);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_SAVE_BMDATTACHMENT, ex.Message + "\r\n" + ex.StackTrace + " Step: " + lStep);
 				return false;
 			}
 		}
@@ -96,7 +96,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(551, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_BMDATTACHMENT, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -110,7 +110,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(551, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_BMDATTACHMENT, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -121,7 +121,7 @@ namespace VALNENEX.TorsaRix
 			{
 				if (AID == null)
 				{
-					SetSyncError(180, "MailID is null");
+					SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_UID_SPACE, "MailID is null");
 					return null;
 				}
 				PropertySet lProps = new PropertySet(BasePropertySet.FirstClassProperties);
@@ -137,7 +137,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(501, ex.Message + "\r\n" + ex.StackTrace + "\r\nMailID: " + AID);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_MAIL, ex.Message + "\r\n" + ex.StackTrace + "\r\nMailID: " + AID);
 				return null;
 			}
 		}
@@ -172,7 +172,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(500, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GET_MAILLIST, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -212,7 +212,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(578, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GET_MAILIDLISTFROMFOLDER, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -258,7 +258,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(552, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GET_ATTACHMENTLIST, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -270,20 +270,20 @@ namespace VALNENEX.TorsaRix
 			{
 				if (AID == null)
 				{
-					SetSyncError(180, "MailID is null");
+					SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_UID_SPACE, "MailID is null");
 					return false;
 				}
 				AMail = IntBindMail(AService, AID, ATextAsHTML);
 				if (AMail == null)
 				{
-					SetSyncError(503, "Cannot find Mail");
+					SetSyncError(TBMDSyncTypes.INT_ERROR_CANNOT_FIND_MAIL, "Cannot find Mail");
 					return false;
 				}
 				return true;
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(504, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GETMAIL_FROM_IDS, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -314,7 +314,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(550, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_SAVE_BMDATTACHMENT, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -336,7 +336,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(508, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GET_MAIL, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -359,7 +359,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(500, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GET_MAILLIST, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -370,7 +370,7 @@ namespace VALNENEX.TorsaRix
 			{
 				if (FMailList == null)
 				{
-					SetSyncError(505, "The Maillist ist not assigned!");
+					SetSyncError(TBMDSyncTypes.INT_ERROR_NOT_ASSIGNED_MAILLIST, "The Maillist ist not assigned!");
 					return false;
 				}
 				if (FMailList.Count > 0)
@@ -381,13 +381,13 @@ namespace VALNENEX.TorsaRix
 				}
 				else
 				{
-					SetSyncError(1, "No MailItem found!");
+					SetSyncError(TBMDSyncTypes.LISTITEM_NOTFOUND, "No MailItem found!");
 					return false;
 				}
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(506, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GET_MAILLISTNEXT, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -401,7 +401,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(507, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_MAIL, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -429,7 +429,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(509, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_REPLY_FLAG, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -446,13 +446,13 @@ namespace VALNENEX.TorsaRix
 				}
 				else
 				{
-					SetSyncError(1, "No AttachmentItem found!");
+					SetSyncError(TBMDSyncTypes.LISTITEM_NOTFOUND, "No AttachmentItem found!");
 					return false;
 				}
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(553, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GET_ATTACHMENTLISTNEXT, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -477,7 +477,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(555, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_ADD_ATTACHMENTLIST, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -525,7 +525,7 @@ namespace VALNENEX.TorsaRix
 						}
 						else
 						{
-							SetSyncError(557, "FileName: " + lAttachmentObj.FileName);
+							SetSyncError(TBMDSyncTypes.INT_ERROR_ATTACHMENT_NOT_EXISTS, "FileName: " + lAttachmentObj.FileName);
 						}
 					}
 				}
@@ -533,7 +533,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(556, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_ATTACHMENT, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -547,7 +547,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(190, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GET_EVENTURI, ex.Message + "\r\n" + ex.StackTrace);
 				return null;
 			}
 		}
@@ -580,7 +580,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(191, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_SUBSCRIBE_EVENT, ex.Message + "\r\n" + ex.StackTrace);
 				ASubscribeID = "";
 			}
 			return (ASubscribeID != "");
@@ -626,7 +626,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(570, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GETFOLDERID, ex.Message + "\r\n" + ex.StackTrace);
 				lFolderID = AIniWithNull ? null : (FolderId)GetDefaultFolderID(AFolderType);
 			}
 			return lFolderID;
@@ -641,22 +641,22 @@ namespace VALNENEX.TorsaRix
 					switch (AFolderType)
 					{
 						case TBMDMergeData.mdAppointment:
-							SetSyncError(571, "Appointment-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
+							SetSyncError(TBMDSyncTypes.INT_ERROR_GETFOLDERID_APP, "Appointment-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
 							return false;
 						case TBMDMergeData.mdTask:
-							SetSyncError(572, "Task-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
+							SetSyncError(TBMDSyncTypes.INT_ERROR_GETFOLDERID_TASK, "Task-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
 							return false;
 						case TBMDMergeData.mdContact:
-							SetSyncError(573, "Contact-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
+							SetSyncError(TBMDSyncTypes.INT_ERROR_GETFOLDERID_CONTACT, "Contact-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
 							return false;
 						case TBMDMergeData.mdNotiz:
-							SetSyncError(574, "Notiz-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
+							SetSyncError(TBMDSyncTypes.INT_ERROR_GETFOLDERID_NOTIZ, "Notiz-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
 							return false;
 						case TBMDMergeData.mdMailReply:
-							SetSyncError(575, "Mail-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
+							SetSyncError(TBMDSyncTypes.INT_ERROR_GETFOLDERID_MAIL, "Mail-Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
 							return false;
 						default:
-							SetSyncError(570, "Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
+							SetSyncError(TBMDSyncTypes.INT_ERROR_GETFOLDERID, "Folder not Found! Name: " + TBMDSyncTypes.GetFolderName(AUserObj, AFolderType));
 							return false;
 					}
 				}
@@ -664,7 +664,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(570, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GETFOLDERID, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}
@@ -695,7 +695,7 @@ namespace VALNENEX.TorsaRix
 			}
 			catch (Exception ex)
 			{
-				SetSyncError(590, ex.Message + "\r\n" + ex.StackTrace);
+				SetSyncError(TBMDSyncTypes.INT_ERROR_GETOOFSETTINGS, ex.Message + "\r\n" + ex.StackTrace);
 				return false;
 			}
 		}

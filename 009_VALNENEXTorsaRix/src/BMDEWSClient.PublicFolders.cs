@@ -78,7 +78,7 @@ namespace VALNENEX.TorsaRix {
                     IntSetOOFSettings = false;
                 }
             } catch(Exception intException) {
-                this.SetSyncError(591, intException.Message + "\r\n" + intException.StackTrace);
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_SETOOFSETTINGS, intException.Message + "\r\n" + intException.StackTrace);
                 IntSetOOFSettings = false;
             }
             return IntSetOOFSettings;
@@ -106,7 +106,7 @@ namespace VALNENEX.TorsaRix {
                     res = false;
                 }
             } catch(Exception intException) {
-                this.SetSyncError(540, intException.Message + " StackTrace: " + intException.StackTrace);
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_GETMAILLISTFROMFOLDER, intException.Message + " StackTrace: " + intException.StackTrace);
                 res = false;
             }
             return res;
@@ -132,7 +132,7 @@ namespace VALNENEX.TorsaRix {
                     // that attempt, and a failed attempt also falls through, to a scan of the
                     // named folder that maps the ID to an EWS unique ID.
                     if (AID.Substring(0, 3) == "000" || !this.GetMailFromID(intService, AID, true, ref intMailObj)) {
-                        this.SetSyncError(0, "");
+                        this.SetSyncError(TBMDSyncTypes.NO_ERROR, "");
                         Folder intFolder = this.IntGetPublicFolderByName(intService, AFolder.ToUpper());
                         if (intFolder != null) {
                             AID = this.IntGetMailUniqueIDByEntryID(intFolder, AID);
@@ -161,7 +161,7 @@ namespace VALNENEX.TorsaRix {
                         }
 
                         // If writing the body file failed, everything gathered so far is dropped
-                        // and the write error text is reported under 0x21d.
+                        // and the write error text is reported under INT_ERROR_GETPARAMFROMFOLDERBYID.
                         if (intWriteFile) {
                             AParamList = AParamList + "\r\nTPR_TELPROTDATUM=" + intMailObj.DateTimeReceived.ToString("yyyyMMdd_HH:mm:ss");
                             AParamList = AParamList + "\r\nINS_EMAIL=" + TBMDSyncTypes.GetStringDef(intMailObj.Sender.Address, string.Empty);
@@ -228,7 +228,7 @@ namespace VALNENEX.TorsaRix {
                         }
                         else {
                             AParamList = string.Empty;
-                            this.SetSyncError(0x21d, intAdvancedErrorMsg);
+                            this.SetSyncError(TBMDSyncTypes.INT_ERROR_GETPARAMFROMFOLDERBYID, intAdvancedErrorMsg);
                             res = false;
                         }
                     }
@@ -240,7 +240,7 @@ namespace VALNENEX.TorsaRix {
                     res = false;
                 }
             } catch(Exception intException1) {
-                this.SetSyncError(0x21d, intException1.Message + " StackTrace: " + intException1.StackTrace);
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_GETPARAMFROMFOLDERBYID, intException1.Message + " StackTrace: " + intException1.StackTrace);
                 res = false;
             }
             return res;
@@ -286,7 +286,7 @@ namespace VALNENEX.TorsaRix {
                     res = false;
                 }
             } catch(Exception intException) {
-                this.SetSyncError(0x21e, intException.Message + "\r\n" + intException.StackTrace);
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_CHANGEMAILSUBJECT, intException.Message + "\r\n" + intException.StackTrace);
                 res = false;
             }
             return res;
@@ -360,7 +360,7 @@ namespace VALNENEX.TorsaRix {
         /// Resolution order is: the cached ID, then PublicFoldersRoot, its child "SUPPORT", and the
         /// named child below that. AFolderName must already be upper-case for the child match.
         /// Returns null when any step fails, with the failure recorded by the inner call or here
-        /// under 0x21e.
+        /// under INT_ERROR_CHANGEMAILSUBJECT.
         /// </summary>
         protected Folder IntGetPublicFolderByName(ExchangeService AService, string AFolderName) {
             Folder res = null;
@@ -389,7 +389,7 @@ namespace VALNENEX.TorsaRix {
                     }
                 }
             } catch(Exception intException) {
-                this.SetSyncError(0x21e, intException.Message + " StackTrace: " + intException.StackTrace);
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_CHANGEMAILSUBJECT, intException.Message + " StackTrace: " + intException.StackTrace);
             }
             return res;
         }
@@ -397,7 +397,7 @@ namespace VALNENEX.TorsaRix {
         /// Maps a mail's hex-string entry ID to its EWS unique ID. It loads every item of the
         /// folder with only its ID and the binary property, converts each property with
         /// ByteArrayToString, and returns the first item whose string equals AMailEntryID exactly.
-        /// When nothing matches, or on a null folder or any exception, it records 0xa9 and returns
+        /// When nothing matches, or on a null folder or any exception, it records INT_ERROR_INTGETMAILUNIQUEIDBYENTRYID and returns
         /// "".
         /// </summary>
         protected string IntGetMailUniqueIDByEntryID(Folder AFolder, string AMailEntryID) {
@@ -427,19 +427,19 @@ namespace VALNENEX.TorsaRix {
                         intiView.Offset += intResults.Items.Count;
                     } while (intResults.MoreAvailable);
 
-                    this.SetSyncError(0xa9, "Cannot find Mail by ID (" + AMailEntryID + ")");
+                    this.SetSyncError(TBMDSyncTypes.INT_ERROR_INTGETMAILUNIQUEIDBYENTRYID, "Cannot find Mail by ID (" + AMailEntryID + ")");
                 }
                 else {
-                    this.SetSyncError(0xa9, "Folder is null in IntGetMailUniqueIDByEntryID (" + AMailEntryID + ")");
+                    this.SetSyncError(TBMDSyncTypes.INT_ERROR_INTGETMAILUNIQUEIDBYENTRYID, "Folder is null in IntGetMailUniqueIDByEntryID (" + AMailEntryID + ")");
                 }
             } catch(Exception intException) {
-                this.SetSyncError(0xa9, "Cannot find Mail by ID (" + AMailEntryID + ") Error: " + intException.Message + " StackTrace: " + intException.StackTrace);
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_INTGETMAILUNIQUEIDBYENTRYID, "Cannot find Mail by ID (" + AMailEntryID + ") Error: " + intException.Message + " StackTrace: " + intException.StackTrace);
             }
             return "";
         }
         /// <summary>
         /// Converts the entry ID to an EWS ID through the server's ConvertId operation instead of
-        /// scanning a folder. Returns "" and records 0xa9 if the conversion throws.
+        /// scanning a folder. Returns "" and records INT_ERROR_INTGETMAILUNIQUEIDBYENTRYID if the conversion throws.
         /// </summary>
         protected string IntGetMailUniqueIDByEntryID_XX(ExchangeService AService, Folder AFolder, string AMailEntryID) {
             string res;
@@ -452,7 +452,7 @@ namespace VALNENEX.TorsaRix {
                 AlternateId intAltID = (AlternateId)intAltIDBase;
                 res = intAltID.UniqueId;
             } catch(Exception intException) {
-                this.SetSyncError(0xa9, "Cannot find Mail by ID (" + AMailEntryID + ") Error: " + intException.Message + " StackTrace: " + intException.StackTrace);
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_INTGETMAILUNIQUEIDBYENTRYID, "Cannot find Mail by ID (" + AMailEntryID + ") Error: " + intException.Message + " StackTrace: " + intException.StackTrace);
                 res = "";
             }
             return res;
@@ -460,8 +460,8 @@ namespace VALNENEX.TorsaRix {
         /// <summary>
         /// Searches only the direct children of AParentFolder and returns the first whose
         /// upper-cased display name equals AFolderName. AFolderName is not upper-cased here, so a
-        /// mixed-case argument never matches. Returns null with 0x241 for no match or a null
-        /// parent, and 0x240 for an exception.
+        /// mixed-case argument never matches. Returns null with INT_ERROR_CANNOT_FIND_FOLDER for no match or a null
+        /// parent, and INT_ERROR_INTGETFOLDERBYNAME for an exception.
         /// </summary>
         protected Folder IntGetFolderByName(Folder AParentFolder, string AFolderName) {
             Folder res = null;
@@ -477,13 +477,13 @@ namespace VALNENEX.TorsaRix {
                         }
                     }
 
-                    this.SetSyncError(0x241, "Cannot find Folder (" + AFolderName + ") in Parentfolder (" + AParentFolder.DisplayName + ")");
+                    this.SetSyncError(TBMDSyncTypes.INT_ERROR_CANNOT_FIND_FOLDER, "Cannot find Folder (" + AFolderName + ") in Parentfolder (" + AParentFolder.DisplayName + ")");
                 }
                 else {
-                    this.SetSyncError(0x241, "Parentfolder is null! (" + AFolderName + ")");
+                    this.SetSyncError(TBMDSyncTypes.INT_ERROR_CANNOT_FIND_FOLDER, "Parentfolder is null! (" + AFolderName + ")");
                 }
             } catch(Exception intException) {
-                this.SetSyncError(0x240, "Cannot find Folder (" + AFolderName + ")\r\n" + intException.Message + "\r\n" + intException.StackTrace);
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_INTGETFOLDERBYNAME, "Cannot find Folder (" + AFolderName + ")\r\n" + intException.Message + "\r\n" + intException.StackTrace);
             }
             return res;
         }

@@ -56,12 +56,12 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(181, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
 
-         if (0 == FFoundTasks) SetSyncError(181, "No Task found with BMDID: " + ABMDID);
-         if (1 < FFoundTasks) SetSyncError(181, FFoundTasks.ToString() + " Tasks found with BMDID: " + ABMDID);
+         if (0 == FFoundTasks) SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, "No Task found with BMDID: " + ABMDID);
+         if (1 < FFoundTasks) SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, FFoundTasks.ToString() + " Tasks found with BMDID: " + ABMDID);
          return (1 == FFoundTasks);
 
       }
@@ -134,7 +134,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(300, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLIST, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -191,7 +191,7 @@ namespace VALNENEX.TorsaRix
 
             if (null == ATask)
             {
-               SetSyncError(305, "Cannot find Task (BMDID: " +
+               SetSyncError(TBMDSyncTypes.INT_ERROR_CANNOT_FIND_TASK, "Cannot find Task (BMDID: " +
                       ABMDID + " COMID: " + AComID + ")");
                return false;
             }
@@ -199,7 +199,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(306, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GETTASK_FROM_IDS, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -227,7 +227,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(304, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -259,7 +259,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(310, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_ADD_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -291,7 +291,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(309, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -318,7 +318,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(311, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -347,7 +347,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(300, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLIST, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -363,7 +363,7 @@ namespace VALNENEX.TorsaRix
          {
             if (null == this.FTaskList)
             {
-               this.SetSyncError(312, "The Tasklist ist not assigned!");
+               this.SetSyncError(TBMDSyncTypes.INT_ERROR_NOT_ASSIGNED_TASKLIST, "The Tasklist ist not assigned!");
                return false;
             }
             if (this.FTaskList.Count > 0)
@@ -372,12 +372,12 @@ namespace VALNENEX.TorsaRix
                this.FTaskList.RemoveAt(0);
                return true;
             }
-            this.SetSyncError(1, "No TaskItem found!");
+            this.SetSyncError(TBMDSyncTypes.LISTITEM_NOTFOUND, "No TaskItem found!");
             return false;
          }
          catch (Exception FEx)
          {
-            SetSyncError(301, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLISTNEXT, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -510,7 +510,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(303, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_BMDTASK, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }
@@ -610,7 +610,7 @@ namespace VALNENEX.TorsaRix
          }
          catch (Exception FEx)
          {
-            SetSyncError(307, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
             return false;
          }
       }

@@ -87,7 +87,7 @@ namespace VALNENEX.TorsaRix
 
     public BMDEWSClient()
 		{
-      SetSyncError(0, "");
+      SetSyncError(TBMDSyncTypes.NO_ERROR, "");
       FExchangeRequestVersionNo = 0;
       FComSysVersionString = string.Empty;
       FRequestExchangeVersion = ExchangeVersion.Exchange2007_SP1;
@@ -102,19 +102,19 @@ namespace VALNENEX.TorsaRix
     /// </summary>
     public bool NoSyncError()
     {
-      return (FSyncLastError == 0);
+      return (FSyncLastError == TBMDSyncTypes.NO_ERROR);
     }
 
     /// <summary>
     /// A null text is stored as empty. Codes 0 and 1 are stored silently. Any other code goes to
     /// the trace listener, and it also goes to the log file when its text contains "Microsoft". For
-    /// example, SetSyncError(174, "Microsoft...") writes to both the listener and the log file.
+    /// example, SetSyncError(TBMDSyncTypes.INT_ERROR_DOAUTODISCOVER, "Microsoft...") writes to both the listener and the log file.
     /// </summary>
     protected void SetSyncError(int AErrorNo, string AErrorText)
     {
       FSyncLastError = AErrorNo;
       FSyncErrorText = TBMDSyncTypes.GetStringDef(AErrorText, "");
-      if ((AErrorNo != 0) && (AErrorNo != 1))
+      if ((AErrorNo != TBMDSyncTypes.NO_ERROR) && (AErrorNo != TBMDSyncTypes.LISTITEM_NOTFOUND))
       {
         AddToListenerText((DateTime.Now).ToString() + " SET_SYNC_ERROR: StatusNr: " + FSyncLastError.ToString() + "  Message: " + FSyncErrorText);
         if (FSyncErrorText.IndexOf("Microsoft") >= 0)
@@ -209,7 +209,7 @@ namespace VALNENEX.TorsaRix
       }
       catch (Exception e)
       {
-        SetSyncError(170, e.Message + "\r\n" + e.StackTrace);
+        SetSyncError(TBMDSyncTypes.INT_ERROR_INIT, e.Message + "\r\n" + e.StackTrace);
         Result = false;
       }
       return Result;
@@ -246,7 +246,7 @@ namespace VALNENEX.TorsaRix
       }
       catch (Exception e)
       {
-        SetSyncError(171, e.Message + "\r\n" + e.StackTrace);
+        SetSyncError(TBMDSyncTypes.INT_ERROR_SETCREDENTIALS, e.Message + "\r\n" + e.StackTrace);
         Result = false;
       }
 
@@ -341,29 +341,29 @@ namespace VALNENEX.TorsaRix
           {
             FAutodiscoverResults = "No Error (0)";
           }
-          SetSyncError(0, FAutodiscoverResults);
+          SetSyncError(TBMDSyncTypes.NO_ERROR, FAutodiscoverResults);
           return true;
         }
         else
         {
-          SetSyncError(174, FAutodiscoverResults);
+          SetSyncError(TBMDSyncTypes.INT_ERROR_DOAUTODISCOVER, FAutodiscoverResults);
           return false;
         }
       }
 
       catch (AutodiscoverRemoteException ex)
       {
-        SetSyncError(174, ex.Message + "\r\n" + ex.StackTrace);
+        SetSyncError(TBMDSyncTypes.INT_ERROR_DOAUTODISCOVER, ex.Message + "\r\n" + ex.StackTrace);
         return false;
       }
       catch (AutodiscoverLocalException ex)
       {
-        SetSyncError(174, ex.Message + "\r\n" + ex.StackTrace);
+        SetSyncError(TBMDSyncTypes.INT_ERROR_DOAUTODISCOVER, ex.Message + "\r\n" + ex.StackTrace);
         return false;
       }
       catch (Exception ex)
       {
-        SetSyncError(174, ex.Message + "\r\n" + ex.StackTrace);
+        SetSyncError(TBMDSyncTypes.INT_ERROR_DOAUTODISCOVER, ex.Message + "\r\n" + ex.StackTrace);
         return false;
       }
     }
@@ -608,7 +608,7 @@ namespace VALNENEX.TorsaRix
         catch (Exception e)
         {
           Result = null;
-          SetSyncError(172, e.Message + "\r\n" + e.StackTrace);
+          SetSyncError(TBMDSyncTypes.INT_ERROR_CREATE_SERVICE, e.Message + "\r\n" + e.StackTrace);
         }
       }
       return Result;
@@ -645,7 +645,7 @@ namespace VALNENEX.TorsaRix
       {
         AComSysVersionString = string.Empty;
         AExchangeRequestVersionNo = 0;
-        SetSyncError(173, e.Message + "\r\n" + e.StackTrace);
+        SetSyncError(TBMDSyncTypes.INT_ERROR_SET_SERVERVERSION, e.Message + "\r\n" + e.StackTrace);
         return false;
       }
     }
@@ -699,14 +699,14 @@ namespace VALNENEX.TorsaRix
             break;
           default:
             AObject = null;
-            SetSyncError(184, "FolderType not Found! Name: " + AFolderType.ToString());
+            SetSyncError(TBMDSyncTypes.INT_ERROR_PLUGIN_GETOBJECTFROMUID, "FolderType not Found! Name: " + AFolderType.ToString());
             break;
         }
       }
       catch (Exception ex)
       {
         AObject = null;
-        SetSyncError(184, ex.Message + "\r\n" + ex.StackTrace);
+        SetSyncError(TBMDSyncTypes.INT_ERROR_PLUGIN_GETOBJECTFROMUID, ex.Message + "\r\n" + ex.StackTrace);
       }
       return (AObject != null);
     }
@@ -720,7 +720,7 @@ namespace VALNENEX.TorsaRix
       {
         if (AID == null)
         {
-          SetSyncError(180, "AppoinmentID is null");
+          SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_UID_SPACE, "AppoinmentID is null");
           return null;
         }
         // The application's own sync id is stored as a named property in the PublicStrings set and
@@ -758,11 +758,11 @@ namespace VALNENEX.TorsaRix
         string ItemTypName = GetSyncItemTypeName(AService, AID, RetPropSet);
         if ((ItemTypName == "Appointment") || (ItemTypName == string.Empty))
         {
-          SetSyncError(207, ex.Message + "\r\n" + ex.StackTrace);
+          SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_APPOINTMENT, ex.Message + "\r\n" + ex.StackTrace);
         }
         else
         {
-          SetSyncError(189, "ItemType is incorrect (Type: " + ItemTypName + ")");
+          SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_INCORRECT_TYPE, "ItemType is incorrect (Type: " + ItemTypName + ")");
         }
         return null;
       }
