@@ -29,7 +29,7 @@ namespace VALNENEX.TorsaRix
 
                     switch (ASourceAppointment.Sensitivity)
                     {
-                        case 2:
+                        case (int)TBMDSensitivityType.stPrivate:
                             ADestAppointment.Sensitivity = Sensitivity.Private;
                             break;
                         default:
@@ -39,10 +39,10 @@ namespace VALNENEX.TorsaRix
 
                     switch (ASourceAppointment.Importance)
                     {
-                        case 2:
+                        case (int)TBMDImportanceType.itHigh:
                             ADestAppointment.Importance = Importance.High;
                             break;
-                        case 0:
+                        case (int)TBMDImportanceType.itLow:
                             ADestAppointment.Importance = Importance.Low;
                             break;
                         default:
@@ -52,13 +52,13 @@ namespace VALNENEX.TorsaRix
 
                     switch (ASourceAppointment.Busystatus)
                     {
-                        case 3:
+                        case (int)TBMDBusyStatus.bsOutOfOffic:
                             ADestAppointment.LegacyFreeBusyStatus = LegacyFreeBusyStatus.OOF;
                             break;
-                        case 1:
+                        case (int)TBMDBusyStatus.bsTentative:
                             ADestAppointment.LegacyFreeBusyStatus = LegacyFreeBusyStatus.Tentative;
                             break;
-                        case 0:
+                        case (int)TBMDBusyStatus.bsFree:
                             ADestAppointment.LegacyFreeBusyStatus = LegacyFreeBusyStatus.Free;
                             break;
                         default:
@@ -123,7 +123,7 @@ namespace VALNENEX.TorsaRix
                     ADestAppointment.RequiredAttendees.Clear();
                     ADestAppointment.OptionalAttendees.Clear();
 
-                    if (ASourceAppointment.CalendarItemType == 3)
+                    if (ASourceAppointment.CalendarItemType == (int)TBMDCalendarItemType.citRecurringMaster)
                     {
                         // recurring info
                         DayOfTheWeek AExchangeDayOfWeek = TBMDSyncTypes.GetDayOfWeek(ASourceAppointment.RecurrenceDayOfWeek);
@@ -133,22 +133,22 @@ namespace VALNENEX.TorsaRix
 
                         switch (ASourceAppointment.RecurrenceType)
                         {
-                            case 0:
+                            case (int)TBMDRecurrenceType.rctDailyRecurrence:
                                 ADestAppointment.Recurrence = new Recurrence.DailyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval);
                                 break;
-                            case 1:
+                            case (int)TBMDRecurrenceType.rctWeeklyRecurrence:
                                 ADestAppointment.Recurrence = new Recurrence.WeeklyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, ADaysOfWeekSet);
                                 break;
-                            case 2:
+                            case (int)TBMDRecurrenceType.rctAbsoluteMonthlyRecurrence:
                                 ADestAppointment.Recurrence = new Recurrence.MonthlyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, ASourceAppointment.RecurrenceDayOfMonth);
                                 break;
-                            case 3:
+                            case (int)TBMDRecurrenceType.rctRelativeMonthlyRecurrence:
                                 ADestAppointment.Recurrence = new Recurrence.RelativeMonthlyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, AExchangeDayOfWeek, AExchangeDayOfWeekIndex); ;
                                 break;
-                            case 4:
+                            case (int)TBMDRecurrenceType.rctAbsoluteYearlyRecurrence:
                                 ADestAppointment.Recurrence = new Recurrence.YearlyPattern(ASourceAppointment.StartDate, AExchangeMonthOfYear, ASourceAppointment.RecurrenceDayOfMonth);
                                 break;
-                            case 5:
+                            case (int)TBMDRecurrenceType.rctRelativeYearlyRecurrence:
                                 ADestAppointment.Recurrence = new Recurrence.RelativeYearlyPattern(ASourceAppointment.StartDate, AExchangeMonthOfYear, AExchangeDayOfWeek, AExchangeDayOfWeekIndex);
                                 break;
                             default:
@@ -169,10 +169,10 @@ namespace VALNENEX.TorsaRix
 
                             switch (ASourceAppointment.RecurrenceDuration)
                             {
-                                case 2:
+                                case (int)TBMDRecurrenceDurationType.rdtNumberedRecurrence:
                                     ADestAppointment.Recurrence.NumberOfOccurrences = ASourceAppointment.RecurrenceDurationNumberOfOccurrences;
                                     break;
-                                case 1:
+                                case (int)TBMDRecurrenceDurationType.rdtEndDateRecurrence:
                                     if (ASourceAppointment.RecurrenceDurationEndDate == DateTime.MinValue)
                                     {
                                         ADestAppointment.Recurrence.EndDate = ASourceAppointment.StartDate;
@@ -182,7 +182,7 @@ namespace VALNENEX.TorsaRix
                                         ADestAppointment.Recurrence.EndDate = ASourceAppointment.RecurrenceDurationEndDate;
                                     };
                                     break;
-                                case 0:
+                                case (int)TBMDRecurrenceDurationType.rdtNoEndRecurrence:
                                     ADestAppointment.Recurrence.NeverEnds();
                                     break;
                                 default:
@@ -238,16 +238,16 @@ namespace VALNENEX.TorsaRix
                     switch (ASourceAppointment.Sensitivity)
                     {
                         case Sensitivity.Private:
-                            ADestAppointment.Sensitivity = 2;
+                            ADestAppointment.Sensitivity = (int)TBMDSensitivityType.stPrivate;
                             break;
                         default:
-                            ADestAppointment.Sensitivity = 0;
+                            ADestAppointment.Sensitivity = (int)TBMDSensitivityType.stNone;
                             break;
                     }
                 }
                 catch
                 {
-                    ADestAppointment.Sensitivity = 0;
+                    ADestAppointment.Sensitivity = (int)TBMDSensitivityType.stNone;
                 };
 
                 try
@@ -255,19 +255,19 @@ namespace VALNENEX.TorsaRix
                     switch (ASourceAppointment.Importance)
                     {
                         case Importance.High:
-                            ADestAppointment.Importance = 2;
+                            ADestAppointment.Importance = (int)TBMDImportanceType.itHigh;
                             break;
                         case Importance.Low:
-                            ADestAppointment.Importance = 0;
+                            ADestAppointment.Importance = (int)TBMDImportanceType.itLow;
                             break;
                         default:
-                            ADestAppointment.Importance = 1;
+                            ADestAppointment.Importance = (int)TBMDImportanceType.itNormal;
                             break;
                     }
                 }
                 catch
                 {
-                    ADestAppointment.Importance = 1;
+                    ADestAppointment.Importance = (int)TBMDImportanceType.itNormal;
                 };
 
                 try
@@ -275,37 +275,37 @@ namespace VALNENEX.TorsaRix
                     switch (ASourceAppointment.LegacyFreeBusyStatus)
                     {
                         case LegacyFreeBusyStatus.OOF:
-                            ADestAppointment.Busystatus = 3; // Out of office
+                            ADestAppointment.Busystatus = (int)TBMDBusyStatus.bsOutOfOffic; // Out of office
                             break;
                         case LegacyFreeBusyStatus.Tentative:
-                            ADestAppointment.Busystatus = 1; // tentative
+                            ADestAppointment.Busystatus = (int)TBMDBusyStatus.bsTentative; // tentative
                             break;
                         case LegacyFreeBusyStatus.Free:
-                            ADestAppointment.Busystatus = 0; // free
+                            ADestAppointment.Busystatus = (int)TBMDBusyStatus.bsFree; // free
                             break;
                         default:
-                            ADestAppointment.Busystatus = 2; // busy
+                            ADestAppointment.Busystatus = (int)TBMDBusyStatus.bsBusy; // busy
                             break;
                     }
                 }
                 catch
                 {
-                    ADestAppointment.Busystatus = 2;
+                    ADestAppointment.Busystatus = (int)TBMDBusyStatus.bsBusy;
                 };
 
                 switch (ASourceAppointment.AppointmentType)
                 {
                     case AppointmentType.RecurringMaster:
-                        ADestAppointment.CalendarItemType = 3;
+                        ADestAppointment.CalendarItemType = (int)TBMDCalendarItemType.citRecurringMaster;
                         break;
                     case AppointmentType.Exception:
-                        ADestAppointment.CalendarItemType = 2;
+                        ADestAppointment.CalendarItemType = (int)TBMDCalendarItemType.citException;
                         break;
                     case AppointmentType.Occurrence:
-                        ADestAppointment.CalendarItemType = 1;
+                        ADestAppointment.CalendarItemType = (int)TBMDCalendarItemType.citOccurrence;
                         break;
                     default:
-                        ADestAppointment.CalendarItemType = 0;
+                        ADestAppointment.CalendarItemType = (int)TBMDCalendarItemType.citSingle;
                         break;
                 };
 
@@ -365,27 +365,27 @@ namespace VALNENEX.TorsaRix
                 {
                     if (ASourceAppointment.Recurrence is Recurrence.DailyPattern)
                     {
-                        ADestAppointment.RecurrenceType = 0;
+                        ADestAppointment.RecurrenceType = (int)TBMDRecurrenceType.rctDailyRecurrence;
                         ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.DailyPattern).StartDate;
                         ADestAppointment.RecurrenceInterval = (ASourceAppointment.Recurrence as Recurrence.DailyPattern).Interval;
                     };
                     if (ASourceAppointment.Recurrence is Recurrence.WeeklyPattern)
                     {
-                        ADestAppointment.RecurrenceType = 1;
+                        ADestAppointment.RecurrenceType = (int)TBMDRecurrenceType.rctWeeklyRecurrence;
                         ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.WeeklyPattern).StartDate;
                         ADestAppointment.RecurrenceInterval = (ASourceAppointment.Recurrence as Recurrence.WeeklyPattern).Interval;
                         ADestAppointment.RecurrenceDaysOfWeek = TBMDSyncTypes.GetVALNENEXDaysOfWeekSet((ASourceAppointment.Recurrence as Recurrence.WeeklyPattern).DaysOfTheWeek);
                     };
                     if (ASourceAppointment.Recurrence is Recurrence.MonthlyPattern)
                     {
-                        ADestAppointment.RecurrenceType = 2;
+                        ADestAppointment.RecurrenceType = (int)TBMDRecurrenceType.rctAbsoluteMonthlyRecurrence;
                         ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.MonthlyPattern).StartDate;
                         ADestAppointment.RecurrenceInterval = (ASourceAppointment.Recurrence as Recurrence.MonthlyPattern).Interval;
                         ADestAppointment.RecurrenceDayOfMonth = (ASourceAppointment.Recurrence as Recurrence.MonthlyPattern).DayOfMonth;
                     };
                     if (ASourceAppointment.Recurrence is Recurrence.RelativeMonthlyPattern)
                     {
-                        ADestAppointment.RecurrenceType = 3;
+                        ADestAppointment.RecurrenceType = (int)TBMDRecurrenceType.rctRelativeMonthlyRecurrence;
                         ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.RelativeMonthlyPattern).StartDate;
                         ADestAppointment.RecurrenceInterval = (ASourceAppointment.Recurrence as Recurrence.RelativeMonthlyPattern).Interval;
                         ADestAppointment.RecurrenceDayOfWeek = (int)TBMDSyncTypes.GetVALNENEXDayOfWeek((ASourceAppointment.Recurrence as Recurrence.RelativeMonthlyPattern).DayOfTheWeek);
@@ -393,14 +393,14 @@ namespace VALNENEX.TorsaRix
                     };
                     if (ASourceAppointment.Recurrence is Recurrence.YearlyPattern)
                     {
-                        ADestAppointment.RecurrenceType = 4;
+                        ADestAppointment.RecurrenceType = (int)TBMDRecurrenceType.rctAbsoluteYearlyRecurrence;
                         ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.YearlyPattern).StartDate;
                         ADestAppointment.RecurrenceMonth = (int)TBMDSyncTypes.GetVALNENEXMonthOfYear((ASourceAppointment.Recurrence as Recurrence.YearlyPattern).Month);
                         ADestAppointment.RecurrenceDayOfMonth = (ASourceAppointment.Recurrence as Recurrence.YearlyPattern).DayOfMonth;
                     };
                     if (ASourceAppointment.Recurrence is Recurrence.RelativeYearlyPattern)
                     {
-                        ADestAppointment.RecurrenceType = 5;
+                        ADestAppointment.RecurrenceType = (int)TBMDRecurrenceType.rctRelativeYearlyRecurrence;
                         ADestAppointment.RecurrenceDurationStartDate = (ASourceAppointment.Recurrence as Recurrence.RelativeYearlyPattern).StartDate;
                         ADestAppointment.RecurrenceMonth = (int)TBMDSyncTypes.GetVALNENEXMonthOfYear((ASourceAppointment.Recurrence as Recurrence.RelativeYearlyPattern).Month);
                         ADestAppointment.RecurrenceDayOfWeek = (int)TBMDSyncTypes.GetVALNENEXDayOfWeek((ASourceAppointment.Recurrence as Recurrence.RelativeYearlyPattern).DayOfTheWeek);
@@ -419,17 +419,17 @@ namespace VALNENEX.TorsaRix
 
                         if (ASourceAppointment.Recurrence.NumberOfOccurrences != null)
                         {
-                            ADestAppointment.RecurrenceDuration = 2;
+                            ADestAppointment.RecurrenceDuration = (int)TBMDRecurrenceDurationType.rdtNumberedRecurrence;
                             ADestAppointment.RecurrenceDurationNumberOfOccurrences = ASourceAppointment.Recurrence.NumberOfOccurrences.Value;
                         }
                         else if (ASourceAppointment.Recurrence.HasEnd && (ASourceAppointment.Recurrence.EndDate != null))
                         {
-                            ADestAppointment.RecurrenceDuration = 1;
+                            ADestAppointment.RecurrenceDuration = (int)TBMDRecurrenceDurationType.rdtEndDateRecurrence;
                             ADestAppointment.RecurrenceDurationEndDate = ASourceAppointment.Recurrence.EndDate.Value;
                         }
                         else
                         {
-                            ADestAppointment.RecurrenceDuration = 0;
+                            ADestAppointment.RecurrenceDuration = (int)TBMDRecurrenceDurationType.rdtNoEndRecurrence;
                         };
                     };
                 };

@@ -366,7 +366,7 @@ namespace VALNENEX.TorsaRix {
                     if (GetAppointmentFromIDs(lService, AUserObj, TBMDSyncKeyType.ktAll, AAppointmentObj.BMDID,
                         TBMDSyncTypes.GetVALNENEXItemID(AAppointmentObj.UID, AAppointmentObj.ChangeKey), AAppointmentObj.TextAsHTML, ref lOrgAppointment) == true) {
 
-                        if (AAppointmentObj.CalendarItemType == 2) { // Occurrence
+                        if (AAppointmentObj.CalendarItemType == (int)TBMDCalendarItemType.citException) { // Occurrence
                             Appointment lOccurrenceAppointment = null;
 
 
@@ -399,7 +399,7 @@ namespace VALNENEX.TorsaRix {
                     if (GetAppointmentFromIDs(lService, AUserObj, TBMDSyncKeyType.ktAll, AAppointmentObj.BMDID,
                         TBMDSyncTypes.GetVALNENEXItemID(AAppointmentObj.UID, AAppointmentObj.ChangeKey), false, ref lOrgAppointment) == true) {
 
-                        if (AAppointmentObj.CalendarItemType == 2) { // Occurrence
+                        if (AAppointmentObj.CalendarItemType == (int)TBMDCalendarItemType.citException) { // Occurrence
                             Appointment lOccurrenceAppointment = null;
 
 
@@ -444,8 +444,8 @@ namespace VALNENEX.TorsaRix {
                                         IBMDSyncAppointmentObj Obj = (IBMDSyncAppointmentObj)App;
 
                                         if (AssignToVALNENEXAppointment(lApp, Obj, false) == true) {
-                                            App.CalendarItemType = 2;
-                                            App.RecurrenceModifiedType = 0;
+                                            App.CalendarItemType = (int)TBMDCalendarItemType.citException;
+                                            App.RecurrenceModifiedType = (int)TBMDRecurrenceModifiedType.rmtModified;
                                             FAppointmentRMOList.Add(App);
                                         }
                                     }
@@ -454,11 +454,11 @@ namespace VALNENEX.TorsaRix {
                                 if (lAppointment.DeletedOccurrences != null && lAppointment.DeletedOccurrences.Count > 0) {
                                     foreach (DeletedOccurrenceInfo DO in lAppointment.DeletedOccurrences) {
                                         VALNENEXSyncAppointmentObj App = new VALNENEXSyncAppointmentObj();
-                                        App.CalendarItemType = 2;
+                                        App.CalendarItemType = (int)TBMDCalendarItemType.citException;
                                         App.StartDate = DO.OriginalStart;
                                         App.EndDate = DO.OriginalStart;
                                         App.OriginalStart = DO.OriginalStart;
-                                        App.RecurrenceModifiedType = 1;
+                                        App.RecurrenceModifiedType = (int)TBMDRecurrenceModifiedType.rmtDeleted;
 
                                         FAppointmentRMOList.Add(App);
                                     }

@@ -409,7 +409,7 @@ namespace VALNENEX.TorsaRix {
                     intsearchFilterCollection.Add(new SearchFilter.IsEqualTo(intsourceExtendedPropertyDefinition, AMailEntryID));
                     // The server returns at most its find limit per request, so the folder is
                     // read page by page until no more items are available.
-                    ItemView intiView = new ItemView(0x7fffffff);
+                    ItemView intiView = new ItemView(int.MaxValue);
                     intiView.PropertySet = intpropSet;
                     FindItemsResults<Item> intResults;
                     do {
@@ -467,7 +467,7 @@ namespace VALNENEX.TorsaRix {
             Folder res = null;
             try {
                 if (AParentFolder != null) {
-                    FolderView intFolderView = new FolderView(0x7fffffff);
+                    FolderView intFolderView = new FolderView(int.MaxValue);
                     PropertySet intPropSet = new PropertySet(BasePropertySet.IdOnly, new PropertyDefinitionBase[] { FolderSchema.DisplayName });
                     intFolderView.PropertySet = intPropSet;
                     FindFoldersResults intFindFolderResults = AParentFolder.FindFolders(intFolderView);

@@ -84,7 +84,7 @@ namespace VALNENEX.TorsaRix
             {
                ExtendedPropertyDefinition FStatus = new ExtendedPropertyDefinition(
                                                    DefaultExtendedPropertySet.Task,
-                                                   33052, MapiPropertyType.Boolean);
+                                                   TBMDSyncTypes.CONST_TASK_ISCOMPLETE, MapiPropertyType.Boolean);
                FFilter = new SearchFilter.SearchFilterCollection();
                FFilter.Add(new SearchFilter.IsEqualTo(FStatus, false));
             }
