@@ -441,9 +441,8 @@ namespace VALNENEX.TorsaRix {
                                         Appointment lApp = IntBindAppointment(lService, OI.ItemId, AAppointmentObj.TextAsHTML);
 
                                         VALNENEXSyncAppointmentObj App = new VALNENEXSyncAppointmentObj();
-                                        IBMDSyncAppointmentObj Obj = (IBMDSyncAppointmentObj)App;
 
-                                        if (AssignToVALNENEXAppointment(lApp, Obj, false) == true) {
+                                        if (AssignToVALNENEXAppointment(lApp, App, false) == true) {
                                             App.CalendarItemType = (int)TBMDCalendarItemType.citException;
                                             App.RecurrenceModifiedType = (int)TBMDRecurrenceModifiedType.rmtModified;
                                             FAppointmentRMOList.Add(App);

@@ -323,7 +323,7 @@ namespace VALNENEX.TorsaRix {
                 RegistryKey intKey = Registry.CurrentUser;
                 RegistryKey intSubKey = intKey.OpenSubKey(SYNC_REG_SUBKEY);
                 if (intSubKey != null) {
-                    res = (FolderId)intSubKey.GetValue(this.FDBUser + '_' + AFolderName.ToUpper(), "").ToString();
+                    res = intSubKey.GetValue(this.FDBUser + '_' + AFolderName.ToUpper(), "").ToString();
                 }
 
                 intSubKey.Close();
@@ -448,8 +448,7 @@ namespace VALNENEX.TorsaRix {
                 intAlternateID.Format = IdFormat.EntryId;
                 intAlternateID.Mailbox = "MAILUSER@MAILHOST.EXAMPLE";
                 intAlternateID.UniqueId = AMailEntryID;
-                AlternateIdBase intAltIDBase = AService.ConvertId(intAlternateID, IdFormat.EwsId);
-                AlternateId intAltID = (AlternateId)intAltIDBase;
+                AlternateId intAltID = (AlternateId)AService.ConvertId(intAlternateID, IdFormat.EwsId);
                 res = intAltID.UniqueId;
             } catch(Exception intException) {
                 this.SetSyncError(TBMDSyncTypes.INT_ERROR_INTGETMAILUNIQUEIDBYENTRYID, "Cannot find Mail by ID (" + AMailEntryID + ") Error: " + intException.Message + " StackTrace: " + intException.StackTrace);

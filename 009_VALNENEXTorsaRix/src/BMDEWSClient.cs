@@ -317,9 +317,7 @@ namespace VALNENEX.TorsaRix
           // Restore the ServerCertificateValidationCallback to its previous value, so we don't interfere with other web service calls.
           if (Callback != null)
           {
-            RemoteCertificateValidationCallback TempCallback = Callback;
-            ServicePointManager.ServerCertificateValidationCallback = TempCallback;
-            Callback = TempCallback;
+            ServicePointManager.ServerCertificateValidationCallback = Callback;
           }
           AService.TraceListener = null;
           FIM = null;
@@ -489,7 +487,6 @@ namespace VALNENEX.TorsaRix
             }
 
             // Output the available user settings.
-            string result = string.Empty;
             string resultValue = string.Empty;
             string resultKey = string.Empty;
             foreach (KeyValuePair<UserSettingName, object> setting in Response.Settings)
@@ -534,8 +531,7 @@ namespace VALNENEX.TorsaRix
 
               // Each setting becomes one line of the form "Name:               value", with the
               // value ending in a line break.
-              result = string.Format("{0}:               {1}", setting.Key.ToString(), resultValue);
-              AAutodiscoverInfo += result;
+              AAutodiscoverInfo += string.Format("{0}:               {1}", setting.Key.ToString(), resultValue);
             }
 
             // A response error code is appended to the returned text even though the settings were
