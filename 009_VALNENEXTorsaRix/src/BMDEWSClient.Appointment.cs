@@ -13,8 +13,8 @@ namespace VALNENEX.TorsaRix
                 ASourceAppointment.BMDID = TBMDSyncTypes.GetStringDef(ASourceAppointment.BMDID, "");
                 if (ASourceAppointment.BMDID.Trim() != "")
                 {
-                    ExtendedPropertyDefinition APropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
-                    ADestAppointment.SetExtendedProperty(APropDefVALNENEX_ID, ASourceAppointment.BMDID);
+                    ExtendedPropertyDefinition lPropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
+                    ADestAppointment.SetExtendedProperty(lPropDefVALNENEX_ID, ASourceAppointment.BMDID);
                 }
 
                 if (AUpdateType == TBMDUpdateType.utAll)
@@ -107,11 +107,11 @@ namespace VALNENEX.TorsaRix
                     ADestAppointment.IsReminderSet = false;
                     if (ASourceAppointment.IsReminderSet && (ASourceAppointment.ReminderDate != DateTime.MinValue))
                     {
-                        TimeSpan ATimeSpan = ASourceAppointment.StartDate - ASourceAppointment.ReminderDate;
-                        if (ATimeSpan.TotalMinutes >= 0)
+                        TimeSpan lTimeSpan = ASourceAppointment.StartDate - ASourceAppointment.ReminderDate;
+                        if (lTimeSpan.TotalMinutes >= 0)
                         {
                             ADestAppointment.IsReminderSet = ASourceAppointment.IsReminderSet;
-                            ADestAppointment.ReminderMinutesBeforeStart = Convert.ToInt32(ATimeSpan.TotalMinutes);
+                            ADestAppointment.ReminderMinutesBeforeStart = Convert.ToInt32(lTimeSpan.TotalMinutes);
                         }
                         else
                         {
@@ -126,10 +126,10 @@ namespace VALNENEX.TorsaRix
                     if (ASourceAppointment.CalendarItemType == (int)TBMDCalendarItemType.citRecurringMaster)
                     {
                         // recurring info
-                        DayOfTheWeek AExchangeDayOfWeek = TBMDSyncTypes.GetDayOfWeek(ASourceAppointment.RecurrenceDayOfWeek);
-                        DayOfTheWeekIndex AExchangeDayOfWeekIndex = TBMDSyncTypes.GetDayOfWeekIndex(ASourceAppointment.RecurrenceDayOfWeekIndex);
-                        Month AExchangeMonthOfYear = TBMDSyncTypes.GetMonthOfYear(ASourceAppointment.RecurrenceMonth);
-                        DayOfTheWeek[] ADaysOfWeekSet = TBMDSyncTypes.GetDaysOfWeekSet(ASourceAppointment.RecurrenceDaysOfWeek);
+                        DayOfTheWeek lExchangeDayOfWeek = TBMDSyncTypes.GetDayOfWeek(ASourceAppointment.RecurrenceDayOfWeek);
+                        DayOfTheWeekIndex lExchangeDayOfWeekIndex = TBMDSyncTypes.GetDayOfWeekIndex(ASourceAppointment.RecurrenceDayOfWeekIndex);
+                        Month lExchangeMonthOfYear = TBMDSyncTypes.GetMonthOfYear(ASourceAppointment.RecurrenceMonth);
+                        DayOfTheWeek[] lDaysOfWeekSet = TBMDSyncTypes.GetDaysOfWeekSet(ASourceAppointment.RecurrenceDaysOfWeek);
 
                         switch (ASourceAppointment.RecurrenceType)
                         {
@@ -137,19 +137,19 @@ namespace VALNENEX.TorsaRix
                                 ADestAppointment.Recurrence = new Recurrence.DailyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval);
                                 break;
                             case (int)TBMDRecurrenceType.rctWeeklyRecurrence:
-                                ADestAppointment.Recurrence = new Recurrence.WeeklyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, ADaysOfWeekSet);
+                                ADestAppointment.Recurrence = new Recurrence.WeeklyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, lDaysOfWeekSet);
                                 break;
                             case (int)TBMDRecurrenceType.rctAbsoluteMonthlyRecurrence:
                                 ADestAppointment.Recurrence = new Recurrence.MonthlyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, ASourceAppointment.RecurrenceDayOfMonth);
                                 break;
                             case (int)TBMDRecurrenceType.rctRelativeMonthlyRecurrence:
-                                ADestAppointment.Recurrence = new Recurrence.RelativeMonthlyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, AExchangeDayOfWeek, AExchangeDayOfWeekIndex); ;
+                                ADestAppointment.Recurrence = new Recurrence.RelativeMonthlyPattern(ASourceAppointment.StartDate, ASourceAppointment.RecurrenceInterval, lExchangeDayOfWeek, lExchangeDayOfWeekIndex); ;
                                 break;
                             case (int)TBMDRecurrenceType.rctAbsoluteYearlyRecurrence:
-                                ADestAppointment.Recurrence = new Recurrence.YearlyPattern(ASourceAppointment.StartDate, AExchangeMonthOfYear, ASourceAppointment.RecurrenceDayOfMonth);
+                                ADestAppointment.Recurrence = new Recurrence.YearlyPattern(ASourceAppointment.StartDate, lExchangeMonthOfYear, ASourceAppointment.RecurrenceDayOfMonth);
                                 break;
                             case (int)TBMDRecurrenceType.rctRelativeYearlyRecurrence:
-                                ADestAppointment.Recurrence = new Recurrence.RelativeYearlyPattern(ASourceAppointment.StartDate, AExchangeMonthOfYear, AExchangeDayOfWeek, AExchangeDayOfWeekIndex);
+                                ADestAppointment.Recurrence = new Recurrence.RelativeYearlyPattern(ASourceAppointment.StartDate, lExchangeMonthOfYear, lExchangeDayOfWeek, lExchangeDayOfWeekIndex);
                                 break;
                             default:
                                 ADestAppointment.Recurrence = null;
@@ -209,11 +209,11 @@ namespace VALNENEX.TorsaRix
             {
                 ADestAppointment.UID = ASourceAppointment.Id.ToString();
                 ADestAppointment.ChangeKey = ASourceAppointment.Id.ChangeKey;
-                Object AID = null;
-                ExtendedPropertyDefinition APropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
+                Object lBMDID = null;
+                ExtendedPropertyDefinition lPropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
 
-                ASourceAppointment.TryGetProperty(APropDefVALNENEX_ID, out AID);
-                ADestAppointment.BMDID = TBMDSyncTypes.GetStringDef((string)AID, "");
+                ASourceAppointment.TryGetProperty(lPropDefVALNENEX_ID, out lBMDID);
+                ADestAppointment.BMDID = TBMDSyncTypes.GetStringDef((string)lBMDID, "");
 
                 ADestAppointment.Subject = TBMDSyncTypes.GetStringDef(ASourceAppointment.Subject, "");
                 ADestAppointment.Textdescription = "";
@@ -232,7 +232,7 @@ namespace VALNENEX.TorsaRix
                     IntGetAttachmentList(ASourceAppointment);
                 };
 
-                TimeZoneInfo ALocalTimeZoneInfo;
+                TimeZoneInfo lLocalTimeZoneInfo;
                 try
                 {
                     switch (ASourceAppointment.Sensitivity)
@@ -309,25 +309,25 @@ namespace VALNENEX.TorsaRix
                         break;
                 };
 
-                ALocalTimeZoneInfo = TimeZoneInfo.Local;
-                ADestAppointment.StartDateUTCID = ALocalTimeZoneInfo.Id;
+                lLocalTimeZoneInfo = TimeZoneInfo.Local;
+                ADestAppointment.StartDateUTCID = lLocalTimeZoneInfo.Id;
                 ADestAppointment.EndDateUTCID = ADestAppointment.StartDateUTCID;
-                ADestAppointment.StartDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(ALocalTimeZoneInfo.BaseUtcOffset).ToString();
+                ADestAppointment.StartDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(lLocalTimeZoneInfo.BaseUtcOffset).ToString();
                 ADestAppointment.EndDateUTCDiff = ADestAppointment.StartDateUTCDiff;
 
                 ADestAppointment.StartDate = TBMDSyncTypes.DateTimeDef(ASourceAppointment.Start, DateTime.MinValue);
                 if (UseTimeZones() && (ADestAppointment.StartDate != DateTime.MinValue) && (ASourceAppointment.StartTimeZone != null))
                 {
-                    ALocalTimeZoneInfo = TBMDSyncTypes.CheckLocalTimeZone(ASourceAppointment.Start, ASourceAppointment.StartTimeZone);
-                    ADestAppointment.StartDateUTCID = ALocalTimeZoneInfo.Id;
-                    ADestAppointment.StartDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(ALocalTimeZoneInfo.BaseUtcOffset).ToString();
+                    lLocalTimeZoneInfo = TBMDSyncTypes.CheckLocalTimeZone(ASourceAppointment.Start, ASourceAppointment.StartTimeZone);
+                    ADestAppointment.StartDateUTCID = lLocalTimeZoneInfo.Id;
+                    ADestAppointment.StartDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(lLocalTimeZoneInfo.BaseUtcOffset).ToString();
                 };
                 ADestAppointment.EndDate = TBMDSyncTypes.DateTimeDef(ASourceAppointment.End, DateTime.MinValue);
                 if (UseTimeZones() && (ADestAppointment.EndDate != DateTime.MinValue) && (ASourceAppointment.EndTimeZone != null))
                 {
-                    ALocalTimeZoneInfo = TBMDSyncTypes.CheckLocalTimeZone(ASourceAppointment.End, ASourceAppointment.EndTimeZone);
-                    ADestAppointment.EndDateUTCID = ALocalTimeZoneInfo.Id;
-                    ADestAppointment.EndDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(ALocalTimeZoneInfo.BaseUtcOffset).ToString();
+                    lLocalTimeZoneInfo = TBMDSyncTypes.CheckLocalTimeZone(ASourceAppointment.End, ASourceAppointment.EndTimeZone);
+                    ADestAppointment.EndDateUTCID = lLocalTimeZoneInfo.Id;
+                    ADestAppointment.EndDateUTCDiff = TBMDSyncTypes.GetUTCOffSetMin(lLocalTimeZoneInfo.BaseUtcOffset).ToString();
                 };
 
                 ADestAppointment.OriginalStart = ADestAppointment.StartDate;
@@ -496,12 +496,12 @@ namespace VALNENEX.TorsaRix
                     return null;
                 };
 
-                ExtendedPropertyDefinition APropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
-                PropertySet APropertySet = new PropertySet(BasePropertySet.FirstClassProperties);
-                APropertySet.RequestedBodyType = GetBodyType(ATextAsHTML);
-                APropertySet.Add(APropDefVALNENEX_ID);
+                ExtendedPropertyDefinition lPropDefVALNENEX_ID = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
+                PropertySet lPropertySet = new PropertySet(BasePropertySet.FirstClassProperties);
+                lPropertySet.RequestedBodyType = GetBodyType(ATextAsHTML);
+                lPropertySet.Add(lPropDefVALNENEX_ID);
 
-                Task ResultTask = Microsoft.Exchange.WebServices.Data.Task.Bind(AService, AID, APropertySet);
+                Task ResultTask = Microsoft.Exchange.WebServices.Data.Task.Bind(AService, AID, lPropertySet);
 
                 SetServerVersion(AService);
 

@@ -491,8 +491,8 @@ namespace VALNENEX.TorsaRix {
 
                                 if (lResultItemsCount > 1) {
 
-                                    foreach (Item looitem in lResult.Items) {
-                                        Appointment lApp = IntBindAppointment(lService, looitem.Id, false);
+                                    foreach (Item lItem in lResult.Items) {
+                                        Appointment lApp = IntBindAppointment(lService, lItem.Id, false);
                                         ExtendedPropertyDefinition lProp = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "VALNENEX_SYNC_ID", MapiPropertyType.String);
                                         lApp.RemoveExtendedProperty(lProp);
 

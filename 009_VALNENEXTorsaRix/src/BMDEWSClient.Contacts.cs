@@ -334,9 +334,9 @@ namespace VALNENEX.TorsaRix {
                 if (ASourceMail.From != null) {
                     ADestMail.MailFrom = TBMDSyncTypes.GetStringDef(ASourceMail.From.Address, "");
                 }
-                ADestMail.MailTo = GeteMailAddressesAsString(ASourceMail.ToRecipients);
-                ADestMail.CC = GeteMailAddressesAsString(ASourceMail.CcRecipients);
-                ADestMail.BCC = GeteMailAddressesAsString(ASourceMail.BccRecipients);
+                ADestMail.MailTo = GetEMailAddressesAsString(ASourceMail.ToRecipients);
+                ADestMail.CC = GetEMailAddressesAsString(ASourceMail.CcRecipients);
+                ADestMail.BCC = GetEMailAddressesAsString(ASourceMail.BccRecipients);
 
                 ADestMail.Subject = TBMDSyncTypes.GetStringDef(ASourceMail.Subject, "");
                 ADestMail.TextAsHTML = ASourceMail.Body != null && ASourceMail.Body.BodyType == BodyType.HTML;

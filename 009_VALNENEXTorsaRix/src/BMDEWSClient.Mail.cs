@@ -82,16 +82,16 @@ namespace VALNENEX.TorsaRix
 			}
 		}
 
-		protected Boolean AssignToVALNENEXAttachment(Attachment ASourceAttachment, VALNENEXSyncAttachmentObj lDestAttachment)
+		protected Boolean AssignToVALNENEXAttachment(Attachment ASourceAttachment, VALNENEXSyncAttachmentObj ADestAttachment)
 		{
 			try
 			{
-				lDestAttachment.ID = ASourceAttachment.Id.ToString();
-				lDestAttachment.Name = TBMDSyncTypes.GetStringDef(ASourceAttachment.Name, "");
-				lDestAttachment.FileName = TBMDSyncTypes.GetStringDef(ASourceAttachment.ContentLocation, "");
-				lDestAttachment.ContentType = TBMDSyncTypes.GetStringDef(ASourceAttachment.ContentType, "");
-				lDestAttachment.ContentID = TBMDSyncTypes.GetStringDef(ASourceAttachment.ContentId, "");
-				lDestAttachment.IsInLine = ASourceAttachment.IsInline;
+				ADestAttachment.ID = ASourceAttachment.Id.ToString();
+				ADestAttachment.Name = TBMDSyncTypes.GetStringDef(ASourceAttachment.Name, "");
+				ADestAttachment.FileName = TBMDSyncTypes.GetStringDef(ASourceAttachment.ContentLocation, "");
+				ADestAttachment.ContentType = TBMDSyncTypes.GetStringDef(ASourceAttachment.ContentType, "");
+				ADestAttachment.ContentID = TBMDSyncTypes.GetStringDef(ASourceAttachment.ContentId, "");
+				ADestAttachment.IsInLine = ASourceAttachment.IsInline;
 				return true;
 			}
 			catch (Exception ex)
@@ -101,11 +101,11 @@ namespace VALNENEX.TorsaRix
 			}
 		}
 
-		protected Boolean AssignToVALNENEXAttachmentObj(IBMDSyncAttachmentObj ASourceAttachment, VALNENEXSyncAttachmentObj lDestAttachment)
+		protected Boolean AssignToVALNENEXAttachmentObj(IBMDSyncAttachmentObj ASourceAttachment, VALNENEXSyncAttachmentObj ADestAttachment)
 		{
 			try
 			{
-				lDestAttachment.Assign(ASourceAttachment);
+				ADestAttachment.Assign(ASourceAttachment);
 				return true;
 			}
 			catch (Exception ex)
@@ -177,7 +177,7 @@ namespace VALNENEX.TorsaRix
 			}
 		}
 
-		protected Boolean IntGetMailIDListFormFolder(ExchangeService AService, FolderId AFolderID, DateTime AStartDate, ref System.String AMailList)
+		protected Boolean IntGetMailIDListFromFolder(ExchangeService AService, FolderId AFolderID, DateTime AStartDate, ref System.String AMailList)
 		{
 			AMailList = String.Empty;
 			try

@@ -25,7 +25,7 @@ namespace VALNENEX.TorsaRix {
         /// any exception (code 591).
         /// </summary>
         public bool SetOOFSettings(IBMDSyncUserObj AUserObj, IBMDSyncOOFObj AOOFObj) {
-            bool IntSetOOFSettings;
+            bool res;
             try {
                 OofSettings intSettings;
                 ExchangeService intService = this.GetService(AUserObj);
@@ -72,16 +72,16 @@ namespace VALNENEX.TorsaRix {
                     intService.SetUserOofSettings(AUserObj.MailAddress, intSettings);
                     // SetServerVersion is only reached after the server accepted the settings.
                     this.SetServerVersion(intService);
-                    IntSetOOFSettings = true;
+                    res = true;
                 }
                 else {
-                    IntSetOOFSettings = false;
+                    res = false;
                 }
             } catch(Exception intException) {
                 this.SetSyncError(TBMDSyncTypes.INT_ERROR_SETOOFSETTINGS, intException.Message + "\r\n" + intException.StackTrace);
-                IntSetOOFSettings = false;
+                res = false;
             }
-            return IntSetOOFSettings;
+            return res;
         }
         /// <summary>
         /// AMailList is emptied first, so every failure path hands back an empty list.
@@ -96,7 +96,7 @@ namespace VALNENEX.TorsaRix {
                     // compares against upper-cased display names.
                     Folder intFolder = this.IntGetPublicFolderByName(intService, AFolder.ToUpper());
                     if (intFolder != null) {
-                        res = this.IntGetMailIDListFormFolder(intService, intFolder.Id, AStartDate, ref AMailList);
+                        res = this.IntGetMailIDListFromFolder(intService, intFolder.Id, AStartDate, ref AMailList);
                     }
                     else {
                         res = false;
@@ -167,19 +167,19 @@ namespace VALNENEX.TorsaRix {
                             AParamList = AParamList + "\r\nINS_EMAIL=" + TBMDSyncTypes.GetStringDef(intMailObj.Sender.Address, string.Empty);
                             // INS_EMAIL_EMP holds To and CC together. For To a@x;b@x and CC c@x it
                             // becomes "a@x;b@x;c@x", while INS_EMAIL_CC repeats "c@x" alone.
-                            AParamList = AParamList + "\r\nINS_EMAIL_EMP=" + this.GeteMailAddressesAsString(intMailObj.ToRecipients);
-                            string intTempAdress = this.GeteMailAddressesAsString(intMailObj.CcRecipients).Trim();
+                            AParamList = AParamList + "\r\nINS_EMAIL_EMP=" + this.GetEMailAddressesAsString(intMailObj.ToRecipients);
+                            string intTempAdress = this.GetEMailAddressesAsString(intMailObj.CcRecipients).Trim();
                             if (intTempAdress != string.Empty) {
                                 AParamList = AParamList + ";" + intTempAdress;
                             }
 
-                            AParamList = AParamList + "\r\nINS_EMAIL_CC=" + this.GeteMailAddressesAsString(intMailObj.CcRecipients);
+                            AParamList = AParamList + "\r\nINS_EMAIL_CC=" + this.GetEMailAddressesAsString(intMailObj.CcRecipients);
                             object intValue = null;
                             // The same binary extended property is what
                             // IntGetMailUniqueIDByEntryID compares against, so TPR_EMAILLINK can
                             // be passed back later as AID.
-                            ExtendedPropertyDefinition intsourceExtendedPropertyDefinition = new ExtendedPropertyDefinition(4095, Microsoft.Exchange.WebServices.Data.MapiPropertyType.Binary);
-                            intMailObj.TryGetProperty(intsourceExtendedPropertyDefinition, out intValue);
+                            ExtendedPropertyDefinition intEntryIDProperty = new ExtendedPropertyDefinition(4095, Microsoft.Exchange.WebServices.Data.MapiPropertyType.Binary);
+                            intMailObj.TryGetProperty(intEntryIDProperty, out intValue);
                             AParamList = AParamList + "\r\nTPR_EMAILLINK=" + TBMDSyncTypes.ByteArrayToString((byte[])intValue);
 
 
@@ -239,8 +239,8 @@ namespace VALNENEX.TorsaRix {
                 else {
                     res = false;
                 }
-            } catch(Exception intException1) {
-                this.SetSyncError(TBMDSyncTypes.INT_ERROR_GETPARAMFROMFOLDERBYID, intException1.Message + " StackTrace: " + intException1.StackTrace);
+            } catch(Exception intException) {
+                this.SetSyncError(TBMDSyncTypes.INT_ERROR_GETPARAMFROMFOLDERBYID, intException.Message + " StackTrace: " + intException.StackTrace);
                 res = false;
             }
             return res;
@@ -295,7 +295,7 @@ namespace VALNENEX.TorsaRix {
         /// Joins the addresses with ';' in collection order. An empty collection gives "", and any
         /// exception during enumeration also yields "" rather than a partial list.
         /// </summary>
-        protected string GeteMailAddressesAsString(EmailAddressCollection ACollection) {
+        protected string GetEMailAddressesAsString(EmailAddressCollection ACollection) {
             string res = string.Empty;
             try {
                 foreach (EmailAddress intAdress in ACollection) {
@@ -403,28 +403,28 @@ namespace VALNENEX.TorsaRix {
         protected string IntGetMailUniqueIDByEntryID(Folder AFolder, string AMailEntryID) {
             try {
                 if (AFolder != null) {
-                    ExtendedPropertyDefinition intsourceExtendedPropertyDefinition = new ExtendedPropertyDefinition(4095, Microsoft.Exchange.WebServices.Data.MapiPropertyType.Binary);
-                    PropertySet intpropSet = new PropertySet(BasePropertySet.IdOnly, intsourceExtendedPropertyDefinition);
-                    SearchFilter.SearchFilterCollection intsearchFilterCollection = new SearchFilter.SearchFilterCollection(LogicalOperator.And);
-                    intsearchFilterCollection.Add(new SearchFilter.IsEqualTo(intsourceExtendedPropertyDefinition, AMailEntryID));
+                    ExtendedPropertyDefinition intEntryIDProperty = new ExtendedPropertyDefinition(4095, Microsoft.Exchange.WebServices.Data.MapiPropertyType.Binary);
+                    PropertySet intPropSet = new PropertySet(BasePropertySet.IdOnly, intEntryIDProperty);
+                    SearchFilter.SearchFilterCollection intSearchFilterCollection = new SearchFilter.SearchFilterCollection(LogicalOperator.And);
+                    intSearchFilterCollection.Add(new SearchFilter.IsEqualTo(intEntryIDProperty, AMailEntryID));
                     // The server returns at most its find limit per request, so the folder is
                     // read page by page until no more items are available.
-                    ItemView intiView = new ItemView(int.MaxValue);
-                    intiView.PropertySet = intpropSet;
+                    ItemView intView = new ItemView(int.MaxValue);
+                    intView.PropertySet = intPropSet;
                     FindItemsResults<Item> intResults;
                     do {
-                        intResults = AFolder.FindItems(intiView);
+                        intResults = AFolder.FindItems(intView);
                         foreach (Item intItem in intResults) {
                             if (intItem != null) {
                                 object intValue = null;
-                                intItem.TryGetProperty(intsourceExtendedPropertyDefinition, out intValue);
+                                intItem.TryGetProperty(intEntryIDProperty, out intValue);
                                 string intMailID = TBMDSyncTypes.ByteArrayToString((byte[])intValue);
                                 if (intMailID == AMailEntryID) {
                                     return intItem.Id.UniqueId;
                                 }
                             }
                         }
-                        intiView.Offset += intResults.Items.Count;
+                        intView.Offset += intResults.Items.Count;
                     } while (intResults.MoreAvailable);
 
                     this.SetSyncError(TBMDSyncTypes.INT_ERROR_INTGETMAILUNIQUEIDBYENTRYID, "Cannot find Mail by ID (" + AMailEntryID + ")");

@@ -272,61 +272,61 @@ namespace VALNENEX.TorsaRix
         FAutodiscoverInfo = string.Empty;
         EWSServerVersionNo = string.Empty;
 
-        InMemoryListener FIM = null;
+        InMemoryListener lTraceListener = null;
         if (SetCredentials(AUserObj.Dom, AUserObj.UserName, AUserObj.Password, ADefaultWinCredentials))
         {
-          AutodiscoverService AService = new AutodiscoverService();
-          AutodiscoveryCallbackHelper ACB = new AutodiscoveryCallbackHelper();
+          AutodiscoverService lAutodiscoverService = new AutodiscoverService();
+          AutodiscoveryCallbackHelper lCallbackHelper = new AutodiscoveryCallbackHelper();
           // Full tracing goes to a local listener whose text is copied into FAutodiscoverTracing
           // below, so it does not mix with FIMListener.
-          AService.TraceEnabled = true;
-          AService.EnableScpLookup = AEnableScpLookup;
-          AService.PreAuthenticate = APreAuthenticate;
-          AService.Credentials = FCredentials;
-          FIM = new InMemoryListener();
-          AService.TraceFlags = TraceFlags.All;
-          AService.TraceEnabled = true;
-          AService.TraceListener = FIM;
+          lAutodiscoverService.TraceEnabled = true;
+          lAutodiscoverService.EnableScpLookup = AEnableScpLookup;
+          lAutodiscoverService.PreAuthenticate = APreAuthenticate;
+          lAutodiscoverService.Credentials = FCredentials;
+          lTraceListener = new InMemoryListener();
+          lAutodiscoverService.TraceFlags = TraceFlags.All;
+          lAutodiscoverService.TraceEnabled = true;
+          lAutodiscoverService.TraceListener = lTraceListener;
           RemoteCertificateValidationCallback Callback = null;
           // The current process-wide certificate callback is kept only when the service already
           // has a redirection callback; only a kept callback is restored further down.
-          if (AService.RedirectionUrlValidationCallback != null)
+          if (lAutodiscoverService.RedirectionUrlValidationCallback != null)
             Callback = ServicePointManager.ServerCertificateValidationCallback;
           // During discovery the helper's callback validates certificates, and the redirection
           // callback records the https URL it accepts.
-          ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(ACB.CertificateValidationCallBack);
-          AService.RedirectionUrlValidationCallback = new AutodiscoverRedirectionUrlValidationCallback(this.RedirectionUrlValidationCallback);
+          ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(lCallbackHelper.CertificateValidationCallBack);
+          lAutodiscoverService.RedirectionUrlValidationCallback = new AutodiscoverRedirectionUrlValidationCallback(this.RedirectionUrlValidationCallback);
           // The returned text holds only errors, so an empty string means the call and the
           // settings read went through cleanly.
-          FAutodiscoverResults = AutodiscoverGetUserSettings(AService, AMailAddress, ref FServiceUrl, ref FAutodiscoverInfo);
+          FAutodiscoverResults = AutodiscoverGetUserSettings(lAutodiscoverService, AMailAddress, ref FServiceUrl, ref FAutodiscoverInfo);
 
           // Get the actual autodiscovery URL value returned by the service.
-          if ((FAutodiscoverUrl.Trim() == string.Empty) && AService.Url != null)
+          if ((FAutodiscoverUrl.Trim() == string.Empty) && lAutodiscoverService.Url != null)
           {
-            FAutodiscoverUrl = AService.Url.AbsoluteUri;
+            FAutodiscoverUrl = lAutodiscoverService.Url.AbsoluteUri;
           }
 
-          FAutodiscoverCertificates = ACB._Certificates;
+          FAutodiscoverCertificates = lCallbackHelper._Certificates;
           // The trace ends up in this order: the redirect URLs gathered by the helper, then the
           // full trace log.
           FAutodiscoverTracing += "\r\n[---------------------------------[Redirects]------------------------------------------]\r\n\r\n";
-          FAutodiscoverTracing += ACB._RedirectionUrls;
+          FAutodiscoverTracing += lCallbackHelper._RedirectionUrls;
           FAutodiscoverTracing += "\r\n[---------------------------------[Trace Log]------------------------------------------]\r\n\r\n";
-          FAutodiscoverTracing += FIM.LogText;
+          FAutodiscoverTracing += lTraceListener.LogText;
 
           // Restore the ServerCertificateValidationCallback to its previous value, so we don't interfere with other web service calls.
           if (Callback != null)
           {
             ServicePointManager.ServerCertificateValidationCallback = Callback;
           }
-          AService.TraceListener = null;
-          FIM = null;
+          lAutodiscoverService.TraceListener = null;
+          lTraceListener = null;
           Callback = null;
-          AService.RedirectionUrlValidationCallback = null;
+          lAutodiscoverService.RedirectionUrlValidationCallback = null;
           // Whatever was restored above, the process-wide callback ends up null here, so later
           // requests fall back to the default .NET certificate validation.
           ServicePointManager.ServerCertificateValidationCallback = null;
-          ACB = null;
+          lCallbackHelper = null;
         }
         else
           return false;
@@ -488,15 +488,15 @@ namespace VALNENEX.TorsaRix
 
             // Output the available user settings.
             string resultValue = string.Empty;
-            string resultKey = string.Empty;
+            string resultValueText = string.Empty;
             foreach (KeyValuePair<UserSettingName, object> setting in Response.Settings)
             {
               resultValue = string.Empty;
-              resultKey = setting.Value.ToString();
+              resultValueText = setting.Value.ToString();
               // The case is picked by the value's ToString text, which matches these two full type
               // names only when the value is one of these collection types; all other values are
               // printed as their ToString text.
-              switch (resultKey)
+              switch (resultValueText)
               {
                 case "Microsoft.Exchange.WebServices.Autodiscover.WebClientUrlCollection":
                   {
@@ -624,13 +624,13 @@ namespace VALNENEX.TorsaRix
       {
         if ((FExchangeRequestVersionNo <= 0) || (FComSysVersionString == string.Empty))
         {
-          ExchangeService AService = GetService(AUserObj);
-          if (AService != null)
+          ExchangeService lService = GetService(AUserObj);
+          if (lService != null)
           {
             // The result is not used; the call only gets a server response from which
             // SetServerVersion reads ServerInfo.
-            AService.GetUserOofSettings(AUserObj.MailAddress);
-            SetServerVersion(AService);
+            lService.GetUserOofSettings(AUserObj.MailAddress);
+            SetServerVersion(lService);
           }
         }
         AComSysVersionString = FComSysVersionString;
@@ -741,10 +741,10 @@ namespace VALNENEX.TorsaRix
         RetPropSet.Add(AppointmentSchema.OptionalAttendees);
         RetPropSet.Add(AppointmentSchema.Resources);
         RetPropSet.Add(AppointmentSchema.Organizer);
-        Microsoft.Exchange.WebServices.Data.Appointment AAnpointment = Microsoft.Exchange.WebServices.Data.Appointment.Bind(AService, AID, RetPropSet);
+        Microsoft.Exchange.WebServices.Data.Appointment lAppointment = Microsoft.Exchange.WebServices.Data.Appointment.Bind(AService, AID, RetPropSet);
         // Every successful bind refreshes the cached server version from the response.
         SetServerVersion(AService);
-        return AAnpointment;
+        return lAppointment;
       }
       catch (Exception ex)
       {
