@@ -21,24 +21,24 @@ namespace VALNENEX.TorsaRix
                SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_UID_SPACE, "ContactID is null");
                return null;
             }
-            PropertySet FPropSet = new PropertySet(
+            PropertySet lPropSet = new PropertySet(
                        BasePropertySet.FirstClassProperties,
                        ContactSchema.Birthday,
                        ContactSchema.PostalAddressIndex
                  );
-            FPropSet.RequestedBodyType = this.GetBodyType(ATextAsHTML);
-            ExtendedPropertyDefinition FExtProps = new ExtendedPropertyDefinition(
+            lPropSet.RequestedBodyType = this.GetBodyType(ATextAsHTML);
+            ExtendedPropertyDefinition lExtProps = new ExtendedPropertyDefinition(
                                                    DefaultExtendedPropertySet.PublicStrings,
                                                    "VALNENEX_SYNC_ID", MapiPropertyType.String);
-            FPropSet.Add(FExtProps);
-            Contact FSourceCont = Contact.Bind(AService, AID, FPropSet);
+            lPropSet.Add(lExtProps);
+            Contact lSourceCont = Contact.Bind(AService, AID, lPropSet);
             //Server-Version zwischenspeichern 
             this.SetServerVersion(AService);
-            return FSourceCont;
+            return lSourceCont;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_BIND_CONTACT, lEx.Message + "\r\n" + lEx.StackTrace);
             return null;
          }
       }
@@ -51,9 +51,9 @@ namespace VALNENEX.TorsaRix
             AContact.Save(AFolderId);
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_SAVE_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_SAVE_CONTACT, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -66,9 +66,9 @@ namespace VALNENEX.TorsaRix
             AContact.Update(AConflictResolutionMode);
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_CONTACT, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -81,9 +81,9 @@ namespace VALNENEX.TorsaRix
             AContact.Delete(ADeleteMode);
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_CONTACT, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -100,30 +100,30 @@ namespace VALNENEX.TorsaRix
       {
          try
          {
-            SearchFilter.SearchFilterCollection FMyFilter =
+            SearchFilter.SearchFilterCollection lFilter =
                                  new SearchFilter.SearchFilterCollection();
-            FMyFilter.Add(new SearchFilter.IsNotEqualTo(ContactSchema.Surname, ""));
-            ItemView FViewObj = new ItemView(ACount);
-            PropertySet FPropSet = new PropertySet(BasePropertySet.IdOnly, ContactSchema.Surname);
-            FViewObj.PropertySet = FPropSet;
-            FindItemsResults<Item> FFItems =
+            lFilter.Add(new SearchFilter.IsNotEqualTo(ContactSchema.Surname, ""));
+            ItemView lViewObj = new ItemView(ACount);
+            PropertySet lPropSet = new PropertySet(BasePropertySet.IdOnly, ContactSchema.Surname);
+            lViewObj.PropertySet = lPropSet;
+            FindItemsResults<Item> lFoundItems =
                         AService.FindItems(
                               this.GetFolderID(AUserObj, TBMDMergeData.mdContact, false),
-                              FMyFilter,
-                              FViewObj
+                              lFilter,
+                              lViewObj
                         );
             //Server-Version zwischenspeichern 
             this.SetServerVersion(AService);
             // Read the Basisits from Exchange-Item
-            Contact FSourceCont;
-            VALNENEXSyncContactObj FDestCont;
-            foreach (Item FItem in FFItems.Items)
+            Contact lSourceCont;
+            VALNENEXSyncContactObj lDestCont;
+            foreach (Item lItem in lFoundItems.Items)
             {
-               FSourceCont = this.IntBindContact(AService, FItem.Id, false);
-               FDestCont = new VALNENEXSyncContactObj();
-               if (AssignToVALNENEXContact(FSourceCont, FDestCont))
+               lSourceCont = this.IntBindContact(AService, lItem.Id, false);
+               lDestCont = new VALNENEXSyncContactObj();
+               if (AssignToVALNENEXContact(lSourceCont, lDestCont))
                {
-                  AContactList.Add(FDestCont);
+                  AContactList.Add(lDestCont);
                }
                else
                {
@@ -132,9 +132,9 @@ namespace VALNENEX.TorsaRix
             }
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_CONTACTLIST, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_CONTACTLIST, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -158,12 +158,12 @@ namespace VALNENEX.TorsaRix
             AContact = this.IntBindContact(AService, AComID, ATextAsHTML);
             if (null == AContact)
             {
-               ItemId FEWSID = null;
-               if (this.FindItemByBMDID(AService, AUserObj, TBMDMergeData.mdContact, ABMDID, ref FEWSID))
+               ItemId lEWSID = null;
+               if (this.FindItemByBMDID(AService, AUserObj, TBMDMergeData.mdContact, ABMDID, ref lEWSID))
                {
-                  if (null != FEWSID)
+                  if (null != lEWSID)
                   {
-                     AContact = this.IntBindContact(AService, FEWSID, ATextAsHTML);
+                     AContact = this.IntBindContact(AService, lEWSID, ATextAsHTML);
                      return (null != AContact);
                   }
                   
@@ -176,9 +176,9 @@ namespace VALNENEX.TorsaRix
             }
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_GETCONTACT_FROM_IDS, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GETCONTACT_FROM_IDS, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -191,22 +191,22 @@ namespace VALNENEX.TorsaRix
       {
          try
          {
-            ExchangeService FService = this.GetService(AUserObj);
-            if (null != FService)
+            ExchangeService lService = this.GetService(AUserObj);
+            if (null != lService)
             {
-               Contact FFCont = null;
-               if (this.GetContactFromIDs(FService, AUserObj, AContactObj.BMDID, 
+               Contact lContact = null;
+               if (this.GetContactFromIDs(lService, AUserObj, AContactObj.BMDID, 
                                  TBMDSyncTypes.GetVALNENEXItemID(AContactObj.UID, AContactObj.ChangeKey),
-                                 AContactObj.TextAsHTML, ref FFCont))
+                                 AContactObj.TextAsHTML, ref lContact))
                {
-                  return AssignToVALNENEXContact(FFCont, AContactObj);
+                  return AssignToVALNENEXContact(lContact, AContactObj);
                }
             }
             return false;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_CONTACT, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_CONTACT, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }

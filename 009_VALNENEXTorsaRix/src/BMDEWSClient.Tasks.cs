@@ -15,38 +15,38 @@ namespace VALNENEX.TorsaRix
       /// Return True if exactly one task with the VALNENEX_SYNC_ID found.   </remarks>
       public bool CheckTasksWithBMDID(IBMDSyncUserObj AUserObj, string ABMDID)
       {
-         int FFoundTasks = 0;            // Count of found takss with same BMDID
-         ExchangeService FService = null;// Exchange web service proxy object
+         int lFoundTasks = 0;            // Count of found takss with same BMDID
+         ExchangeService lService = null;// Exchange web service proxy object
 
          try
          {
             // get Exchange Version and location
-            FService = this.GetService(AUserObj);
-            if (null != FService)
+            lService = this.GetService(AUserObj);
+            if (null != lService)
             {
-               FindItemsResults<Item> FFItems = null;
+               FindItemsResults<Item> lFoundItems = null;
                ABMDID = TBMDSyncTypes.GetStringDef(ABMDID, "");
                if (string.Empty != ABMDID)
                {
-                  // search all outlook task with same valnenex id and return the itemlist in FFItems
-                  if (this.GetItemListByBMDID(FService, AUserObj, TBMDMergeData.mdTask, 
-                                                         ABMDID, out FFItems))
+                  // search all outlook task with same valnenex id and return the itemlist in lFoundItems
+                  if (this.GetItemListByBMDID(lService, AUserObj, TBMDMergeData.mdTask, 
+                                                         ABMDID, out lFoundItems))
                   {
-                     if (null != FFItems)
+                     if (null != lFoundItems)
                      {
-                        FFoundTasks = FFItems.Items.Count;
-                        if (FFoundTasks > 1)
+                        lFoundTasks = lFoundItems.Items.Count;
+                        if (lFoundTasks > 1)
                         {
-                           Task FDestTask;
-                           ExtendedPropertyDefinition FExtProps;
-                           foreach (Item FItem in FFItems.Items)
+                           Task lDestTask;
+                           ExtendedPropertyDefinition lExtProps;
+                           foreach (Item lItem in lFoundItems.Items)
                            {
-                              FDestTask = IntBindTask(FService, FItem.Id, false);
-                              FExtProps = new ExtendedPropertyDefinition(
+                              lDestTask = IntBindTask(lService, lItem.Id, false);
+                              lExtProps = new ExtendedPropertyDefinition(
                                                              DefaultExtendedPropertySet.PublicStrings,
                                                              "VALNENEX_SYNC_ID", MapiPropertyType.String);
-                              FDestTask.RemoveExtendedProperty(FExtProps);
-                              IntUpdateTask(FDestTask, ConflictResolutionMode.AlwaysOverwrite);
+                              lDestTask.RemoveExtendedProperty(lExtProps);
+                              IntUpdateTask(lDestTask, ConflictResolutionMode.AlwaysOverwrite);
                            }
                         }
                      }
@@ -54,15 +54,15 @@ namespace VALNENEX.TorsaRix
                }
             }
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
 
-         if (0 == FFoundTasks) SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, "No Task found with BMDID: " + ABMDID);
-         if (1 < FFoundTasks) SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, FFoundTasks.ToString() + " Tasks found with BMDID: " + ABMDID);
-         return (1 == FFoundTasks);
+         if (0 == lFoundTasks) SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, "No Task found with BMDID: " + ABMDID);
+         if (1 < lFoundTasks) SetSyncError(TBMDSyncTypes.INT_ERROR_FINDITEM_BY_BMDID, lFoundTasks.ToString() + " Tasks found with BMDID: " + ABMDID);
+         return (1 == lFoundTasks);
 
       }
       //******************************************************************************************
@@ -79,51 +79,51 @@ namespace VALNENEX.TorsaRix
       {
          try
          {
-            SearchFilter.SearchFilterCollection FFilter = null;
+            SearchFilter.SearchFilterCollection lFilter = null;
             if (AOnlyNotComplete)
             {
-               ExtendedPropertyDefinition FStatus = new ExtendedPropertyDefinition(
+               ExtendedPropertyDefinition lStatus = new ExtendedPropertyDefinition(
                                                    DefaultExtendedPropertySet.Task,
                                                    TBMDSyncTypes.CONST_TASK_ISCOMPLETE, MapiPropertyType.Boolean);
-               FFilter = new SearchFilter.SearchFilterCollection();
-               FFilter.Add(new SearchFilter.IsEqualTo(FStatus, false));
+               lFilter = new SearchFilter.SearchFilterCollection();
+               lFilter.Add(new SearchFilter.IsEqualTo(lStatus, false));
             }
 
-            ItemView FViewObj = new ItemView(ACount);
-            PropertySet FPropSet = new PropertySet(
+            ItemView lViewObj = new ItemView(ACount);
+            PropertySet lPropSet = new PropertySet(
                BasePropertySet.IdOnly,
                ItemSchema.Subject,
                TaskSchema.StartDate,
                TaskSchema.DueDate,
                TaskSchema.Status
             );
-            FViewObj.PropertySet = FPropSet;
-            FindItemsResults<Item> FFItems = null;
-            if (null == FFilter)
+            lViewObj.PropertySet = lPropSet;
+            FindItemsResults<Item> lFoundItems = null;
+            if (null == lFilter)
             {
-               FFItems = AService.FindItems(
+               lFoundItems = AService.FindItems(
                   this.GetFolderID(AUserObj, TBMDMergeData.mdTask, false),
-                  FViewObj);
+                  lViewObj);
             }
             else
             {
-               FFItems = AService.FindItems(
+               lFoundItems = AService.FindItems(
                   this.GetFolderID(AUserObj, TBMDMergeData.mdTask, false),
-                  FFilter,
-                  FViewObj);
+                  lFilter,
+                  lViewObj);
             }
             //Server-Version zwischenspeichern 
             this.SetServerVersion(AService);
             // Read the Basisits from Exchange-Item
-            Task FSourceTask;
-            VALNENEXSyncTaskObj FDestTask;
-            foreach (Item FItem in FFItems.Items)
+            Task lSourceTask;
+            VALNENEXSyncTaskObj lDestTask;
+            foreach (Item lItem in lFoundItems.Items)
             {
-               FSourceTask = this.IntBindTask(AService, FItem.Id, false);
-               FDestTask = new VALNENEXSyncTaskObj();
-               if (AssignToVALNENEXTask(FSourceTask, FDestTask, false))
+               lSourceTask = this.IntBindTask(AService, lItem.Id, false);
+               lDestTask = new VALNENEXSyncTaskObj();
+               if (AssignToVALNENEXTask(lSourceTask, lDestTask, false))
                {
-                  ATaskList.Add(FDestTask);
+                  ATaskList.Add(lDestTask);
                }
                else
                {
@@ -132,9 +132,9 @@ namespace VALNENEX.TorsaRix
             }
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLIST, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLIST, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -162,24 +162,24 @@ namespace VALNENEX.TorsaRix
                if ((null != ATask) && ("" != ABMDID))
                {
                   // can be the Task overwritten
-                  ExtendedPropertyDefinition FExtProps = new ExtendedPropertyDefinition(
+                  ExtendedPropertyDefinition lExtProps = new ExtendedPropertyDefinition(
                                                    DefaultExtendedPropertySet.PublicStrings,
                                                    "VALNENEX_SYNC_ID", MapiPropertyType.String);
-                  object FBMDID = null;
-                  ATask.TryGetProperty(FExtProps, out FBMDID);
-                  if ((null == FBMDID) || (FBMDID.ToString() != ABMDID)) ATask = null;
+                  object lBMDID = null;
+                  ATask.TryGetProperty(lExtProps, out lBMDID);
+                  if ((null == lBMDID) || (lBMDID.ToString() != ABMDID)) ATask = null;
                }
             }
 
             if ((null == ATask) &&
                 ((AByKey == TBMDSyncKeyType.ktBMDID) || (AByKey == TBMDSyncKeyType.ktAll)))
             {
-               ItemId FEWSID = null;
-               if (this.FindItemByBMDID(AService, AUserObj, TBMDMergeData.mdTask, ABMDID, ref FEWSID))
+               ItemId lEWSID = null;
+               if (this.FindItemByBMDID(AService, AUserObj, TBMDMergeData.mdTask, ABMDID, ref lEWSID))
                {
-                  if (null != FEWSID)
+                  if (null != lEWSID)
                   {
-                     ATask = IntBindTask(AService, FEWSID, ATextAsHTML);
+                     ATask = IntBindTask(AService, lEWSID, ATextAsHTML);
                   }
                }
             }
@@ -197,9 +197,9 @@ namespace VALNENEX.TorsaRix
             }
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_GETTASK_FROM_IDS, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GETTASK_FROM_IDS, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -212,22 +212,22 @@ namespace VALNENEX.TorsaRix
       {
          try
          {
-            ExchangeService FService = this.GetService(AUserObj);
-            if (null != FService)
+            ExchangeService lService = this.GetService(AUserObj);
+            if (null != lService)
             {
-               Task FFTask = null;
-               if (this.GetTaskFromIDs(FService, AUserObj, AByKey,
+               Task lTask = null;
+               if (this.GetTaskFromIDs(lService, AUserObj, AByKey,
                            ATaskObj.BMDID, TBMDSyncTypes.GetVALNENEXItemID(ATaskObj.UID, ATaskObj.ChangeKey),
-                           ATaskObj.TextAsHTML, ref FFTask))
+                           ATaskObj.TextAsHTML, ref lTask))
                {
-                  return AssignToVALNENEXTask(FFTask, ATaskObj, true);
+                  return AssignToVALNENEXTask(lTask, ATaskObj, true);
                }
             }
             return false;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASK, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -241,25 +241,25 @@ namespace VALNENEX.TorsaRix
          ATaskObj.UID = "";
          try
          {
-            ExchangeService FService = this.GetService(AUserObj);
-            if (null != FService)
+            ExchangeService lService = this.GetService(AUserObj);
+            if (null != lService)
             {
-               Task FFTask = new Task(FService);
-               if (this.AssignToExchangeTask(ATaskObj, FFTask, TBMDUpdateType.utAll))
+               Task lTask = new Task(lService);
+               if (this.AssignToExchangeTask(ATaskObj, lTask, TBMDUpdateType.utAll))
                {
-                  if (this.IntSaveTask(FFTask, this.GetFolderID(AUserObj, TBMDMergeData.mdTask, false)))
+                  if (this.IntSaveTask(lTask, this.GetFolderID(AUserObj, TBMDMergeData.mdTask, false)))
                   {
-                     ATaskObj.UID = FFTask.Id.ToString();
+                     ATaskObj.UID = lTask.Id.ToString();
                   }
                }
             }
             //Server-Version zwischenspeichern 
-            this.SetServerVersion(FService);
+            this.SetServerVersion(lService);
             return ("" != ATaskObj.UID);
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_ADD_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_ADD_TASK, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -273,25 +273,25 @@ namespace VALNENEX.TorsaRix
       {
          try
          {
-            ExchangeService FService = this.GetService(AUserObj);
-            if (null != FService)
+            ExchangeService lService = this.GetService(AUserObj);
+            if (null != lService)
             {
-               Task FFTask = null;
-               if (this.GetTaskFromIDs(FService, AUserObj, TBMDSyncKeyType.ktAll,
+               Task lTask = null;
+               if (this.GetTaskFromIDs(lService, AUserObj, TBMDSyncKeyType.ktAll,
                      ATaskObj.BMDID, TBMDSyncTypes.GetVALNENEXItemID(ATaskObj.UID, ATaskObj.ChangeKey),
-                     ATaskObj.TextAsHTML, ref FFTask))
+                     ATaskObj.TextAsHTML, ref lTask))
                {
-                  if (this.AssignToExchangeTask(ATaskObj, FFTask, AUpdateType))
+                  if (this.AssignToExchangeTask(ATaskObj, lTask, AUpdateType))
                   {
-                     return this.IntUpdateTask(FFTask, ConflictResolutionMode.AlwaysOverwrite);
+                     return this.IntUpdateTask(lTask, ConflictResolutionMode.AlwaysOverwrite);
                   }
                }
             }
             return false;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_UPDATE_TASK, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -303,22 +303,22 @@ namespace VALNENEX.TorsaRix
       {
          try
          {
-            ExchangeService FService = this.GetService(AUserObj);
-            if (null != FService)
+            ExchangeService lService = this.GetService(AUserObj);
+            if (null != lService)
             {
-               Task FFTask = null;
-               if (this.GetTaskFromIDs(FService, AUserObj, TBMDSyncKeyType.ktAll,
+               Task lTask = null;
+               if (this.GetTaskFromIDs(lService, AUserObj, TBMDSyncKeyType.ktAll,
                      ATaskObj.BMDID, TBMDSyncTypes.GetVALNENEXItemID(ATaskObj.UID, ATaskObj.ChangeKey),
-                     false, ref FFTask))
+                     false, ref lTask))
                {
-                  return this.IntDeleteTask(FFTask, DeleteMode.HardDelete);
+                  return this.IntDeleteTask(lTask, DeleteMode.HardDelete);
                }
             }
             return false;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_DELETE_TASK, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -337,17 +337,17 @@ namespace VALNENEX.TorsaRix
                this.FTaskList = new List<IBMDSyncTaskObj>();
             }
             this.FTaskList.Clear();
-            ExchangeService FService = this.GetService(AUserObj);
-            if (null != FService)
+            ExchangeService lService = this.GetService(AUserObj);
+            if (null != lService)
             {
-               return this.IntGetTaskList(FService, AUserObj, AOnlyNotComplete,
+               return this.IntGetTaskList(lService, AUserObj, AOnlyNotComplete,
                                                                this.FTaskList, ACount);
             }
             return false;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLIST, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLIST, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -375,9 +375,9 @@ namespace VALNENEX.TorsaRix
             this.SetSyncError(TBMDSyncTypes.LISTITEM_NOTFOUND, "No TaskItem found!");
             return false;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLISTNEXT, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_GET_TASKLISTNEXT, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -393,12 +393,12 @@ namespace VALNENEX.TorsaRix
             ADestTask.UID = ASourceTask.Id.ToString();
             ADestTask.ChangeKey = ASourceTask.Id.ChangeKey;
 
-            object FValue = null;
-            ExtendedPropertyDefinition FExtProps = new ExtendedPropertyDefinition(
+            object lValue = null;
+            ExtendedPropertyDefinition lExtProps = new ExtendedPropertyDefinition(
                                                    DefaultExtendedPropertySet.PublicStrings,
                                                    "VALNENEX_SYNC_ID", MapiPropertyType.String);
-            ASourceTask.TryGetProperty(FExtProps, out FValue);
-            ADestTask.BMDID = TBMDSyncTypes.GetStringDef((string)FValue, "");
+            ASourceTask.TryGetProperty(lExtProps, out lValue);
+            ADestTask.BMDID = TBMDSyncTypes.GetStringDef((string)lValue, "");
 
             ADestTask.Subject = TBMDSyncTypes.GetStringDef(ASourceTask.Subject, "");
             ADestTask.Textdescription = "";
@@ -508,9 +508,9 @@ namespace VALNENEX.TorsaRix
             }
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_BMDTASK, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_BMDTASK, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
@@ -530,10 +530,10 @@ namespace VALNENEX.TorsaRix
             ASourceTask.BMDID = TBMDSyncTypes.GetStringDef(ASourceTask.BMDID, "");
             if (ASourceTask.BMDID.Trim() != "")
             {
-               ExtendedPropertyDefinition FExtProps = new ExtendedPropertyDefinition(
+               ExtendedPropertyDefinition lExtProps = new ExtendedPropertyDefinition(
                                                                 DefaultExtendedPropertySet.PublicStrings,
                                                                 "VALNENEX_SYNC_ID", MapiPropertyType.String);
-               ADestTask.SetExtendedProperty(FExtProps, ASourceTask.BMDID);
+               ADestTask.SetExtendedProperty(lExtProps, ASourceTask.BMDID);
             }
             // ---------------------------------------------------------------
 
@@ -608,9 +608,9 @@ namespace VALNENEX.TorsaRix
             }
             return true;
          }
-         catch (Exception FEx)
+         catch (Exception lEx)
          {
-            SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_TASK, FEx.Message + "\r\n" + FEx.StackTrace);
+            SetSyncError(TBMDSyncTypes.INT_ERROR_ASSIGN_TASK, lEx.Message + "\r\n" + lEx.StackTrace);
             return false;
          }
       }
